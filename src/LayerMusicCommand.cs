@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// NONE is zero, so an unassigned command means no fade.
+/// </summary>
+internal enum LayerMusicCommand {NONE, FADE_IN, FADE_OUT}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace LoopFramework
+{
+	/// <summary>
+	/// Members number by order, so new placements go at the end to keep existing values.
+	/// </summary>
+	public enum AdsLocation
+	{
+		ENTER_SECTION_MAIN_MENU_GACHA,
+		ENTER_SECTION_REVIVE_ONCE,
+		ENTER_SECTION_TIME_LIMITED_OFFER,
+		EXIT_SECTION_RESULTS,
+		ENTER_SECTION_RESULTS,
+		EXIT_SECTION_OPTIONS,
+		EXIT_SECTION_STORE_FLOWERS_THEMES,
+		LAUNCH_START,
+		LAUNCH_RESUME,
+		ENTER_SECTION_MAIN_MENU_BANNER,
+		ENTER_SECTION_OPTIONS_BANNER,
+		ENTER_SECTION_STORE_FLOWERS_THEMES_BANNER,
+		ENTER_SECTION_ACTION_PHASE_BANNER
+	}
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TopBarInfo : MonoBehaviour
+{
+    public Text GoldText;
+    public Text FireFlyText;
+
+    int m_targetGold = 0;
+    int m_currentFireFlies = 0;
+
+    void Awake() {
+    }
+
+    public void Start() {
+        Setup();
+    }
+
+    public void Setup()
+    {
+        UpdateGoldInfo();
+        // Gold is pushed by the inventory callback.
+        ProfileMgr.Instance.Inventory.RegisterGoldChangeCallback(UpdateGoldInfo);
+    }
+
+    public void UpdateGoldInfo()
+    {
+        m_targetGold = ProfileMgr.Instance.Inventory.TotalGold;
+        GoldText.text = m_targetGold.ToString();
+    }
+
+    void Update()
+    {
+        if (FireFlyText != null)
+        {
+            // Fireflies are polled every frame, and the text is rewritten only when the count
+            // changes.
+            int temp = ProfileMgr.Instance.Inventory.TotalFireFies;
+            if (temp != m_currentFireFlies)
+            {
+                FireFlyText.text = temp.ToString();
+                m_currentFireFlies = temp;
+            }
+        }
+    }
+}
