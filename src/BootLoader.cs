@@ -6,7 +6,7 @@ using System;
 
 /// <summary>
 /// Boot entry point. Only the first instance is kept. `type` chooses between the full launch with
-/// logo and splash screens (INITIAL) and the in-game boot path (GAME).
+/// logo and splash screens (BOOT) and the in-game boot path (GAME).
 /// </summary>
 public class BootLoader : MonoBehaviour
 {
@@ -141,7 +141,7 @@ public class BootLoader : MonoBehaviour
             yield return null;
         }
 
-        if (type == BootLoaderType.INITIAL)
+        if (type == BootLoaderType.BOOT)
         {
             UIManager.Instance.SetLockBackkey(true);
 

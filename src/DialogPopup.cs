@@ -64,7 +64,7 @@ public class DialogPopup : PopupScene
     /// <summary>
     /// Every callback is overwritten, so a null argument clears the one set by an earlier call.
     /// </summary>
-    public void SetAction(Action actionConfirm, Action actionCancel, Action actionOK)
+    public void SetAction(Action actionConfirm, Action actionCancel = null, Action actionOK = null)
     {
         Debug.Log("set common popup action");
         m_confirmCallback = actionConfirm;

@@ -18,6 +18,10 @@ public enum FontModular
 // refer to figma document  "FontGuideline2"
 public enum FontStyle
 {
+	/// <summary>
+	/// No change; below H1 so the H1 to H15 numbers stay unchanged.
+	/// </summary>
+	None = -1,
 	H1 = 0,
 	H2 = 1,
 	H3 = 2,

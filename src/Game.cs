@@ -498,7 +498,7 @@ public class Game : MonoBehaviour
             {
                 PlayerPrefs.SetInt("Interrupted", 1);
                 PlayerPrefs.Save();
-                Utility.Log("devone game interrupt");
+                LoopFramework.Utility.Log("devone game interrupt");
             }
             PushNotificationMgr.Instance.RegisterLocalPushNotifications();
             IsInterruptWhenPlayGame = true;
@@ -510,7 +510,7 @@ public class Game : MonoBehaviour
            
             // for fire location here because of it's interrupt by phone messages
             LocationTrigger.Fire(AdsLocation.LAUNCH_RESUME);
-            Utility.Log("devtwo resume app");
+            LoopFramework.Utility.Log("devtwo resume app");
         }
     }
 

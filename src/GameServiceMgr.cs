@@ -44,7 +44,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
         TrackingEvents.TRACKING_CONNECTION_STATE trackingConnectionState;
         // Achievements are synced and inventory tracked only when the result is SUCCESS and the
         // service reports connected.
-        if (resultCode == LoopWrapper.SocialResultCode.SUCCESS && connected)
+        if (resultCode == LoopWrapper.SocialResultCode.SUCCESSFUL && connected)
         {
             AchievementMgr.Instance.SyncAllAchievement();
             TrackingMgr.Instance.SendInventoryStatus(TrackingEvents.TRACKING_INVENTORY_TRIGGER.TRACKING_INVENTORY_TRIGGER_CONNECT_TO_SNS);
@@ -63,7 +63,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
     public void OnLogoutCallback(LoopWrapper.SocialResultCode resultCode, bool connected, string message)
     {
         // Logout counts as successful only if the service reports disconnected.
-        if (resultCode == LoopWrapper.SocialResultCode.SUCCESS && !connected)
+        if (resultCode == LoopWrapper.SocialResultCode.SUCCESSFUL && !connected)
         {
             Debug.Log("GameService logout successfully");
         }
@@ -77,7 +77,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
     {
         LoopWrapper.Instance.GameServiceShowLeaderboard(LoopWrapper.LeaderboardID, (LoopWrapper.SocialResultCode resultCode) =>
         {
-            if (resultCode == LoopWrapper.SocialResultCode.SUCCESS)
+            if (resultCode == LoopWrapper.SocialResultCode.SUCCESSFUL)
             {
                 Debug.Log("GameService open leaderboard successfully");
             }
@@ -98,7 +98,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
     {
         LoopWrapper.Instance.GameServiceShowAllAchievements((LoopWrapper.SocialResultCode resultCode) =>
         {
-            if (resultCode == LoopWrapper.SocialResultCode.SUCCESS)
+            if (resultCode == LoopWrapper.SocialResultCode.SUCCESSFUL)
             {
                 Debug.Log("GameService open achievement successfully");
             }
@@ -140,7 +140,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
             Debug.Log("GameService try to post achievement " + id);
             LoopWrapper.Instance.GameServicePostAchievement(id, (LoopWrapper.SocialResultCode resultCode) =>
             {
-                if (resultCode == LoopWrapper.SocialResultCode.SUCCESS)
+                if (resultCode == LoopWrapper.SocialResultCode.SUCCESSFUL)
                 {
                     Debug.Log("GameService post achievement success");
                     successCallback();
@@ -161,7 +161,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
             int score = (int)Math.Floor(ProfileMgr.Instance.ScoreRecorder.GetHighScore());
             LoopWrapper.Instance.GameServicePostLeaderboardScore(LoopWrapper.LeaderboardID, score, (LoopWrapper.SocialResultCode resultCode) =>
             {
-                if (resultCode == LoopWrapper.SocialResultCode.SUCCESS)
+                if (resultCode == LoopWrapper.SocialResultCode.SUCCESSFUL)
                 {
                     Debug.Log("GameService Post Leaderboard success");
                 }

@@ -19,6 +19,7 @@ public class HUDMgr : UIElement
         AVATAR = 1 << 3,  // bit 3 avatar
         INVENTORY_GOLD = 1 << 4,  // bit 4 gold
         BESTSCORE = 1 << 5,  // bit 5 bestscore
+        SHOW_QUEST = 1 << 6,  // bit 6 quest
         
         NONE = 0,
         MENU = BACK_BTN + INVENTORY_GOLD,
@@ -178,7 +179,7 @@ public class HUDMgr : UIElement
         }
         else
         {
-            Utility.ShowCannotGoBack();
+            LoopFramework.Utility.ShowCannotGoBack();
         }
 
         

@@ -65,7 +65,7 @@ public class MenuGacha : MenuScene
         
         // m_isAutoSpin is set by SetAutoSpinGacha after the push, so an auto-spin menu hides the
         // top bar from the start.
-        UIManager.Instance.GetHUD().SetInventoryInfoShowType(m_isAutoSpin == true ? HUDMgr.TopBarType.NONE : HUDMgr.TopBarType.INVENTORY_COIN);
+        UIManager.Instance.GetHUD().SetInventoryInfoShowType(m_isAutoSpin == true ? HUDMgr.TopBarType.NONE : HUDMgr.TopBarType.INVENTORY_GOLD);
         string payText = Localization.Instance.GetString("GACHA_SC");
         payText = string.Format(payText,GachaShopMgr.Instance.GachaPrice);
         payCoinText.text = payText;
@@ -456,7 +456,7 @@ public class MenuGacha : MenuScene
         // The menu cannot be left mid-spin or before the gacha tutorial is finished.
         if(m_state == State.SPIN || !Game.Instance.IsFinishTutorial(Game.TutorialStep.GACHA_TUTORIAL))
         {
-            Utility.ShowCannotGoBack();
+            LoopFramework.Utility.ShowCannotGoBack();
             return;
         }
         UIManager.Instance.PopMenu();

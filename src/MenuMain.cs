@@ -251,7 +251,7 @@ public class MenuMain : MenuScene
 	void OnLoginStatusChanged(LoopWrapper.SocialResultCode res, bool isLoggedIn, string errorMsg)
 	{
 		// Non-OK results leave the button layout unchanged.
-		if (res == LoopWrapper.SocialResultCode.OK)
+		if (res == LoopWrapper.SocialResultCode.SUCCESSFUL)
 		{
 			if (isLoggedIn == true)
 			{
@@ -355,7 +355,7 @@ public class MenuMain : MenuScene
         DialogPopup dialog = (DialogPopup)UIManager.Instance.PushPopup(PopupScene.PopupType.POPUP_DIALOG, delegate
         {
             // Gold is added only when the dialog's callback runs.
-            ProfileMgr.Instance.Inventory.PutGoldToInventory(gold, ingore_backup_gold: true, trigger_onAddGoldDelegates: true);
+            ProfileMgr.Instance.Inventory.PutGoldToInventory(gold, true, true);
         });
 
         string attr = string.Format(Localization.Instance.GetString("MIG_R_DES"), gold);

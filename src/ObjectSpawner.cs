@@ -81,7 +81,7 @@ public class ObjectSpawner
 	{
 	}
 
-	public Trunk GetATrunk(Transform parent)
+	public Trunk GetATrunk(Transform parent = null)
 	{
 		GameObject obj = PoolConfig.MeshTrunks.Get();
 		// An empty pool grows by one object, so pools are never capped at Size.

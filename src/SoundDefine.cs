@@ -22,6 +22,7 @@ public class SoundDefine
     public enum ENVIRONMENT_TYPE
     {
         NONE = 0,
+        DESERT,
     }
     public enum CHARACTER
     {

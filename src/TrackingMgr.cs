@@ -34,14 +34,14 @@ public class TrackingMgr : Singleton<TrackingMgr>
             result = TrackingEvents.TRACKING_INTERACTION_RESULT.TRACKING_INTERACTION_RESULT_FAILURE;
         }
 
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_ID_INTERACTION);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_CONNECT_TO_FED_SERVICES);
         evt.AddParameter("interaction_result", (int)result);
         evt.Send();
     }
 
     public void SendTrackingRateGame(TrackingEvents.TRACKING_RATE_OPTIONS rateOption)
     {
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_TRACKING_RATE_GAME);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_RATE_THE_GAME);
         evt.AddParameter("rate_options", (int)rateOption);
 
         evt.Send();
@@ -53,7 +53,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
     public void SendTrackingSpentCurrency(TrackingEvents.TRACKING_ITEM_NAME item_name, int number, int price, int progress, TrackingEvents.TRACKING_SCREEN location, TrackingEvents.TRACKING_SPEND_ACTION action)
     {
         Debug.Log("TrackingMgr Sending Spend Tracker");
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_SPEND);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_CURRENCY_SPENT);
         evt.AddParameter("item_name", (int)item_name);
         evt.AddParameter("item_number", number);
         evt.AddParameter("price", price);
@@ -75,7 +75,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
         int soft_currency1_earned)
     {
         Debug.Log("TrackingMgr Sending Income Tracker");
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_INCOME);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_CURRENCY_ITEM_INCOMES);
 
         evt.AddParameter("income_source", (int)income_source);
         evt.AddParameter("income_step", income_step);
@@ -92,7 +92,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
     {
         Debug.Log("TrackingMgr Sending Progression Tracking");
 
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_PROGRESSION);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_PROGRESSION);
         // The high score is floored to a whole number for the progress index.
         evt.AddParameter("progress_index", (int)Mathf.Floor(ProfileMgr.Instance.ScoreRecorder.GetHighScore()));
         evt.Send();
@@ -102,7 +102,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
     {
         Debug.Log("TrackingMgr Sending Loading Tracker");
 
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_TRACKING_LOADING);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_LOADING_TIMES);
         evt.AddParameter("action_name", (int)action);
         evt.AddParameter("time_spent", time);
 
@@ -113,7 +113,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
     {
         Debug.Log("TrackingMgr Sending Inventory Tracking");
 
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_INVENTORY);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_INVENTORY_STATUS);
 
         // Owned items are the unlocked flowers plus unlocked themes.
         int amount = ProfileMgr.Instance.Inventory.GetFlowerUnlockedList().Count + ProfileMgr.Instance.Inventory.GetThemUnlockedList().Count;
@@ -135,7 +135,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
     {
         Debug.Log("devuser TrackingMgr Sending Mission Tracking");
 
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_MISSION_PLAYER);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_SINGLE_MISSION_PLAYED);
         evt.AddParameter("result", (int)result);
         evt.AddParameter("result_param", (int)param);
         evt.AddParameter("time_spent", timespent);
@@ -153,7 +153,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
 
     public void SendTrackingTutorial(TrackingEvents.TRACKING_TUTORIAL_ACTION action, TrackingEvents.TRACKING_TUTORIAL_PROGRESS progress)
     {
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_TUTORIAL);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_TUTORIAL_INTERACTION);
         evt.AddParameter("tutorial_action", (int)action);
         evt.AddParameter("tutorial_progress", (int)progress);
         evt.Send();
@@ -161,7 +161,7 @@ public class TrackingMgr : Singleton<TrackingMgr>
 
     public void SendTrackingVisitScreen(TrackingEvents.TRACKING_SCREEN screenfrom, TrackingEvents.TRACKING_SCREEN screento)
     {
-        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_ID.TRACKING_TRACKING_SCREEN_VISITED);
+        LoopFramework.LoopWrapper.TrackingEvent evt = Singleton<LoopFramework.LoopWrapper>.Instance.CreateTrackingEvent((int)TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_VISIT_SCREEN);
         evt.AddParameter("screen_from", (int)screenfrom);
         evt.AddParameter("screen_to", (int)screento);
         evt.Send();

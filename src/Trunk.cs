@@ -698,7 +698,7 @@ public class Trunk : MonoBehaviour
                 proceBranch.SuccessGrowing(flowerPercent, GameSetting.Instance.BranchPerfect, m_branchResult, flowerPercent >= GameSetting.Instance.UseParticlePercent, true);
                 if (PerfectCombo > 0)
                 {
-                    SoundMgr.Instance.PlaySFX_GameObject(PerfectCombo > 1 ? SoundDefine.GAMEOBJECT.FURTHER : SoundDefine.GAMEOBJECT.GOOD);
+                    SoundMgr.Instance.PlaySFX_GameObject(PerfectCombo > 1 ? SoundDefine.GAMEOBJECT.PERFECT_SEQUENCE : SoundDefine.GAMEOBJECT.FIRST_PERFECT);
                     trunkMesh.PerfectCombo = PerfectCombo;
                     PerfectCombo = 0;
                 }
@@ -767,7 +767,7 @@ public class Trunk : MonoBehaviour
                 Game.Instance.NotifyFinishCurrentTrunk(m_trunkResult);
                 if (PerfectCombo > 0)
                 {
-                    SoundMgr.Instance.PlaySFX_GameObject(PerfectCombo > 1 ? SoundDefine.GAMEOBJECT.FURTHER : SoundDefine.GAMEOBJECT.GOOD);
+                    SoundMgr.Instance.PlaySFX_GameObject(PerfectCombo > 1 ? SoundDefine.GAMEOBJECT.PERFECT_SEQUENCE : SoundDefine.GAMEOBJECT.FIRST_PERFECT);
                     trunkMesh.PerfectCombo = PerfectCombo;
                     PerfectCombo = 0;
                 }

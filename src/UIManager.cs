@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game;
+using static Game;
 using LoopFramework;
 using UnityEngine;
 
@@ -452,7 +452,7 @@ public class UIManager : MonoBehaviour {
         if (HUDManager == null)
             return;
         // With val true, both quest and back are shown; with false, everything is hidden.
-        HUDManager.SetInventoryInfoShowType(val ? HUDMgr.TopBarType.SHOW_QUEST | HUDMgr.TopBarType.SHOW_BACK : HUDMgr.TopBarType.HIDE_ALL); 
+        HUDManager.SetInventoryInfoShowType(val ? HUDMgr.TopBarType.SHOW_QUEST | HUDMgr.TopBarType.BACK_BTN : HUDMgr.TopBarType.NONE); 
 
     }
 

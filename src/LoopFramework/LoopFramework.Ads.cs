@@ -23,14 +23,6 @@ namespace LoopFramework
         // ------------------------------------------------------------------------------------------------------- \\
         #region Callbacks.
 
-        public delegate void FullscreenAdOnScreenCallback();
-        public delegate void FullscreenAdFinishCallback();
-
-        public delegate void PauseUserMusicCallback();
-        public delegate void ResumeUserMusicCallback();
-
-        public delegate void IVAdsAvailableCallback(AdsIvAvailableEvent data);
-
         private FullscreenAdOnScreenCallback fullscreenAdOnScreenHandlers = null;
         private FullscreenAdFinishCallback fullscreenAdFinishHandlers = null;
 
@@ -382,7 +374,7 @@ namespace LoopFramework
                     // The status is set to IS_CHECKING before the request goes out, so the
                     // listener's answer replaces it rather than being replaced by it.
                     OnlineLibs.AdsManager.AdsResult ret = AdsManager.CheckAdAvailable(AdsManager.AdType.INCENTIVISED, loc);
-                    if (ret != AdsManager.AdsResult.AR_OK)
+                    if (ret != AdsManager.AdsResult.SUCCESS)
                     {
                         // A synchronous failure gets no listener answer. Without this reset the
                         // location would stay IS_CHECKING, and every later check for it would be
@@ -449,7 +441,7 @@ namespace LoopFramework
 
                 // Show incentivised ad
                 AdsManager.AdsResult ret = AdsManager.ShowIncentivized(loc, isWaitingDelivery);
-                if (ret != AdsManager.AdsResult.AR_OK)
+                if (ret != AdsManager.AdsResult.SUCCESS)
                 {
                     Utility.Log("[LoopFramework.AdsHelper] ShowIncentivized Invoked Error=" + ret);
                     // When the show call fails synchronously, the error callback fires and the

@@ -4,7 +4,7 @@ using System.Text;
 using UnityEngine;
 using OnlineLibs;
 using OnlineLibs.offlineitems;
-using OnlineLibs.AdsManager;
+using static OnlineLibs.AdsManager;
 
 namespace LoopFramework
 {

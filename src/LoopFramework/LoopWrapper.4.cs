@@ -1,8 +1,8 @@
 using AOT;
 using LoopFramework.ExternalUtility;
 using OnlineLibs;
-using OnlineLibs.AdsManager;
-using OnlineLibs.Gaia;
+using static OnlineLibs.AdsManager;
+using static OnlineLibs.Gaia;
 using OnlineLibs.SocialLib;
 using System;
 using UnityEngine;

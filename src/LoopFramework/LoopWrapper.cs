@@ -12,9 +12,10 @@ using LoopFramework.LinkedBus;
 using LoopFramework.Social;
 using OnlineLibs.Social;
 using OnlineLibs.LinkedBus;
-using OnlineLibs.AdsManager;
-using OnlineLibs.Gaia;
-using OnlineLibs.CRM;
+using static OnlineLibs.AdsManager;
+using static OnlineLibs.Gaia;
+using static OnlineLibs.CRM;
+using OnlineLibs;
 
 namespace LoopFramework
 {

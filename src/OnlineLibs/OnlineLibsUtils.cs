@@ -91,7 +91,7 @@ namespace OnlineLibs
             public static ConnectivityType GetConnectivityType()
             {
                 // Logs on every call, so polling this often also fills the log.
-                Utility.Log("OLU: In function GetConnectivityType from OLU api.");
+                LoopFramework.Utility.Log("OLU: In function GetConnectivityType from OLU api.");
                 ConnectivityType type = (ConnectivityType)TELTENO_GetConnectivityType();
                 return type;
             }

@@ -14,7 +14,7 @@ namespace OnlineLibs.OnlineFramework
 
         public static string GetCustomerCareLink(bool userIsBanned)
         {
-            Utility.Log("OnlineFramework: In function GetCustomerCareLink from OF api.");
+            LoopFramework.Utility.Log("OnlineFramework: In function GetCustomerCareLink from OF api.");
             // The native call receives no length argument, so this 512-character capacity is the
             // whole buffer it writes the link into.
             StringBuilder str = new StringBuilder(512);

@@ -1,0 +1,110 @@
+// The start: does the host's part and no more. It sets the data folder, starts the vendor server
+// stand-in, loads scene "boot" through the engine stand-in, runs frames, and between frames reads
+// the commands a player would give (see README).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+static class Program
+{
+	static void Main(string[] args)
+	{
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		string dataFolder = Path.GetFullPath(args.Length > 0 ? args[0] : "data");
+		VendorServer.Server server = VendorServer.Server.Start();
+		Environment.SetEnvironmentVariable("ONLINE_SERVER_URL", server.BaseUrl);
+		Engine.Reset(dataFolder);
+		SceneManager.LoadScene("boot");
+		Engine.RunFrames(1);
+		Console.WriteLine("ready; data folder " + dataFolder);
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				continue;
+			string argument = words.Length > 1 ? words[1] : "";
+			switch (words[0])
+			{
+				case "frames":
+					Engine.RunFrames(int.Parse(argument));
+					break;
+				case "wait":
+					Engine.RunFrames((int)Math.Round(double.Parse(argument, CultureInfo.InvariantCulture) * 60));
+					break;
+				case "tap":
+					Engine.Press(new Vector2(Screen.width / 2, Screen.height / 2));
+					Engine.RunFrames(1);
+					Engine.Release();
+					Engine.RunFrames(1);
+					break;
+				case "press":
+					Engine.Press(new Vector2(Screen.width / 2, Screen.height / 2));
+					Engine.RunFrames(1);
+					break;
+				case "release":
+					Engine.Release();
+					Engine.RunFrames(1);
+					break;
+				case "click":
+					Click(argument);
+					Engine.RunFrames(1);
+					break;
+				case "clock":
+					// moves the server stand-in's clock by the given hours
+					server.Advance(TimeSpan.FromHours(double.Parse(argument, CultureInfo.InvariantCulture)));
+					break;
+				case "screen":
+					PrintScreen();
+					break;
+				case "quit":
+					Engine.SetApplicationPause(true);
+					server.Stop();
+					return;
+				default:
+					Console.WriteLine("unknown command: " + words[0]);
+					break;
+			}
+		}
+		server.Stop();
+	}
+
+	static void Click(string name)
+	{
+		Button button = Engine.RootObjects
+			.SelectMany(root => root.GetComponentsInChildren<Button>(false))
+			.FirstOrDefault(b => b.gameObject.name == name && b.gameObject.activeInHierarchy);
+		if (button == null)
+		{
+			Console.WriteLine("no active button " + name);
+			return;
+		}
+		button.onClick.Invoke();
+	}
+
+	static void PrintScreen()
+	{
+		foreach (GameObject root in Engine.RootObjects.Where(r => r.activeInHierarchy))
+		{
+			foreach (Text text in root.GetComponentsInChildren<Text>(false))
+			{
+				if (!string.IsNullOrEmpty(text.text))
+					Console.WriteLine("text " + text.gameObject.name + ": " + text.text.Replace("\n", " / "));
+			}
+			foreach (Button button in root.GetComponentsInChildren<Button>(false))
+				Console.WriteLine("button " + button.gameObject.name);
+		}
+		if (UIManager.Instance != null)
+			Console.WriteLine("menu " + UIManager.Instance.GetTopMenuType() + (UIManager.Instance.GetTopMenu() is PopupScene ? " " + UIManager.Instance.GetTopPopupType() : ""));
+		if (ProfileMgr.Instance.Inventory != null)
+			Console.WriteLine("gold " + ProfileMgr.Instance.Inventory.TotalGold);
+		if (ProfileMgr.Instance.ScoreRecorder != null)
+			Console.WriteLine("score " + (int)ProfileMgr.Instance.ScoreRecorder.Score + " best " + (int)ProfileMgr.Instance.ScoreRecorder.GetHighScore());
+	}
+}

@@ -1,0 +1,2266 @@
+/*
+ * Stands in for the vendor's native online library, OnlineLibsCBridge: the bridge the C# side
+ * (src/OnlineLibs, src/LoopFramework) reaches through [DllImport("OnlineLibsCBridge")].
+ *
+ * Written from the callers in src. It holds only the functions that src calls, with the
+ * marshalling of their C# declarations: a C# string arrives as a char* (UTF-8), a bool as a
+ * 4-byte int, a "ref" as a pointer, a StringBuilder as a char* buffer, an IntPtr or delegate
+ * callback as a function pointer. A string the C# side receives as a return value is malloc'd,
+ * because the runtime frees it.
+ *
+ * What it does:
+ *  - It keeps what it is given (settings, callbacks, positions, ages, scores...) and answers from
+ *    that, or with a plain default.
+ *  - Bridge start: TELTENO_InitializeBridge is answered on the next TELTENO_OnUpdate, on the
+ *    thread that calls it: bridge initialized, data-center list, Gaia initialized, CRM
+ *    initialized, CRM configs refreshed (in that order; the status bits are cleared first).
+ *    Events of the registered callbacks (CRM actions, config refreshed, ad events, the
+ *    game-campaign config) come on the next TELTENO_OnUpdate as well. A callback handed over
+ *    with a single request (IntPtr callback argument) is answered before the request returns.
+ *  - CRM: a pointcut is written to the log. A pointcut parameter "action" names the campaign
+ *    action the CRM answers with (popup, gift, gift_secured, launch_url, launch_store_item, log,
+ *    log_name, log_stats, notification_icon, banner, interstitial, incentivized_video, native_ad;
+ *    the CRM_ACTION_ names are taken too); "reward" and "amount" name the reward of a rewarded ad
+ *    shown at that location (default: the location's name, 1).
+ *  - Gaia: one local data center; the game-campaign config is the file campaign.json in the
+ *    application data folder when it is there, otherwise there is none (error 1, empty text).
+ *    Service and asset URLs are on the vendor's host (the one LoopWrapper's connectivity probe
+ *    names); the game's HTTP sends them to the vendor server stand-in.
+ *  - Saves (SaveGameManager) are files in the application data folder, named by the save name.
+ *  - Ads are always available, shown at once and finished with their reward.
+ *  - Purchases: nothing is ever bought; the offline store catalogue is empty.
+ *  - Sign-in: one local player (id "local_player", name "Player") on every social network.
+ *    Leaderboard scores and achievements are kept in onlinelibs_social.txt in the data folder.
+ *  - Pointcuts, ad calls, saves, notifications, sign-in and leaderboards are written as lines to
+ *    onlinelibs.log in the data folder (appended, one write per line). Lines from before the data
+ *    folder is known are kept and written when it is set.
+ */
+#define _GNU_SOURCE
+#include <errno.h>
+#include <fcntl.h>
+#include <locale.h>
+#include <pthread.h>
+#include <stdarg.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+#include <sys/stat.h>
+#include <time.h>
+#include <unistd.h>
+
+#define EXPORT __attribute__((visibility("default")))
+#define S(x) ((x) ? (x) : "")
+
+/* ------------------------------------------------------------------------------------------ */
+/* Values shared with the C# side                                                              */
+/* ------------------------------------------------------------------------------------------ */
+
+/* BridgeStatus (src/BridgeStatus.cs): a set bit is a module not (yet) initialized. */
+#define STATUS_INITIAL 8191
+#define STATUS_CREATED 4095
+#define STATUS_INITIALIZED 0
+
+/* OnlineLibs.AdsManager enums (src/OnlineLibs/OnlineLibsNative.Ads.cs), by position. */
+enum { AD_BANNER = 0, AD_INTERSTITIAL = 1, AD_NATIVE = 2, AD_INCENTIVISED = 3 };
+static const char *const AD_TYPE_NAMES[] = { "BANNER", "INTERSTITIAL", "NATIVE", "INCENTIVISED" };
+enum { PROVIDER_GLADS = 2 };
+enum { AVAILABILITY_AVAILABLE = 2 };
+enum { ADS_SUCCESS = 0 };
+
+/* OnlineLibs.CRM.ActionType (src/OnlineLibs/CRM.cs), by position. */
+enum {
+	CRM_ACTION_POPUP, CRM_ACTION_GIFT, CRM_ACTION_GIFT_SECURED, CRM_ACTION_LAUNCH_URL,
+	CRM_ACTION_LAUNCH_STORE_ITEM, CRM_ACTION_LOG, CRM_ACTION_LOG_NAME, CRM_ACTION_LOG_STATS,
+	CRM_ACTION_NOTIFICATION_ICON, CRM_ACTION_GLADS_BANNER, CRM_ACTION_GLADS_INTERSTITIAL,
+	CRM_ACTION_GLADS_INCENTIVIZED_VIDEO, CRM_ACTION_NATIVE_AD, CRM_LISTNER_INITIALIZE_CRM
+};
+
+/* Gaia (src/OnlineLibs/Gaia.cs). */
+enum { GAIA_OP_INIT = 0 };
+enum { GAIA_SUCCESS = 0, GAIA_NOT_FOUND = 1 };
+
+/* telteno.SNS (src/telteno/SNS.cs). */
+enum { SNS_FACEBOOK = 1, SNS_GAMECENTER = 2, SNS_GAMEAPI = 3, SNS_COUNT = 5 };
+static const char *const SNS_NAMES[] = { "0", "Facebook", "GameCenter", "GameAPI", "None" };
+
+/* OnlineLibsUtils.DeviceInfo.ConnectivityType, by position. */
+enum { CONNECTIVITY_ETHERNET = 7 };
+
+/* Results of TELTENO_SaveGame / TELTENO_LoadGame: 0 is success (LoopWrapper.2.cs Load). */
+enum { SAVE_OK = 0, SAVE_NO_DATA_FOLDER = 1, SAVE_NOT_FOUND = 2, SAVE_IO_ERROR = 3, SAVE_BAD_ARGUMENT = 4 };
+
+#define LOCAL_PLAYER_ID "local_player"
+#define LOCAL_PLAYER_NAME "Player"
+#define LOCAL_DATACENTER "local"
+#define LOG_FILE "onlinelibs.log"
+#define SOCIAL_FILE "onlinelibs_social.txt"
+#define CAMPAIGN_FILE "campaign.json"
+/* The vendor's host, as LoopWrapper's connectivity probe names it. Service and asset URLs are on
+ * it; the game's HTTP (HTTPUtils) sends them to the server stand-in when ONLINE_SERVER_URL is set. */
+#define VENDOR_HOST "https://eve.example"
+/* A banner, in density-independent pixels; the stand-in's screen has one pixel per dp. */
+#define BANNER_WIDTH_DP 320
+#define BANNER_HEIGHT_DP 50
+
+/* ------------------------------------------------------------------------------------------ */
+/* Callback shapes (the delegates in src)                                                      */
+/* ------------------------------------------------------------------------------------------ */
+
+typedef void (*cb_void)(void);
+typedef void (*cb_str)(const char *);
+typedef void (*cb_int)(int);
+typedef void (*cb_int_str)(int, const char *);
+typedef void (*cb_int_str_str)(int, const char *, const char *);
+typedef void (*cb_int_int_str)(int, int, const char *);
+typedef void (*cb_int_int_int_str)(int, int, int, const char *);
+typedef void (*cb_int_int_int_int_str_str)(int, int, int, int, const char *, const char *);
+typedef int (*cb_trigger)(int, int, const char *);
+typedef void (*cb_gaia_init)(int, int, const char *);
+
+/* Social callback kinds, one slot each per social network. */
+enum {
+	SOC_LOGIN_CHANGED, SOC_LOGIN_GAIA, SOC_POST_RESULT, SOC_USER_ID, SOC_ACCESS_TOKEN, SOC_USER_NAME,
+	SOC_USER_AVATAR, SOC_GET_ALL_ACHIEVEMENTS, SOC_POST_ACHIEVEMENT, SOC_CHANGE_ACHIEVEMENT,
+	SOC_RESET_ACHIEVEMENTS, SOC_SHOW_LEADERBOARD, SOC_POST_LEADERBOARD_SCORE, SOC_KIND_COUNT
+};
+
+/* Ad callback kinds (AdsManager.RegisterCallbacks). */
+enum {
+	AD_CB_LOADED, AD_CB_VIEW, AD_CB_ERROR, AD_CB_CLICKED, AD_CB_FINISHED, AD_CB_REQUEST,
+	AD_CB_CHANGE_PROVIDER, AD_CB_CHECK_AVAILABLE, AD_CB_REWARD, AD_CB_REDIRECT, AD_CB_RESUMED_MUSIC,
+	AD_CB_MRAID_EXPAND, AD_CB_PAUSE_MUSIC, AD_CB_MRAID_CLOSED, AD_CB_COUNT
+};
+
+/* ------------------------------------------------------------------------------------------ */
+/* Small helpers                                                                               */
+/* ------------------------------------------------------------------------------------------ */
+
+typedef struct {
+	char *p;
+	size_t n, cap;
+} strbuf;
+
+static void sb_grow(strbuf *b, size_t more)
+{
+	if (b->n + more + 1 <= b->cap)
+		return;
+	size_t cap = b->cap ? b->cap : 64;
+	while (cap < b->n + more + 1)
+		cap *= 2;
+	char *p = realloc(b->p, cap);
+	if (!p)
+		abort();
+	b->p = p;
+	b->cap = cap;
+}
+
+static void sb_putn(strbuf *b, const char *s, size_t n)
+{
+	sb_grow(b, n);
+	memcpy(b->p + b->n, s, n);
+	b->n += n;
+	b->p[b->n] = '\0';
+}
+
+static void sb_puts(strbuf *b, const char *s)
+{
+	sb_putn(b, S(s), strlen(S(s)));
+}
+
+static void sb_printf(strbuf *b, const char *fmt, ...)
+{
+	va_list ap;
+	va_start(ap, fmt);
+	int n = vsnprintf(NULL, 0, fmt, ap);
+	va_end(ap);
+	if (n < 0)
+		return;
+	sb_grow(b, (size_t)n);
+	va_start(ap, fmt);
+	vsnprintf(b->p + b->n, (size_t)n + 1, fmt, ap);
+	va_end(ap);
+	b->n += (size_t)n;
+}
+
+/* A JSON string literal, quotes included. */
+static void sb_json(strbuf *b, const char *s)
+{
+	sb_putn(b, "\"", 1);
+	for (const unsigned char *c = (const unsigned char *)S(s); *c; c++) {
+		if (*c == '"' || *c == '\\') {
+			char e[2] = { '\\', (char)*c };
+			sb_putn(b, e, 2);
+		} else if (*c < 0x20) {
+			sb_printf(b, "\\u%04x", *c);
+		} else {
+			sb_putn(b, (const char *)c, 1);
+		}
+	}
+	sb_putn(b, "\"", 1);
+}
+
+/* A number, with '.' whatever the process locale. */
+static void sb_number(strbuf *b, double v)
+{
+	char tmp[64];
+	snprintf(tmp, sizeof tmp, "%.15g", v);
+	for (char *c = tmp; *c; c++)
+		if (*c == ',')
+			*c = '.';
+	sb_puts(b, tmp);
+}
+
+static char *sb_take(strbuf *b)
+{
+	if (!b->p) {
+		b->p = malloc(1);
+		if (!b->p)
+			abort();
+		b->p[0] = '\0';
+	}
+	char *p = b->p;
+	b->p = NULL;
+	b->n = b->cap = 0;
+	return p;
+}
+
+static char *dup_str(const char *s)
+{
+	char *p = strdup(S(s));
+	if (!p)
+		abort();
+	return p;
+}
+
+static void set_str(char **slot, const char *s)
+{
+	free(*slot);
+	*slot = dup_str(s);
+}
+
+/* A value written into a log or store line: no line breaks, no tabs. */
+static char *one_line(const char *s)
+{
+	char *p = dup_str(s);
+	for (char *c = p; *c; c++)
+		if (*c == '\n' || *c == '\r' || *c == '\t')
+			*c = ' ';
+	return p;
+}
+
+/* Copies text into a C# StringBuilder buffer of size bytes (terminating NUL included). */
+static void copy_out(char *buffer, int size, const char *text)
+{
+	if (!buffer || size <= 0)
+		return;
+	size_t n = strlen(S(text));
+	if (n > (size_t)size - 1)
+		n = (size_t)size - 1;
+	memcpy(buffer, S(text), n);
+	buffer[n] = '\0';
+}
+
+static int make_dirs(const char *dir)
+{
+	char *p = dup_str(dir);
+	for (char *c = p + 1; *c; c++) {
+		if (*c == '/') {
+			*c = '\0';
+			mkdir(p, 0777);
+			*c = '/';
+		}
+	}
+	int r = mkdir(p, 0777);
+	free(p);
+	return (r == 0 || errno == EEXIST) ? 0 : -1;
+}
+
+static char *read_file(const char *path, size_t *size)
+{
+	FILE *f = fopen(path, "rb");
+	if (!f)
+		return NULL;
+	strbuf b = { 0 };
+	char chunk[8192];
+	size_t n;
+	while ((n = fread(chunk, 1, sizeof chunk, f)) > 0)
+		sb_putn(&b, chunk, n);
+	int failed = ferror(f);
+	fclose(f);
+	if (failed) {
+		free(b.p);
+		return NULL;
+	}
+	if (size)
+		*size = b.n;
+	return sb_take(&b);
+}
+
+/* Writes a whole file through a temporary file and a rename, so a reader never sees half of it. */
+static int write_file(const char *path, const char *data, size_t size)
+{
+	strbuf tmp = { 0 };
+	sb_printf(&tmp, "%s.tmp%ld", path, (long)getpid());
+	FILE *f = fopen(tmp.p, "wb");
+	if (!f) {
+		free(tmp.p);
+		return -1;
+	}
+	int ok = fwrite(data, 1, size, f) == size;
+	ok = (fclose(f) == 0) && ok;
+	if (ok)
+		ok = rename(tmp.p, path) == 0;
+	if (!ok)
+		unlink(tmp.p);
+	free(tmp.p);
+	return ok ? 0 : -1;
+}
+
+static void now_iso(char *out, size_t size)
+{
+	time_t t = time(NULL);
+	struct tm tm;
+	gmtime_r(&t, &tm);
+	strftime(out, size, "%Y-%m-%dT%H:%M:%SZ", &tm);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* State                                                                                       */
+/* ------------------------------------------------------------------------------------------ */
+
+typedef struct {
+	char *player_id;
+	char *display_name;
+	double score;
+} lb_entry;
+
+typedef struct {
+	char *id;
+	char *created;
+	lb_entry *entries;
+	int count, cap;
+} leaderboard;
+
+typedef struct {
+	char *id;
+	int progress; /* percent, 100 = unlocked */
+} achievement;
+
+/* What the CRM learned about a pointcut location from its parameters. */
+typedef struct {
+	char *location;
+	char *reward_name;
+	int reward_amount;
+} crm_location;
+
+typedef struct job job;
+
+static pthread_mutex_t g_lock = PTHREAD_MUTEX_INITIALIZER;
+
+static struct {
+	/* bridge */
+	int status;
+	int init_requested;
+	int paused;
+	unsigned long long updates;
+	unsigned long long elapsed_ms;
+	char *settings;
+	char *data_path;
+	char *language;
+	int console_logs;
+	strbuf pending_log; /* lines logged before the data folder is known */
+	job *jobs, *jobs_tail;
+
+	/* registered callbacks */
+	cb_void bridge_init;
+	cb_str log;
+	void *read_streaming_asset;
+	void *transaction_completed;
+	void *get_signature;
+	cb_int user_music_status;
+	cb_trigger trigger_pointcut;
+	cb_void config_refreshed;
+	cb_gaia_init gaia_init;
+	cb_int_str list_datacenters;
+	cb_int_str get_crm_config;
+	cb_int import_friends;
+	void *social[SNS_COUNT][SOC_KIND_COUNT];
+	void *ads[AD_CB_COUNT];
+	cb_str popup_redirect;
+	cb_int popup_closed;
+	cb_int popup_shown;
+
+	/* ads */
+	int banner_shown, banner_x, banner_y, banner_anchor;
+	char *banner_location;
+	int native_shown;
+	unsigned native_x, native_y, native_w, native_h;
+	int native_render_w, native_render_h;
+	char *native_location, *native_layout;
+	int ads_gender, ads_birth_year, ads_birth_month, ads_birth_day, ads_coppa;
+	char *glads_language;
+
+	/* crm */
+	crm_location *crm_locations;
+	int crm_location_count, crm_location_cap;
+
+	/* gaia / profile */
+	unsigned user_age, user_gender;
+	int user_age_sent, user_gender_sent;
+
+	/* social */
+	int logged_in[SNS_COUNT];
+	leaderboard *leaderboards;
+	int leaderboard_count, leaderboard_cap;
+	achievement *achievements;
+	int achievement_count, achievement_cap;
+
+	/* pop-ups, notifications */
+	char *popup_layout, *popup_animated_layout;
+	int notifications_scheduled;
+	int push_registered;
+	int notification_permission_asked;
+
+	/* saves */
+	char *last_load; /* the buffer handed out by the last TELTENO_LoadGame */
+} g = { .status = STATUS_INITIAL };
+
+static void lock(void)
+{
+	pthread_mutex_lock(&g_lock);
+}
+
+static void unlock(void)
+{
+	pthread_mutex_unlock(&g_lock);
+}
+
+/* A path in the data folder, or NULL when the data folder is not known yet. Lock held. */
+static char *data_file(const char *name)
+{
+	if (!g.data_path)
+		return NULL;
+	strbuf b = { 0 };
+	sb_puts(&b, g.data_path);
+	if (b.n == 0 || b.p[b.n - 1] != '/')
+		sb_puts(&b, "/");
+	sb_puts(&b, name);
+	return sb_take(&b);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* The log file                                                                                */
+/* ------------------------------------------------------------------------------------------ */
+
+static void append_to_log_file(const char *text, size_t n)
+{
+	char *path = data_file(LOG_FILE);
+	if (!path)
+		return;
+	int fd = open(path, O_WRONLY | O_CREAT | O_APPEND, 0666);
+	if (fd >= 0) {
+		while (n > 0) {
+			ssize_t w = write(fd, text, n);
+			if (w <= 0)
+				break;
+			text += w;
+			n -= (size_t)w;
+		}
+		close(fd);
+	}
+	free(path);
+}
+
+/* Writes one line: to the log file when the data folder is known, otherwise into memory. The
+ * line also goes to the C# log callback when one is registered and console logs are on. */
+static void log_line(const char *fmt, ...)
+{
+	strbuf b = { 0 };
+	va_list ap;
+	va_start(ap, fmt);
+	int n = vsnprintf(NULL, 0, fmt, ap);
+	va_end(ap);
+	if (n < 0)
+		return;
+	sb_grow(&b, (size_t)n + 1);
+	va_start(ap, fmt);
+	vsnprintf(b.p, (size_t)n + 1, fmt, ap);
+	va_end(ap);
+	b.n = (size_t)n;
+	for (size_t i = 0; i < b.n; i++)
+		if (b.p[i] == '\n' || b.p[i] == '\r')
+			b.p[i] = ' ';
+
+	lock();
+	cb_str forward = g.console_logs ? g.log : NULL;
+	sb_putn(&b, "\n", 1);
+	if (g.data_path)
+		append_to_log_file(b.p, b.n);
+	else
+		sb_putn(&g.pending_log, b.p, b.n);
+	unlock();
+
+	if (forward) {
+		b.p[b.n - 1] = '\0';
+		forward(b.p);
+	}
+	free(b.p);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* Jobs: answers that come on the next TELTENO_OnUpdate                                        */
+/* ------------------------------------------------------------------------------------------ */
+
+enum job_kind {
+	JOB_BRIDGE_INIT, JOB_LIST_DATACENTERS, JOB_GAIA_INIT, JOB_CRM_ACTION, JOB_CONFIG_REFRESHED,
+	JOB_GET_CRM_CONFIG, JOB_AD_EVENT, JOB_POPUP_SHOWN, JOB_POPUP_CLOSED
+};
+
+struct job {
+	enum job_kind kind;
+	unsigned long long due; /* runs on the update with this number */
+	int a, b, c, d;
+	char *s1, *s2;
+	job *next;
+};
+
+/* Queues a job for the update "delay" updates from now (1 = the next one). */
+static job *queue_job(enum job_kind kind, unsigned delay)
+{
+	job *j = calloc(1, sizeof *j);
+	if (!j)
+		abort();
+	j->kind = kind;
+	lock();
+	j->due = g.updates + delay;
+	if (g.jobs_tail)
+		g.jobs_tail->next = j;
+	else
+		g.jobs = j;
+	g.jobs_tail = j;
+	unlock();
+	return j;
+}
+
+static void free_job(job *j)
+{
+	free(j->s1);
+	free(j->s2);
+	free(j);
+}
+
+static void drop_jobs(void)
+{
+	job *j = g.jobs;
+	while (j) {
+		job *next = j->next;
+		free_job(j);
+		j = next;
+	}
+	g.jobs = g.jobs_tail = NULL;
+}
+
+static void queue_ad_event(int callback, int ad_type, int second, unsigned delay, const char *location)
+{
+	job *j = queue_job(JOB_AD_EVENT, delay);
+	j->a = callback;
+	j->b = ad_type;
+	j->c = second;
+	j->s1 = dup_str(location);
+}
+
+static void run_job(job *j)
+{
+	switch (j->kind) {
+	case JOB_BRIDGE_INIT: {
+		lock();
+		/* Every module is up from here on: the bridge-init handler may read the status. */
+		g.status = STATUS_INITIALIZED;
+		cb_void cb = g.bridge_init;
+		unlock();
+		if (cb)
+			cb();
+		break;
+	}
+	case JOB_LIST_DATACENTERS: {
+		lock();
+		cb_int_str cb = g.list_datacenters;
+		unlock();
+		if (cb)
+			cb(GAIA_SUCCESS, "[\"" LOCAL_DATACENTER "\"]");
+		break;
+	}
+	case JOB_GAIA_INIT: {
+		lock();
+		cb_gaia_init cb = g.gaia_init;
+		unlock();
+		if (cb)
+			cb(GAIA_OP_INIT, GAIA_SUCCESS, "{\"datacenter\":\"" LOCAL_DATACENTER "\"}");
+		break;
+	}
+	case JOB_CRM_ACTION: {
+		lock();
+		cb_trigger cb = g.trigger_pointcut;
+		unlock();
+		if (cb)
+			cb(j->a, 1, S(j->s1));
+		break;
+	}
+	case JOB_CONFIG_REFRESHED: {
+		lock();
+		cb_void cb = g.config_refreshed;
+		unlock();
+		if (cb)
+			cb();
+		break;
+	}
+	case JOB_GET_CRM_CONFIG: {
+		lock();
+		cb_int_str cb = g.get_crm_config;
+		char *path = data_file(CAMPAIGN_FILE);
+		unlock();
+		char *config = path ? read_file(path, NULL) : NULL;
+		if (config)
+			log_line("CRM CONFIG %s", CAMPAIGN_FILE);
+		else
+			log_line("CRM CONFIG none");
+		if (cb) {
+			if (config)
+				cb(GAIA_SUCCESS, config);
+			else
+				cb(GAIA_NOT_FOUND, "");
+		}
+		free(config);
+		free(path);
+		break;
+	}
+	case JOB_AD_EVENT: {
+		lock();
+		void *cb = g.ads[j->a];
+		unlock();
+		if (j->a == AD_CB_REWARD)
+			log_line("ADS Reward %s %s %d", S(j->s1), S(j->s2), j->d);
+		if (!cb)
+			break;
+		switch (j->a) {
+		case AD_CB_CHECK_AVAILABLE:
+		case AD_CB_LOADED:
+		case AD_CB_VIEW:
+		case AD_CB_FINISHED:
+			((cb_int_int_str)cb)(j->b, j->c, S(j->s1));
+			break;
+		case AD_CB_REWARD:
+			((cb_int_int_int_int_str_str)cb)(j->b, j->c, 1, j->d, S(j->s2), S(j->s1));
+			break;
+		}
+		break;
+	}
+	case JOB_POPUP_SHOWN: {
+		lock();
+		cb_int cb = g.popup_shown;
+		unlock();
+		if (cb)
+			cb(0);
+		break;
+	}
+	case JOB_POPUP_CLOSED: {
+		lock();
+		cb_int cb = g.popup_closed;
+		unlock();
+		if (cb)
+			cb(0);
+		break;
+	}
+	}
+}
+
+/* Runs the jobs that are due, oldest first. Jobs queued while they run wait for a later update. */
+static void run_due_jobs(void)
+{
+	lock();
+	unsigned long long now = g.updates;
+	job *list = g.jobs;
+	g.jobs = g.jobs_tail = NULL;
+	unlock();
+
+	job *kept = NULL, *kept_tail = NULL;
+	while (list) {
+		job *j = list;
+		list = list->next;
+		j->next = NULL;
+		if (j->due <= now) {
+			run_job(j);
+			free_job(j);
+		} else {
+			if (kept_tail)
+				kept_tail->next = j;
+			else
+				kept = j;
+			kept_tail = j;
+		}
+	}
+
+	if (kept) {
+		lock();
+		kept_tail->next = g.jobs;
+		if (!g.jobs)
+			g.jobs_tail = kept_tail;
+		g.jobs = kept;
+		unlock();
+	}
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* Leaderboards and achievements                                                               */
+/* ------------------------------------------------------------------------------------------ */
+
+static leaderboard *find_leaderboard(const char *id, int create)
+{
+	for (int i = 0; i < g.leaderboard_count; i++)
+		if (strcmp(g.leaderboards[i].id, S(id)) == 0)
+			return &g.leaderboards[i];
+	if (!create)
+		return NULL;
+	if (g.leaderboard_count == g.leaderboard_cap) {
+		g.leaderboard_cap = g.leaderboard_cap ? g.leaderboard_cap * 2 : 4;
+		g.leaderboards = realloc(g.leaderboards, sizeof *g.leaderboards * (size_t)g.leaderboard_cap);
+		if (!g.leaderboards)
+			abort();
+	}
+	leaderboard *lb = &g.leaderboards[g.leaderboard_count++];
+	memset(lb, 0, sizeof *lb);
+	lb->id = one_line(id);
+	char created[32];
+	now_iso(created, sizeof created);
+	lb->created = dup_str(created);
+	return lb;
+}
+
+static lb_entry *find_entry(leaderboard *lb, const char *player_id, int create)
+{
+	for (int i = 0; i < lb->count; i++)
+		if (strcmp(lb->entries[i].player_id, player_id) == 0)
+			return &lb->entries[i];
+	if (!create)
+		return NULL;
+	if (lb->count == lb->cap) {
+		lb->cap = lb->cap ? lb->cap * 2 : 4;
+		lb->entries = realloc(lb->entries, sizeof *lb->entries * (size_t)lb->cap);
+		if (!lb->entries)
+			abort();
+	}
+	lb_entry *e = &lb->entries[lb->count++];
+	e->player_id = one_line(player_id);
+	e->display_name = dup_str("");
+	e->score = 0;
+	return e;
+}
+
+static int ascending_scores(const void *a, const void *b)
+{
+	double x = ((const lb_entry *)a)->score, y = ((const lb_entry *)b)->score;
+	return x < y ? -1 : x > y ? 1 : strcmp(((const lb_entry *)a)->player_id, ((const lb_entry *)b)->player_id);
+}
+
+static int descending_scores(const void *a, const void *b)
+{
+	double x = ((const lb_entry *)a)->score, y = ((const lb_entry *)b)->score;
+	return x > y ? -1 : x < y ? 1 : strcmp(((const lb_entry *)a)->player_id, ((const lb_entry *)b)->player_id);
+}
+
+static void sort_leaderboard(leaderboard *lb, int ascending)
+{
+	if (lb->count > 1)
+		qsort(lb->entries, (size_t)lb->count, sizeof *lb->entries, ascending ? ascending_scores : descending_scores);
+}
+
+static achievement *find_achievement(const char *id, int create)
+{
+	for (int i = 0; i < g.achievement_count; i++)
+		if (strcmp(g.achievements[i].id, S(id)) == 0)
+			return &g.achievements[i];
+	if (!create)
+		return NULL;
+	if (g.achievement_count == g.achievement_cap) {
+		g.achievement_cap = g.achievement_cap ? g.achievement_cap * 2 : 8;
+		g.achievements = realloc(g.achievements, sizeof *g.achievements * (size_t)g.achievement_cap);
+		if (!g.achievements)
+			abort();
+	}
+	achievement *a = &g.achievements[g.achievement_count++];
+	a->id = one_line(id);
+	a->progress = 0;
+	return a;
+}
+
+static int by_achievement_id(const void *a, const void *b)
+{
+	return strcmp(((const achievement *)a)->id, ((const achievement *)b)->id);
+}
+
+static void clear_social_store(void)
+{
+	for (int i = 0; i < g.leaderboard_count; i++) {
+		leaderboard *lb = &g.leaderboards[i];
+		for (int k = 0; k < lb->count; k++) {
+			free(lb->entries[k].player_id);
+			free(lb->entries[k].display_name);
+		}
+		free(lb->entries);
+		free(lb->id);
+		free(lb->created);
+	}
+	free(g.leaderboards);
+	g.leaderboards = NULL;
+	g.leaderboard_count = g.leaderboard_cap = 0;
+	for (int i = 0; i < g.achievement_count; i++)
+		free(g.achievements[i].id);
+	free(g.achievements);
+	g.achievements = NULL;
+	g.achievement_count = g.achievement_cap = 0;
+}
+
+/* The store file: one tab-separated record a line,
+ *   leaderboard <id> <created> <player id> <display name> <score>
+ *   achievement <id> <progress>
+ * Lock held. */
+static void save_social_store(void)
+{
+	char *path = data_file(SOCIAL_FILE);
+	if (!path)
+		return;
+	strbuf b = { 0 };
+	for (int i = 0; i < g.leaderboard_count; i++) {
+		leaderboard *lb = &g.leaderboards[i];
+		for (int k = 0; k < lb->count; k++) {
+			sb_printf(&b, "leaderboard\t%s\t%s\t%s\t%s\t", lb->id, lb->created, lb->entries[k].player_id, lb->entries[k].display_name);
+			sb_number(&b, lb->entries[k].score);
+			sb_puts(&b, "\n");
+		}
+	}
+	for (int i = 0; i < g.achievement_count; i++)
+		sb_printf(&b, "achievement\t%s\t%d\n", g.achievements[i].id, g.achievements[i].progress);
+	write_file(path, b.p ? b.p : "", b.n);
+	free(b.p);
+	free(path);
+}
+
+static double parse_number(const char *s)
+{
+	/* strtod follows the process locale; the file always has '.'. */
+	char *copy = dup_str(s);
+	struct lconv *lc = localeconv();
+	if (lc && lc->decimal_point && lc->decimal_point[0] && lc->decimal_point[0] != '.')
+		for (char *c = copy; *c; c++)
+			if (*c == '.')
+				*c = lc->decimal_point[0];
+	double v = strtod(copy, NULL);
+	free(copy);
+	return v;
+}
+
+/* Lock held. */
+static void load_social_store(void)
+{
+	clear_social_store();
+	char *path = data_file(SOCIAL_FILE);
+	if (!path)
+		return;
+	char *text = read_file(path, NULL);
+	free(path);
+	if (!text)
+		return;
+	char *save_line = NULL;
+	for (char *line = strtok_r(text, "\n", &save_line); line; line = strtok_r(NULL, "\n", &save_line)) {
+		char *fields[8];
+		int n = 0;
+		char *cursor = line;
+		while (n < 8) {
+			fields[n++] = cursor;
+			char *tab = strchr(cursor, '\t');
+			if (!tab)
+				break;
+			*tab = '\0';
+			cursor = tab + 1;
+		}
+		if (n == 6 && strcmp(fields[0], "leaderboard") == 0) {
+			leaderboard *lb = find_leaderboard(fields[1], 1);
+			set_str(&lb->created, fields[2]);
+			lb_entry *e = find_entry(lb, fields[3], 1);
+			set_str(&e->display_name, fields[4]);
+			e->score = parse_number(fields[5]);
+		} else if (n == 3 && strcmp(fields[0], "achievement") == 0) {
+			achievement *a = find_achievement(fields[1], 1);
+			a->progress = atoi(fields[2]);
+		}
+	}
+	free(text);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* Resetting for a new start                                                                   */
+/* ------------------------------------------------------------------------------------------ */
+
+/* Everything a start gives or learns, except the registered callbacks (the C# side registers
+ * several of them before TELTENO_OnInit). Lock held. */
+static void reset_session(void)
+{
+	drop_jobs();
+	g.status = STATUS_INITIAL;
+	g.init_requested = 0;
+	g.paused = 0;
+	g.updates = 0;
+	g.elapsed_ms = 0;
+	free(g.settings);
+	g.settings = NULL;
+	/* Lines still waiting for a data folder stay: they go to the folder this start sets. */
+	free(g.data_path);
+	g.data_path = NULL;
+
+	g.banner_shown = g.native_shown = 0;
+	free(g.banner_location);
+	g.banner_location = NULL;
+	free(g.native_location);
+	g.native_location = NULL;
+	free(g.native_layout);
+	g.native_layout = NULL;
+
+	for (int i = 0; i < g.crm_location_count; i++) {
+		free(g.crm_locations[i].location);
+		free(g.crm_locations[i].reward_name);
+	}
+	free(g.crm_locations);
+	g.crm_locations = NULL;
+	g.crm_location_count = g.crm_location_cap = 0;
+
+	g.user_age = g.user_gender = 0;
+	g.user_age_sent = g.user_gender_sent = 0;
+	memset(g.logged_in, 0, sizeof g.logged_in);
+	clear_social_store();
+
+	free(g.popup_layout);
+	g.popup_layout = NULL;
+	free(g.popup_animated_layout);
+	g.popup_animated_layout = NULL;
+	g.notifications_scheduled = 0;
+	g.push_registered = 0;
+	g.notification_permission_asked = 0;
+	free(g.last_load);
+	g.last_load = NULL;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.OnlineLibsCBridge                                                                */
+/* ------------------------------------------------------------------------------------------ */
+
+EXPORT void TELTENO_OnInit(cb_void bridge_initialized, const char *creation_settings)
+{
+	lock();
+	reset_session();
+	g.bridge_init = bridge_initialized;
+	g.settings = dup_str(creation_settings);
+	g.status = STATUS_CREATED;
+	unlock();
+}
+
+EXPORT void TELTENO_OnUpdate(unsigned int dt_ms)
+{
+	lock();
+	g.updates++;
+	g.elapsed_ms += dt_ms;
+	unlock();
+	run_due_jobs();
+}
+
+EXPORT void TELTENO_OnPause(void)
+{
+	lock();
+	g.paused = 1;
+	save_social_store();
+	unlock();
+}
+
+EXPORT void TELTENO_OnResume(void)
+{
+	lock();
+	g.paused = 0;
+	unlock();
+}
+
+EXPORT void TELTENO_OnDestroy(void)
+{
+	lock();
+	save_social_store();
+	drop_jobs();
+	g.status = STATUS_INITIAL;
+	g.init_requested = 0;
+	unlock();
+}
+
+/* The modules start: the answers come on the next TELTENO_OnUpdate. */
+EXPORT void TELTENO_InitializeBridge(void)
+{
+	lock();
+	int already = g.init_requested || g.status == STATUS_INITIAL;
+	if (!already)
+		g.init_requested = 1;
+	unlock();
+	if (already)
+		return;
+	queue_job(JOB_BRIDGE_INIT, 1);
+	queue_job(JOB_LIST_DATACENTERS, 1);
+	queue_job(JOB_GAIA_INIT, 1);
+	job *crm = queue_job(JOB_CRM_ACTION, 1);
+	crm->a = CRM_LISTNER_INITIALIZE_CRM;
+	crm->s1 = dup_str("{}");
+	queue_job(JOB_CONFIG_REFRESHED, 1);
+}
+
+EXPORT int TELTENO_GetStatus(void)
+{
+	lock();
+	int status = g.status;
+	unlock();
+	return status;
+}
+
+EXPORT void TELTENO_RegisterLogCallback(cb_str fp)
+{
+	lock();
+	g.log = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_EnableConsoleLogs(void)
+{
+	lock();
+	g.console_logs = 1;
+	unlock();
+}
+
+EXPORT void TELTENO_RegisterReadStreamingAssetCallback(void *fp)
+{
+	lock();
+	g.read_streaming_asset = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_ShowCannotGoBack(void)
+{
+	log_line("UI ShowCannotGoBack");
+}
+
+/* No music player runs beside the game here. */
+EXPORT int TELTENO_IsUserMusicIsPlaying(void)
+{
+	return 0;
+}
+
+/* There is no system rate-the-game screen here: the game shows its own. */
+EXPORT int TELTENO_CanUseSystemRateGameFunction(void)
+{
+	return 0;
+}
+
+EXPORT void TELTENO_RegisterUserMusicStatusChanged(cb_int fp)
+{
+	lock();
+	g.user_music_status = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_SetApplicationDataPath(const char *path)
+{
+	lock();
+	set_str(&g.data_path, path);
+	make_dirs(g.data_path);
+	if (g.pending_log.n > 0)
+		append_to_log_file(g.pending_log.p, g.pending_log.n);
+	free(g.pending_log.p);
+	memset(&g.pending_log, 0, sizeof g.pending_log);
+	load_social_store();
+	unlock();
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.OnlineLibsUtils                                                                  */
+/* ------------------------------------------------------------------------------------------ */
+
+EXPORT void TELTENO_SendLocalNotification(const char *subject, const char *body, const char *type, unsigned int delay, const char *sound_path)
+{
+	(void)body;
+	(void)sound_path;
+	lock();
+	g.notifications_scheduled++;
+	unlock();
+	char *s = one_line(subject);
+	log_line("NOTIFICATION Send %s %u %s", S(type), delay, s);
+	free(s);
+}
+
+EXPORT void TELTENO_RegisterForPushNotifications(void)
+{
+	lock();
+	g.push_registered = 1;
+	unlock();
+	log_line("NOTIFICATION RegisterForPush");
+}
+
+EXPORT void TELTENO_CancelAllLocalNotifications(void)
+{
+	lock();
+	g.notifications_scheduled = 0;
+	unlock();
+	log_line("NOTIFICATION CancelAll");
+}
+
+EXPORT void TELTENO_AskForNotificationPermission(void)
+{
+	lock();
+	g.notification_permission_asked = 1;
+	unlock();
+	log_line("NOTIFICATION AskPermission");
+}
+
+/* The stand-in's machine is on a wire. Whether the vendor's servers answer is HTTPUtils' business. */
+EXPORT int TELTENO_GetConnectivityType(void)
+{
+	return CONNECTIVITY_ETHERNET;
+}
+
+/* Returned as a C# string: the runtime frees it. */
+EXPORT char *TELTENO_GetCountryCode(void)
+{
+	return dup_str("US");
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.PopUpsLib                                                                        */
+/* ------------------------------------------------------------------------------------------ */
+
+EXPORT int TELTENO_PopUpsSetDefaultLayout(const char *json_position)
+{
+	lock();
+	set_str(&g.popup_layout, json_position);
+	unlock();
+	return 0;
+}
+
+EXPORT int TELTENO_PopUpsSetDefaultAnimatedLayout(const char *json_position)
+{
+	lock();
+	set_str(&g.popup_animated_layout, json_position);
+	unlock();
+	return 0;
+}
+
+/* Shown at once and closed at once (nobody looks at it). */
+EXPORT int TELTENO_PopUpsShowPopUpsView(const char *url, const char *crm_data)
+{
+	(void)crm_data;
+	log_line("POPUP %s", S(url));
+	queue_job(JOB_POPUP_SHOWN, 1);
+	queue_job(JOB_POPUP_CLOSED, 1);
+	return 0;
+}
+
+EXPORT int TELTENO_PopUps_SetOnRedirectCallback(cb_str fp)
+{
+	lock();
+	g.popup_redirect = fp;
+	unlock();
+	return 0;
+}
+
+EXPORT int TELTENO_PopUps_SetOnPopUpClosedCallback(cb_int fp)
+{
+	lock();
+	g.popup_closed = fp;
+	unlock();
+	return 0;
+}
+
+EXPORT int TELTENO_PopUps_SetOnPopUpShownCallback(cb_int fp)
+{
+	lock();
+	g.popup_shown = fp;
+	unlock();
+	return 0;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.SaveGameManager                                                                  */
+/* ------------------------------------------------------------------------------------------ */
+
+static int valid_save_name(const char *name)
+{
+	if (!name || !*name || name[0] == '/')
+		return 0;
+	return strstr(name, "..") == NULL;
+}
+
+/* data_size is the C# string's length in UTF-16 units; the whole UTF-8 text is what was given,
+ * so the whole text is written. */
+EXPORT int TELTENO_SaveGame(const char *save_file_name, const char *data, int data_size)
+{
+	(void)data_size;
+	if (!valid_save_name(save_file_name) || !data)
+		return SAVE_BAD_ARGUMENT;
+	lock();
+	char *path = data_file(save_file_name);
+	unlock();
+	if (!path)
+		return SAVE_NO_DATA_FOLDER;
+	char *slash = strrchr(path, '/');
+	if (slash) {
+		*slash = '\0';
+		make_dirs(path);
+		*slash = '/';
+	}
+	size_t n = strlen(data);
+	int result = write_file(path, data, n) == 0 ? SAVE_OK : SAVE_IO_ERROR;
+	free(path);
+	log_line("SAVE %s %zu%s", save_file_name, n, result == SAVE_OK ? "" : " failed");
+	return result;
+}
+
+/* The text is handed out in a buffer that stays the stand-in's: the C# side copies it at once,
+ * and the next load frees it. */
+EXPORT int TELTENO_LoadGame(const char *save_file_name, void **data, int *data_size)
+{
+	if (!valid_save_name(save_file_name) || !data || !data_size)
+		return SAVE_BAD_ARGUMENT;
+	lock();
+	char *path = data_file(save_file_name);
+	unlock();
+	if (!path)
+		return SAVE_NO_DATA_FOLDER;
+	size_t size = 0;
+	errno = 0;
+	char *text = read_file(path, &size);
+	int missing = !text && errno == ENOENT;
+	free(path);
+	if (!text) {
+		log_line("LOAD %s %s", save_file_name, missing ? "missing" : "failed");
+		return missing ? SAVE_NOT_FOUND : SAVE_IO_ERROR;
+	}
+	lock();
+	free(g.last_load);
+	g.last_load = text;
+	unlock();
+	*data = text;
+	*data_size = (int)size;
+	log_line("LOAD %s %zu", save_file_name, size);
+	return SAVE_OK;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.IAP.IAPManager, OnlineLibs.offlineitems.OfflineStore                             */
+/* ------------------------------------------------------------------------------------------ */
+
+/* Kept, never called: nothing is ever bought. */
+EXPORT void TELTENO_RegisterTransactionCompletedCallback(void *fp)
+{
+	lock();
+	g.transaction_completed = fp;
+	unlock();
+}
+
+/* Answers the callback registered before this one. */
+EXPORT void *TELTENO_RegisterGetSignatureCallback(void *fp)
+{
+	lock();
+	void *previous = g.get_signature;
+	g.get_signature = fp;
+	unlock();
+	return previous;
+}
+
+#define EMPTY_CATALOGUE "{\"items\":[]}"
+
+/* The buffer size the catalogue needs, terminating NUL included. */
+EXPORT int TELTENO_ComputeAndGetOfflineStoreDataSize(void)
+{
+	return (int)sizeof EMPTY_CATALOGUE;
+}
+
+/* 0 = filled. */
+EXPORT int TELTENO_GetOfflineStoreData(char *buffer, int size)
+{
+	if (!buffer || size < (int)sizeof EMPTY_CATALOGUE)
+		return 1;
+	copy_out(buffer, size, EMPTY_CATALOGUE);
+	return 0;
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* CustomerCare, InGameBrowser, IGP, NativeShare                                               */
+/* ------------------------------------------------------------------------------------------ */
+
+/* The C# side gives a buffer of 512 characters. */
+EXPORT void TELTENO_GetCustomerCareLink(int user_is_banned, char *result)
+{
+	copy_out(result, 512, user_is_banned ? VENDOR_HOST "/customer_care?banned=1" : VENDOR_HOST "/customer_care");
+}
+
+EXPORT void TELTENO_ShowCustomerCare(void)
+{
+	log_line("UI ShowCustomerCare");
+}
+
+EXPORT void TELTENO_ShowGameReview(int use_external_browser)
+{
+	log_line("UI ShowGameReview external=%d", use_external_browser ? 1 : 0);
+}
+
+EXPORT void TELTENO_ShowGameUpdateVersion(int use_external_browser)
+{
+	log_line("UI ShowGameUpdateVersion external=%d", use_external_browser ? 1 : 0);
+}
+
+/* Nothing opens here: the request is written to the log. */
+EXPORT void TELTENO_IGBOpenURL(const char *url, int use_external_browser)
+{
+	log_line("UI OpenURL %s external=%d", S(url), use_external_browser ? 1 : 0);
+}
+
+/* The platform's share sheet: the request is written to the log. */
+EXPORT void TELTENO_NativeShare(const char *body, const char *subject, const char *url, const char *file_path, const char *mime_type, int chooser, const char *chooser_text)
+{
+	(void)body;
+	(void)mime_type;
+	(void)chooser;
+	(void)chooser_text;
+	char *s = one_line(subject);
+	log_line("UI NativeShare %s %s %s", S(url), S(file_path), s);
+	free(s);
+}
+
+EXPORT void TELTENO_LaunchIGP(void)
+{
+	log_line("UI LaunchIGP");
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.CRM                                                                              */
+/* ------------------------------------------------------------------------------------------ */
+
+EXPORT void TELTENO_RegisterTiggerPointcutCallback(cb_trigger fp)
+{
+	lock();
+	g.trigger_pointcut = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_RegisterConfigRefreshedCallback(cb_void fp)
+{
+	lock();
+	g.config_refreshed = fp;
+	unlock();
+}
+
+static const struct {
+	const char *name;
+	int action;
+} CRM_ACTION_NAMES[] = {
+	{ "popup", CRM_ACTION_POPUP },
+	{ "gift", CRM_ACTION_GIFT },
+	{ "gift_secured", CRM_ACTION_GIFT_SECURED },
+	{ "launch_url", CRM_ACTION_LAUNCH_URL },
+	{ "launch_store_item", CRM_ACTION_LAUNCH_STORE_ITEM },
+	{ "log", CRM_ACTION_LOG },
+	{ "log_name", CRM_ACTION_LOG_NAME },
+	{ "log_stats", CRM_ACTION_LOG_STATS },
+	{ "notification_icon", CRM_ACTION_NOTIFICATION_ICON },
+	{ "banner", CRM_ACTION_GLADS_BANNER },
+	{ "glads_banner", CRM_ACTION_GLADS_BANNER },
+	{ "interstitial", CRM_ACTION_GLADS_INTERSTITIAL },
+	{ "glads_interstitial", CRM_ACTION_GLADS_INTERSTITIAL },
+	{ "incentivized_video", CRM_ACTION_GLADS_INCENTIVIZED_VIDEO },
+	{ "incentivized", CRM_ACTION_GLADS_INCENTIVIZED_VIDEO },
+	{ "glads_incentivized_video", CRM_ACTION_GLADS_INCENTIVIZED_VIDEO },
+	{ "native_ad", CRM_ACTION_NATIVE_AD },
+	{ "native", CRM_ACTION_NATIVE_AD },
+};
+
+static int crm_action_by_name(const char *name)
+{
+	if (!name)
+		return -1;
+	if (strncasecmp(name, "CRM_ACTION_", 11) == 0)
+		name += 11;
+	for (size_t i = 0; i < sizeof CRM_ACTION_NAMES / sizeof CRM_ACTION_NAMES[0]; i++)
+		if (strcasecmp(name, CRM_ACTION_NAMES[i].name) == 0)
+			return CRM_ACTION_NAMES[i].action;
+	return -1;
+}
+
+/* Lock held. */
+static crm_location *crm_location_for(const char *location, int create)
+{
+	for (int i = 0; i < g.crm_location_count; i++)
+		if (strcmp(g.crm_locations[i].location, S(location)) == 0)
+			return &g.crm_locations[i];
+	if (!create)
+		return NULL;
+	if (g.crm_location_count == g.crm_location_cap) {
+		g.crm_location_cap = g.crm_location_cap ? g.crm_location_cap * 2 : 8;
+		g.crm_locations = realloc(g.crm_locations, sizeof *g.crm_locations * (size_t)g.crm_location_cap);
+		if (!g.crm_locations)
+			abort();
+	}
+	crm_location *l = &g.crm_locations[g.crm_location_count++];
+	l->location = dup_str(location);
+	l->reward_name = NULL;
+	l->reward_amount = 0;
+	return l;
+}
+
+EXPORT void TELTENO_CrmTriggerPointcut(const char *location, const char *p1_name, const char *p1_value, const char *p2_name, const char *p2_value, const char *p3_name, const char *p3_value)
+{
+	const char *names[3] = { p1_name, p2_name, p3_name };
+	const char *values[3] = { p1_value, p2_value, p3_value };
+
+	strbuf line = { 0 };
+	strbuf arguments = { 0 };
+	sb_printf(&line, "POINTCUT %s", S(location));
+	int action = -1;
+	const char *reward = NULL, *amount = NULL;
+	for (int i = 0; i < 3; i++) {
+		if (!names[i] || !*names[i])
+			continue;
+		sb_printf(&line, " %s=%s", names[i], S(values[i]));
+		sb_printf(&arguments, "%s%s=%s", arguments.n ? "&" : "", names[i], S(values[i]));
+		if (strcasecmp(names[i], "action") == 0)
+			action = crm_action_by_name(values[i]);
+		else if (strcasecmp(names[i], "reward") == 0)
+			reward = values[i];
+		else if (strcasecmp(names[i], "amount") == 0)
+			amount = values[i];
+	}
+	log_line("%s", line.p);
+	free(line.p);
+
+	lock();
+	crm_location *l = crm_location_for(location, 1);
+	if (reward && *reward)
+		set_str(&l->reward_name, reward);
+	if (amount && *amount)
+		l->reward_amount = atoi(amount);
+	unlock();
+
+	if (action >= 0) {
+		strbuf json = { 0 };
+		sb_puts(&json, "{\"ads_location\":");
+		sb_json(&json, location);
+		sb_puts(&json, ",\"pointcut_id\":");
+		sb_json(&json, location);
+		sb_puts(&json, ",\"pointcut_arguments\":");
+		sb_json(&json, arguments.p ? arguments.p : "");
+		sb_printf(&json, ",\"crm_action_type\":%d}", action);
+		job *j = queue_job(JOB_CRM_ACTION, 1);
+		j->a = action;
+		j->s1 = sb_take(&json);
+	}
+	free(arguments.p);
+}
+
+EXPORT void TELTENO_CrmRefreshConfigs(void)
+{
+	queue_job(JOB_CONFIG_REFRESHED, 1);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.Gaia                                                                             */
+/* ------------------------------------------------------------------------------------------ */
+
+EXPORT void TELTENO_RegisterGaiaInitCallback(cb_gaia_init fp)
+{
+	lock();
+	g.gaia_init = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_RegisterGaiaListDatacentersCallback(cb_int_str fp)
+{
+	lock();
+	g.list_datacenters = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_RegisterGetCrmConfigCallback(cb_int_str fp)
+{
+	lock();
+	g.get_crm_config = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_RegisterOsirisImportFriendsResultCallback(cb_int fp)
+{
+	lock();
+	g.import_friends = fp;
+	unlock();
+}
+
+/* The game-campaign config: answered on the next update from campaign.json. */
+EXPORT void TELTENO_GetCrmConfig(void)
+{
+	queue_job(JOB_GET_CRM_CONFIG, 1);
+}
+
+/* No new version is ever announced. */
+EXPORT int TELTENO_GetVersionUpdateStatus(void)
+{
+	return 0;
+}
+
+/* The Gaia credential: none before Gaia is up, then the local player's, through Facebook when
+ * that is signed in. Lock held. */
+static char *credential(void)
+{
+	if (g.status != STATUS_INITIALIZED)
+		return NULL;
+	return dup_str(g.logged_in[SNS_FACEBOOK] ? "facebook:" LOCAL_PLAYER_ID : "anonymous:" LOCAL_PLAYER_ID);
+}
+
+static char *access_token(void)
+{
+	char *c = credential();
+	if (!c)
+		return NULL;
+	strbuf b = { 0 };
+	sb_printf(&b, "token-%s", c);
+	free(c);
+	return sb_take(&b);
+}
+
+static int buffer_size_of(char *text)
+{
+	int size = text ? (int)strlen(text) + 1 : 0;
+	free(text);
+	return size;
+}
+
+EXPORT int TELTENO_GetCredentialBufferSize(void)
+{
+	lock();
+	int size = buffer_size_of(credential());
+	unlock();
+	return size;
+}
+
+EXPORT void TELTENO_GetCredential(char *buffer, int size)
+{
+	lock();
+	char *c = credential();
+	unlock();
+	copy_out(buffer, size, c ? c : "");
+	free(c);
+}
+
+EXPORT int TELTENO_GetAccessTokenBufferSize(void)
+{
+	lock();
+	int size = buffer_size_of(access_token());
+	unlock();
+	return size;
+}
+
+EXPORT void TELTENO_GetAccessToken(char *buffer, int size)
+{
+	lock();
+	char *t = access_token();
+	unlock();
+	copy_out(buffer, size, t ? t : "");
+	free(t);
+}
+
+static void url_escape(strbuf *b, const char *s)
+{
+	for (const unsigned char *c = (const unsigned char *)S(s); *c; c++) {
+		if ((*c >= 'A' && *c <= 'Z') || (*c >= 'a' && *c <= 'z') || (*c >= '0' && *c <= '9') || strchr("-._~", *c))
+			sb_putn(b, (const char *)c, 1);
+		else
+			sb_printf(b, "%%%02X", *c);
+	}
+}
+
+/* A service is a path on the vendor's host. */
+static char *service_url(const char *service_name)
+{
+	if (!service_name || !*service_name)
+		return NULL;
+	strbuf b = { 0 };
+	sb_puts(&b, VENDOR_HOST "/");
+	url_escape(&b, service_name);
+	return sb_take(&b);
+}
+
+EXPORT int TELTENO_GetServiceURLBufferSize(const char *service_name)
+{
+	return buffer_size_of(service_url(service_name));
+}
+
+EXPORT void TELTENO_GetServiceURL(const char *service_name, char *url, int buffer_size)
+{
+	char *u = service_url(service_name);
+	copy_out(url, buffer_size, u ? u : "");
+	free(u);
+}
+
+/* Answered before it returns: the C# side does not keep the callback's delegate. */
+EXPORT void TELTENO_GetAssetURL(const char *asset_name, cb_int_str callback)
+{
+	if (!callback)
+		return;
+	if (!asset_name || !*asset_name) {
+		callback(GAIA_NOT_FOUND, "");
+		return;
+	}
+	strbuf b = { 0 };
+	sb_puts(&b, VENDOR_HOST "/assets/");
+	url_escape(&b, asset_name);
+	callback(GAIA_SUCCESS, b.p);
+	free(b.p);
+}
+
+static void leaderboard_entry_json(strbuf *b, const lb_entry *e, int index, int rank, const char *player_credential)
+{
+	sb_printf(b, "{\"index\":%d,\"rank\":%d,\"display_name\":", index, rank);
+	sb_json(b, e->display_name);
+	sb_puts(b, ",\"score\":");
+	sb_number(b, e->score);
+	sb_puts(b, ",\"credential\":");
+	sb_json(b, strcmp(e->player_id, LOCAL_PLAYER_ID) == 0 && player_credential ? player_credential : e->player_id);
+	sb_puts(b, "}");
+}
+
+/* type: 1 top, 2 around me, 3 friends, 4 location. The answer is a JSON array with the one
+ * leaderboard asked for (empty when there is no such leaderboard), its entries sorted. Answered
+ * before it returns: the C# side may not keep the callback's delegate. */
+EXPORT void TELTENO_GetLeaderboard(int type, const char *name, int is_ascending, int offset, int limit, int center_around_user, int distance, int include_current_user, cb_int_str callback)
+{
+	(void)distance;
+	strbuf b = { 0 };
+	lock();
+	char *player_credential = credential();
+	leaderboard *lb = find_leaderboard(name, 0);
+	if (!lb) {
+		sb_puts(&b, "[]");
+	} else {
+		sort_leaderboard(lb, is_ascending);
+		int mine = -1;
+		for (int i = 0; i < lb->count; i++)
+			if (strcmp(lb->entries[i].player_id, LOCAL_PLAYER_ID) == 0)
+				mine = i;
+		if (limit <= 0)
+			limit = lb->count;
+		if (offset < 0)
+			offset = 0;
+		int first = offset, last = lb->count; /* [first, last) of the sorted entries */
+		int only_mine = 0;
+		if (type == 2 && center_around_user && mine >= 0)
+			first = mine - limit / 2 < 0 ? 0 : mine - limit / 2;
+		else if (type == 3)
+			only_mine = 1; /* the local player has no friends here */
+		if (last > first + limit)
+			last = first + limit;
+
+		sb_puts(&b, "[{\"id\":");
+		sb_json(&b, lb->id);
+		sb_puts(&b, ",\"created\":");
+		sb_json(&b, lb->created);
+		sb_printf(&b, ",\"total_entries\":%d", only_mine ? (mine >= 0) : lb->count);
+		if (include_current_user && mine >= 0) {
+			sb_puts(&b, ",\"my_entry\":");
+			leaderboard_entry_json(&b, &lb->entries[mine], 0, mine + 1, player_credential);
+		}
+		sb_puts(&b, ",\"data\":[");
+		int index = 0;
+		for (int i = first; i < last; i++) {
+			if (only_mine && i != mine)
+				continue;
+			if (index > 0)
+				sb_puts(&b, ",");
+			leaderboard_entry_json(&b, &lb->entries[i], index++, i + 1, player_credential);
+		}
+		sb_puts(&b, "]}]");
+	}
+	free(player_credential);
+	unlock();
+	if (callback)
+		callback(0, b.p);
+	free(b.p);
+}
+
+/* Answered before it returns: the C# side does not keep the callback's delegate. */
+EXPORT void TELTENO_SetUserAge(unsigned int age, int send_to_server, cb_int callback)
+{
+	lock();
+	g.user_age = age;
+	g.user_age_sent = send_to_server ? 1 : 0;
+	unlock();
+	log_line("PROFILE age=%u", age);
+	if (callback)
+		callback(GAIA_SUCCESS);
+}
+
+EXPORT void TELTENO_SetUserGender(unsigned int gender, int send_to_server, cb_int callback)
+{
+	lock();
+	g.user_gender = gender;
+	g.user_gender_sent = send_to_server ? 1 : 0;
+	unlock();
+	log_line("PROFILE gender=%u", gender);
+	if (callback)
+		callback(GAIA_SUCCESS);
+}
+
+/* The local player has no friends to import; the import itself works when Facebook is signed in. */
+EXPORT void TELTENO_OsirisImportFriends(const char *token)
+{
+	lock();
+	cb_int cb = g.import_friends;
+	int ok = g.logged_in[SNS_FACEBOOK] && token && *token;
+	unlock();
+	if (cb)
+		cb(ok);
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.AdsManager                                                                       */
+/* ------------------------------------------------------------------------------------------ */
+
+static const char *ad_type_name(int ad_type)
+{
+	return ad_type >= 0 && ad_type <= AD_INCENTIVISED ? AD_TYPE_NAMES[ad_type] : "UNKNOWN";
+}
+
+EXPORT int TELTENO_AdsManager_ShowBanner(const char *location, int pos_x, int pos_y, int anchor)
+{
+	log_line("ADS ShowBanner %s", S(location));
+	lock();
+	g.banner_shown = 1;
+	set_str(&g.banner_location, location);
+	g.banner_x = pos_x;
+	g.banner_y = pos_y;
+	g.banner_anchor = anchor;
+	unlock();
+	queue_ad_event(AD_CB_LOADED, AD_BANNER, PROVIDER_GLADS, 1, location);
+	queue_ad_event(AD_CB_VIEW, AD_BANNER, PROVIDER_GLADS, 1, location);
+	return ADS_SUCCESS;
+}
+
+EXPORT int TELTENO_AdsManager_ChangeBannerPosition(int pos_x, int pos_y, int anchor)
+{
+	lock();
+	g.banner_x = pos_x;
+	g.banner_y = pos_y;
+	g.banner_anchor = anchor;
+	char *location = dup_str(g.banner_location);
+	unlock();
+	log_line("ADS ChangeBannerPosition %s", location);
+	free(location);
+	return ADS_SUCCESS;
+}
+
+EXPORT int TELTENO_AdsManager_ShowNativeAds(const char *location, unsigned int pos_x, unsigned int pos_y, unsigned int size_x, unsigned int size_y, int render_width, int render_height, const char *layout_name)
+{
+	log_line("ADS ShowNativeAds %s", S(location));
+	lock();
+	g.native_shown = 1;
+	set_str(&g.native_location, location);
+	set_str(&g.native_layout, layout_name);
+	g.native_x = pos_x;
+	g.native_y = pos_y;
+	g.native_w = size_x;
+	g.native_h = size_y;
+	g.native_render_w = render_width;
+	g.native_render_h = render_height;
+	unlock();
+	queue_ad_event(AD_CB_LOADED, AD_NATIVE, PROVIDER_GLADS, 1, location);
+	queue_ad_event(AD_CB_VIEW, AD_NATIVE, PROVIDER_GLADS, 1, location);
+	return ADS_SUCCESS;
+}
+
+EXPORT int TELTENO_AdsManager_ChangeNativePosition(unsigned int pos_x, unsigned int pos_y, unsigned int size_x, unsigned int size_y, int render_width, int render_height)
+{
+	lock();
+	g.native_x = pos_x;
+	g.native_y = pos_y;
+	g.native_w = size_x;
+	g.native_h = size_y;
+	g.native_render_w = render_width;
+	g.native_render_h = render_height;
+	char *location = dup_str(g.native_location);
+	unlock();
+	log_line("ADS ChangeNativePosition %s", location);
+	free(location);
+	return ADS_SUCCESS;
+}
+
+/* Shown and closed at once. */
+EXPORT int TELTENO_AdsManager_ShowInterstitial(const char *location)
+{
+	log_line("ADS ShowInterstitial %s", S(location));
+	queue_ad_event(AD_CB_VIEW, AD_INTERSTITIAL, PROVIDER_GLADS, 1, location);
+	queue_ad_event(AD_CB_FINISHED, AD_INTERSTITIAL, PROVIDER_GLADS, 1, location);
+	return ADS_SUCCESS;
+}
+
+/* Shown at once and watched to the end: view, reward, finish. With waitForDelivery the reward
+ * is delivered after the finish, on the update after it. */
+EXPORT int TELTENO_AdsManager_ShowIncentivized(const char *location, int wait_for_delivery)
+{
+	log_line("ADS ShowIncentivized %s", S(location));
+	lock();
+	crm_location *l = crm_location_for(location, 0);
+	char *reward_name = dup_str(l && l->reward_name ? l->reward_name : S(location));
+	int reward_amount = l && l->reward_amount > 0 ? l->reward_amount : 1;
+	unlock();
+
+	queue_ad_event(AD_CB_VIEW, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
+	if (wait_for_delivery)
+		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
+	job *reward = queue_job(JOB_AD_EVENT, wait_for_delivery ? 2 : 1);
+	reward->a = AD_CB_REWARD;
+	reward->b = AD_INCENTIVISED;
+	reward->c = PROVIDER_GLADS;
+	reward->d = reward_amount;
+	reward->s1 = dup_str(location);
+	reward->s2 = reward_name;
+	if (!wait_for_delivery)
+		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
+	return ADS_SUCCESS;
+}
+
+EXPORT int TELTENO_AdsManager_HideAd(int ad_type)
+{
+	log_line("ADS HideAd %s", ad_type_name(ad_type));
+	lock();
+	if (ad_type == AD_BANNER)
+		g.banner_shown = 0;
+	else if (ad_type == AD_NATIVE)
+		g.native_shown = 0;
+	unlock();
+	return ADS_SUCCESS;
+}
+
+/* Always available; the answer comes through OnAdCheckAdAvailable. */
+EXPORT int TELTENO_AdsManager_CheckAdAvailable(int ad_type, const char *location)
+{
+	log_line("ADS CheckAdAvailable %s", S(location));
+	queue_ad_event(AD_CB_CHECK_AVAILABLE, ad_type, AVAILABILITY_AVAILABLE, 1, location);
+	return ADS_SUCCESS;
+}
+
+EXPORT void TELTENO_AdsManager_SetGender(int gender)
+{
+	lock();
+	g.ads_gender = gender;
+	unlock();
+	log_line("ADS SetGender %d", gender);
+}
+
+EXPORT void TELTENO_AdsManager_SetBirthday(int year, int month, int day)
+{
+	lock();
+	g.ads_birth_year = year;
+	g.ads_birth_month = month;
+	g.ads_birth_day = day;
+	unlock();
+	log_line("ADS SetBirthday %04d-%02d-%02d", year, month, day);
+}
+
+EXPORT void TELTENO_AdsManager_SetCoppa(int is_coppa)
+{
+	lock();
+	g.ads_coppa = is_coppa;
+	unlock();
+	log_line("ADS SetCoppa %d", is_coppa ? 1 : 0);
+}
+
+/* One pixel per dp. */
+EXPORT int TELTENO_AdsManager_DipToPx(int dp)
+{
+	return dp;
+}
+
+EXPORT int TELTENO_AdsManager_GetBannerSize(int *size_x, int *size_y)
+{
+	if (size_x)
+		*size_x = TELTENO_AdsManager_DipToPx(BANNER_WIDTH_DP);
+	if (size_y)
+		*size_y = TELTENO_AdsManager_DipToPx(BANNER_HEIGHT_DP);
+	return ADS_SUCCESS;
+}
+
+static void register_ad_callback(int kind, void *fp)
+{
+	lock();
+	g.ads[kind] = fp;
+	unlock();
+}
+
+EXPORT void TELTENO_AdsManager_Register_OnAdLoaded(cb_int_int_str fp) { register_ad_callback(AD_CB_LOADED, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdView(cb_int_int_str fp) { register_ad_callback(AD_CB_VIEW, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdError(cb_int_int_int_str fp) { register_ad_callback(AD_CB_ERROR, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdClicked(cb_int_int_str fp) { register_ad_callback(AD_CB_CLICKED, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdFinished(cb_int_int_str fp) { register_ad_callback(AD_CB_FINISHED, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdRequest(cb_int_int_str fp) { register_ad_callback(AD_CB_REQUEST, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdChangeProvider(cb_int_int_str fp) { register_ad_callback(AD_CB_CHANGE_PROVIDER, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdCheckAdAvailable(cb_int_int_str fp) { register_ad_callback(AD_CB_CHECK_AVAILABLE, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnIncentivizedAdReward(cb_int_int_int_int_str_str fp) { register_ad_callback(AD_CB_REWARD, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdInGameRedirectTo(cb_int_str fp) { register_ad_callback(AD_CB_REDIRECT, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdHasResumedUserMusic(cb_void fp) { register_ad_callback(AD_CB_RESUMED_MUSIC, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWillExpand(cb_str fp) { register_ad_callback(AD_CB_MRAID_EXPAND, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdWillPauseUserMusic(cb_void fp) { register_ad_callback(AD_CB_PAUSE_MUSIC, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWasClosed(cb_str fp) { register_ad_callback(AD_CB_MRAID_CLOSED, (void *)fp); }
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.GLAds                                                                            */
+/* ------------------------------------------------------------------------------------------ */
+
+EXPORT void TELTENO_GLAds_SetGameLanguage(const char *iso_code)
+{
+	lock();
+	set_str(&g.glads_language, iso_code);
+	unlock();
+}
+
+/* The banner spans the render width, at the banner's proportions. */
+EXPORT int TELTENO_GLAds_GetBannerSize(int *size_x, int *size_y, int render_width, int render_height)
+{
+	(void)render_height;
+	int width = render_width > 0 ? render_width : BANNER_WIDTH_DP;
+	if (size_x)
+		*size_x = width;
+	if (size_y)
+		*size_y = width * BANNER_HEIGHT_DP / BANNER_WIDTH_DP;
+	return ADS_SUCCESS;
+}
+
+/* Ads close as soon as they are shown, so there is never one on screen to close. */
+EXPORT void TELTENO_GLAds_OnBackPressed(void)
+{
+	log_line("ADS OnBackPressed");
+}
+
+/* ------------------------------------------------------------------------------------------ */
+/* OnlineLibs.SocialLib.GLSocialManager                                                        */
+/* ------------------------------------------------------------------------------------------ */
+
+static int valid_sns(int sns)
+{
+	return sns >= SNS_FACEBOOK && sns < SNS_COUNT;
+}
+
+static void *social_callback(int sns, int kind)
+{
+	if (!valid_sns(sns))
+		return NULL;
+	lock();
+	void *cb = g.social[sns][kind];
+	unlock();
+	return cb;
+}
+
+static int is_logged_in(int sns)
+{
+	if (!valid_sns(sns))
+		return 0;
+	lock();
+	int logged = g.logged_in[sns];
+	unlock();
+	return logged;
+}
+
+static void register_social(int sns, int kind, void *fp)
+{
+	lock();
+	g.social[sns][kind] = fp;
+	unlock();
+}
+
+static void answer_bool(int sns, int kind, int value)
+{
+	cb_int cb = (cb_int)social_callback(sns, kind);
+	if (cb)
+		cb(value ? 1 : 0);
+}
+
+EXPORT void TELTENO_GLSocialLogin(int sns)
+{
+	if (!valid_sns(sns))
+		return;
+	lock();
+	g.logged_in[sns] = 1;
+	unlock();
+	log_line("SOCIAL Login %s %s", SNS_NAMES[sns], LOCAL_PLAYER_ID);
+	cb_int_str cb = (cb_int_str)social_callback(sns, SOC_LOGIN_CHANGED);
+	if (cb)
+		cb(1, "");
+	if (sns == SNS_FACEBOOK)
+		answer_bool(sns, SOC_LOGIN_GAIA, 1);
+}
+
+EXPORT void TELTENO_GLSocialLogout(int sns)
+{
+	if (!valid_sns(sns))
+		return;
+	lock();
+	g.logged_in[sns] = 0;
+	unlock();
+	log_line("SOCIAL Logout %s", SNS_NAMES[sns]);
+	cb_int_str cb = (cb_int_str)social_callback(sns, SOC_LOGIN_CHANGED);
+	if (cb)
+		cb(0, "");
+}
+
+EXPORT void TELTENO_GLSocialAccessToken(int sns)
+{
+	cb_str cb = (cb_str)social_callback(sns, SOC_ACCESS_TOKEN);
+	if (!cb)
+		return;
+	if (is_logged_in(sns)) {
+		strbuf b = { 0 };
+		sb_printf(&b, "token-%s:%s", SNS_NAMES[sns], LOCAL_PLAYER_ID);
+		cb(b.p);
+		free(b.p);
+	} else {
+		cb("");
+	}
+}
+
+static void answer_user_field(int sns, int kind, const char *value)
+{
+	cb_int_str_str cb = (cb_int_str_str)social_callback(sns, kind);
+	if (!cb)
+		return;
+	if (is_logged_in(sns))
+		cb(1, value, "");
+	else
+		cb(0, "", "Not logged in");
+}
+
+EXPORT void TELTENO_GLSocialUserId(int sns)
+{
+	answer_user_field(sns, SOC_USER_ID, LOCAL_PLAYER_ID);
+}
+
+EXPORT void TELTENO_GLSocialUserName(int sns)
+{
+	answer_user_field(sns, SOC_USER_NAME, LOCAL_PLAYER_NAME);
+}
+
+/* The local player has no picture. */
+EXPORT void TELTENO_GLSocialUserAvatar(int sns)
+{
+	cb_int_str_str cb = (cb_int_str_str)social_callback(sns, SOC_USER_AVATAR);
+	if (cb)
+		cb(0, "", is_logged_in(sns) ? "No avatar" : "Not logged in");
+}
+
+EXPORT int TELTENO_GLSocialIsLoggedIn(int sns)
+{
+	return is_logged_in(sns);
+}
+
+EXPORT void TELTENO_GLSocialFbShare(const char *msg, const char *link, const char *title, const char *picture, const char *description, const char *action_label, const char *game_name)
+{
+	(void)msg;
+	(void)picture;
+	(void)description;
+	(void)action_label;
+	(void)game_name;
+	int ok = is_logged_in(SNS_FACEBOOK);
+	char *t = one_line(title);
+	log_line("SOCIAL Share %s %s%s", S(link), t, ok ? "" : " (not logged in)");
+	free(t);
+	cb_int_str cb = (cb_int_str)social_callback(SNS_FACEBOOK, SOC_POST_RESULT);
+	if (cb)
+		cb(ok, ok ? "" : "Not logged in");
+}
+
+EXPORT void TELTENO_GLSocialPostAchievement(int sns, const char *achievement_id)
+{
+	int ok = is_logged_in(sns) && achievement_id && *achievement_id;
+	if (ok) {
+		lock();
+		find_achievement(achievement_id, 1)->progress = 100;
+		save_social_store();
+		unlock();
+		log_line("SOCIAL Achievement %s 100", achievement_id);
+	}
+	answer_bool(sns, SOC_POST_ACHIEVEMENT, ok);
+}
+
+/* score: the percentage reached; progress never goes back. */
+EXPORT void TELTENO_GLSocialChangeAchievement(int sns, const char *achievement_id, int score)
+{
+	int ok = is_logged_in(sns) && achievement_id && *achievement_id;
+	if (ok) {
+		int percent = score < 0 ? 0 : score > 100 ? 100 : score;
+		lock();
+		achievement *a = find_achievement(achievement_id, 1);
+		if (percent > a->progress)
+			a->progress = percent;
+		percent = a->progress;
+		save_social_store();
+		unlock();
+		log_line("SOCIAL Achievement %s %d", achievement_id, percent);
+	}
+	answer_bool(sns, SOC_CHANGE_ACHIEVEMENT, ok);
+}
+
+EXPORT void TELTENO_GLSocialResetAchievements(int sns)
+{
+	int ok = is_logged_in(sns);
+	if (ok) {
+		lock();
+		for (int i = 0; i < g.achievement_count; i++)
+			free(g.achievements[i].id);
+		g.achievement_count = 0;
+		save_social_store();
+		unlock();
+		log_line("SOCIAL ResetAchievements");
+	}
+	answer_bool(sns, SOC_RESET_ACHIEVEMENTS, ok);
+}
+
+/* The achievements screen: written as one line, sorted by id. */
+EXPORT void TELTENO_GLSocialGetAllAchievements(int sns)
+{
+	int ok = is_logged_in(sns);
+	if (ok) {
+		strbuf b = { 0 };
+		sb_puts(&b, "SOCIAL Achievements");
+		lock();
+		if (g.achievement_count > 1)
+			qsort(g.achievements, (size_t)g.achievement_count, sizeof *g.achievements, by_achievement_id);
+		for (int i = 0; i < g.achievement_count; i++)
+			sb_printf(&b, " %s=%d", g.achievements[i].id, g.achievements[i].progress);
+		unlock();
+		log_line("%s", b.p);
+		free(b.p);
+	}
+	answer_bool(sns, SOC_GET_ALL_ACHIEVEMENTS, ok);
+}
+
+/* A leaderboard screen: one line, best score first. Lock held. */
+static void leaderboard_line(strbuf *b, leaderboard *lb)
+{
+	sort_leaderboard(lb, 0);
+	sb_printf(b, "SOCIAL Leaderboard %s", lb->id);
+	for (int i = 0; i < lb->count; i++) {
+		sb_printf(b, " %d:%s=", i + 1, lb->entries[i].display_name);
+		sb_number(b, lb->entries[i].score);
+	}
+}
+
+EXPORT void TELTENO_GLSocialShowLeaderboardById(int sns, const char *leaderboard_id)
+{
+	int ok = is_logged_in(sns);
+	if (ok) {
+		strbuf b = { 0 };
+		lock();
+		leaderboard *lb = find_leaderboard(leaderboard_id, 0);
+		if (lb)
+			leaderboard_line(&b, lb);
+		else
+			sb_printf(&b, "SOCIAL Leaderboard %s", S(leaderboard_id));
+		unlock();
+		log_line("%s", b.p);
+		free(b.p);
+	}
+	answer_bool(sns, SOC_SHOW_LEADERBOARD, ok);
+}
+
+/* Keeps the player's best (highest) score. */
+EXPORT void TELTENO_GLSocialPostLeaderboardScore(int sns, const char *leaderboard_id, int score)
+{
+	int ok = is_logged_in(sns) && leaderboard_id && *leaderboard_id;
+	if (ok) {
+		lock();
+		leaderboard *lb = find_leaderboard(leaderboard_id, 1);
+		int is_new = find_entry(lb, LOCAL_PLAYER_ID, 0) == NULL;
+		lb_entry *e = find_entry(lb, LOCAL_PLAYER_ID, 1);
+		set_str(&e->display_name, LOCAL_PLAYER_NAME);
+		if (is_new || score > e->score)
+			e->score = score;
+		save_social_store();
+		unlock();
+		log_line("SOCIAL Score %s %d", leaderboard_id, score);
+	}
+	answer_bool(sns, SOC_POST_LEADERBOARD_SCORE, ok);
+}
+
+/* All leaderboards, one line each; answered like a leaderboard screen. */
+EXPORT void TELTENO_GLSocialGetLeaderboards(int sns)
+{
+	int ok = is_logged_in(sns);
+	if (ok) {
+		lock();
+		int count = g.leaderboard_count;
+		char **lines = calloc((size_t)(count ? count : 1), sizeof *lines);
+		for (int i = 0; i < count; i++) {
+			strbuf b = { 0 };
+			leaderboard_line(&b, &g.leaderboards[i]);
+			lines[i] = sb_take(&b);
+		}
+		unlock();
+		for (int i = 0; i < count; i++) {
+			log_line("%s", lines[i]);
+			free(lines[i]);
+		}
+		free(lines);
+	}
+	answer_bool(sns, SOC_SHOW_LEADERBOARD, ok);
+}
+
+/* Facebook */
+EXPORT int TELTENO_GetFacebookUserIDBufferSize(void)
+{
+	return is_logged_in(SNS_FACEBOOK) ? (int)sizeof LOCAL_PLAYER_ID : 0;
+}
+
+EXPORT int TELTENO_GetFacebookUserID(char *user_id, int buffer_size)
+{
+	if (!is_logged_in(SNS_FACEBOOK)) {
+		copy_out(user_id, buffer_size, "");
+		return 1;
+	}
+	copy_out(user_id, buffer_size, LOCAL_PLAYER_ID);
+	return 0;
+}
+
+EXPORT void TELTENO_RegisterFbLoginChangedCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_LOGIN_CHANGED, fp); }
+EXPORT void TELTENO_RegisterFbLoginGaiaResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_LOGIN_GAIA, fp); }
+EXPORT void TELTENO_RegisterFbPostResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_POST_RESULT, fp); }
+EXPORT void TELTENO_RegisterFbUserIdResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_USER_ID, fp); }
+EXPORT void TELTENO_RegisterFbAccessTokenResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_ACCESS_TOKEN, fp); }
+EXPORT void TELTENO_RegisterFbUserNameResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_USER_NAME, fp); }
+EXPORT void TELTENO_RegisterFbUserAvatarResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_USER_AVATAR, fp); }
+
+EXPORT void TELTENO_RegisterGCLoginChangedCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_LOGIN_CHANGED, fp); }
+EXPORT void TELTENO_RegisterGCUserIdResultCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_USER_ID, fp); }
+EXPORT void TELTENO_RegisterGCAccessTokenResultCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_ACCESS_TOKEN, fp); }
+EXPORT void TELTENO_RegisterGCUserNameResultCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_USER_NAME, fp); }
+EXPORT void TELTENO_RegisterGCGetAllAchievementsCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_GET_ALL_ACHIEVEMENTS, fp); }
+EXPORT void TELTENO_RegisterGCPostAchievementCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_POST_ACHIEVEMENT, fp); }
+EXPORT void TELTENO_RegisterGCChangeAchievementCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_CHANGE_ACHIEVEMENT, fp); }
+EXPORT void TELTENO_RegisterGCResetAchievementsCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_RESET_ACHIEVEMENTS, fp); }
+EXPORT void TELTENO_RegisterGCShowLeaderboardByIdCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_SHOW_LEADERBOARD, fp); }
+EXPORT void TELTENO_RegisterGCPostLeaderboardScoreCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_POST_LEADERBOARD_SCORE, fp); }
+
+EXPORT void TELTENO_RegisterGameAPILoginChangedCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_LOGIN_CHANGED, fp); }
+EXPORT void TELTENO_RegisterGameAPIUserIdResultCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_USER_ID, fp); }
+EXPORT void TELTENO_RegisterGameAPIAccessTokenResultCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_ACCESS_TOKEN, fp); }
+EXPORT void TELTENO_RegisterGameAPIUserNameResultCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_USER_NAME, fp); }
+EXPORT void TELTENO_RegisterGameAPIGetAllAchievementsCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_GET_ALL_ACHIEVEMENTS, fp); }
+EXPORT void TELTENO_RegisterGameAPIPostAchievementCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_POST_ACHIEVEMENT, fp); }
+EXPORT void TELTENO_RegisterGameAPIChangeAchievementCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_CHANGE_ACHIEVEMENT, fp); }
+EXPORT void TELTENO_RegisterGameAPIResetAchievementsCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_RESET_ACHIEVEMENTS, fp); }
+EXPORT void TELTENO_RegisterGameAPIShowLeaderboardByIdCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_SHOW_LEADERBOARD, fp); }
+EXPORT void TELTENO_RegisterGameAPIPostLeaderboardScoreCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_POST_LEADERBOARD_SCORE, fp); }
