@@ -7,17 +7,10 @@ using UnityEngine.UI;
 class CollectingIdleRewardPopup : PopupScene
 {
     public Text goldText;
-    public Button collectButton;
 
     public override PopupType GetPopupType()
     {
         return PopupType.POPUP_COLLECTING_IDLE_REWARD;
-    }
-
-    public override void Awake()
-    {
-        base.Awake();
-        collectButton.onClick.AddListener(OnCollectPressed);
     }
 
     public override void OnCreateMenu()
@@ -27,7 +20,8 @@ class CollectingIdleRewardPopup : PopupScene
     }
 
     /// <summary>
-    /// Backing out leaves the gold stacked for a later collection.
+    /// Moves the stacked gold to the inventory, then closes. Backing out leaves the gold stacked
+    /// for a later collection.
     /// </summary>
     public void OnCollectPressed()
     {

@@ -204,7 +204,8 @@ namespace UnityEngine
 				object v = f.GetValue(target);
 				if (typeof(Object).IsAssignableFrom(t))
 				{
-					if (v != null) continue;
+					// a reference hidden from the inspector was never set there, so it stays null
+					if (v != null || f.IsDefined(typeof(HideInInspector), true)) continue;
 					Object ph = MakePlaceholder(t, f.Name, holder, chain);
 					if (ph != null) f.SetValue(target, ph);
 				}
@@ -478,7 +479,8 @@ namespace UnityEngine
 			return go;
 		}
 
-		internal static void ApplyFields(object target, JsonElement obj, PrefabContext ctx, GameObject holder)
+		/// <summary>writeBack stores a boxed struct again where it came from once a deferred reference lands in it.</summary>
+		internal static void ApplyFields(object target, JsonElement obj, PrefabContext ctx, GameObject holder, Action<object> writeBack = null)
 		{
 			Type type = target.GetType();
 			foreach (JsonProperty p in obj.EnumerateObject())
@@ -489,7 +491,7 @@ namespace UnityEngine
 				{
 					object box = target;
 					FieldInfo field = f;
-					object v = Convert(p.Value, f.FieldType, ctx, holder, p.Name, x => field.SetValue(box, x));
+					object v = Convert(p.Value, f.FieldType, ctx, holder, p.Name, x => { field.SetValue(box, x); if (writeBack != null) writeBack(box); });
 					f.SetValue(target, v);
 					continue;
 				}
@@ -612,7 +614,7 @@ namespace UnityEngine
 						i++;
 					}
 				}
-				else if (v.ValueKind == JsonValueKind.Object) ApplyFields(box, v, ctx, holder);
+				else if (v.ValueKind == JsonValueKind.Object) ApplyFields(box, v, ctx, holder, deferredSet);
 				return box;
 			}
 			if (v.ValueKind == JsonValueKind.Object)
