@@ -75,17 +75,23 @@ static class Program
 		server.Stop();
 	}
 
-	static void Click(string name)
+	/// <summary>Clicks the Button, or flips the Toggle, on the active object of that name ("NAME N": the Nth of them, from 1).</summary>
+	static void Click(string argument)
 	{
-		Button button = Engine.RootObjects
-			.SelectMany(root => root.GetComponentsInChildren<Button>(false))
-			.FirstOrDefault(b => b.gameObject.name == name && b.gameObject.activeInHierarchy);
-		if (button == null)
-		{
-			Console.WriteLine("no active button " + name);
-			return;
-		}
-		button.onClick.Invoke();
+		string[] words = argument.Split(' ');
+		int index = words.Length > 1 ? int.Parse(words[1]) - 1 : 0;
+		Selectable target = Engine.RootObjects
+			.SelectMany(root => root.GetComponentsInChildren<Selectable>(false))
+			.Where(s => s.gameObject.name == words[0] && (s is Button || s is Toggle))
+			.Skip(index).FirstOrDefault();
+		if (target == null)
+			Console.WriteLine("no active button " + argument);
+		else if (!target.interactable)
+			Console.WriteLine("button " + argument + " is not interactable");
+		else if (target is Button)
+			((Button)target).onClick.Invoke();
+		else
+			((Toggle)target).isOn = !((Toggle)target).isOn;
 	}
 
 	static void PrintScreen()
@@ -97,11 +103,18 @@ static class Program
 				if (!string.IsNullOrEmpty(text.text))
 					Console.WriteLine("text " + text.gameObject.name + ": " + text.text.Replace("\n", " / "));
 			}
-			foreach (Button button in root.GetComponentsInChildren<Button>(false))
-				Console.WriteLine("button " + button.gameObject.name);
+			foreach (Selectable selectable in root.GetComponentsInChildren<Selectable>(false))
+			{
+				if (selectable is Button)
+					Console.WriteLine("button " + selectable.gameObject.name);
+				else if (selectable is Toggle)
+					Console.WriteLine("toggle " + selectable.gameObject.name + " " + (((Toggle)selectable).isOn ? "on" : "off"));
+			}
 		}
 		if (UIManager.Instance != null)
 			Console.WriteLine("menu " + UIManager.Instance.GetTopMenuType() + (UIManager.Instance.GetTopMenu() is PopupScene ? " " + UIManager.Instance.GetTopPopupType() : ""));
+		if (ProfileMgr.Instance == null)
+			return;
 		if (ProfileMgr.Instance.Inventory != null)
 			Console.WriteLine("gold " + ProfileMgr.Instance.Inventory.TotalGold);
 		if (ProfileMgr.Instance.ScoreRecorder != null)

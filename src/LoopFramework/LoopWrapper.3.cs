@@ -139,7 +139,21 @@ namespace LoopFramework
 			var gameCenterResetAchievementsHandler = new OnlineLibs.SocialLib.GLSocialManager.CallbackDelegate_ResetAchievementsResult(OnGameCenterResetAchievementsResult);
 			var gameCenterResetAchievementsHandlerPtr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(gameCenterResetAchievementsHandler);
 			OnlineLibs.SocialLib.GLSocialManager.TELTENO_RegisterGCResetAchievementsCallback(gameCenterResetAchievementsHandlerPtr);
+
+			// A function pointer does not keep its delegate alive, so the delegates are kept for as
+			// long as native code may call them.
+			s_socialCallbacks = new Delegate[] {
+				facebookLoginChangedHandler, facebookGaiaLoginChangedHandler, facebookPostHandler, facebookAccessTokenHandler,
+				facebookUserAvatarHandler, facebookUserIdHandler, facebookUserNameHandler, importFriendsHandler,
+				gameApiLoginChangedHandler, gameApiUserIdHandler, gameApiAccessTokenHandler, gameApiPostAchievementHandler,
+				gameApiChangeAchievementHandler, gameApiResetAchievementsHandler, gameApiGetAllAchievementsHandler, gameApiShowLeaderboardHandler,
+				gameApiPostLeaderboardScoreHandler, gameCenterLoginChangedHandler, gameCenterUserIdHandler, gameCenterAccessTokenHandler,
+				gameCenterShowLeaderboardHandler, gameCenterPostLeaderboardScoreHandler, gameCenterChangeAchievementHandler, gameCenterGetAllAchievementsHandler,
+				gameCenterPostAchievementHandler, gameCenterResetAchievementsHandler
+			};
 		}
+
+		private static Delegate[] s_socialCallbacks;
 
 		[LoopDummyMethodInfo(DummyArgs = "Action<bool, string> callback")]
 		public void RegisterFacebookLoginStatusChangedCallback(Action<bool, string> callback)

@@ -1009,6 +1009,13 @@ namespace UnityEngine
 				return map.TryGetValue(o, out mapped) ? mapped : o;
 			}
 			Type t = v.GetType();
+			if (t.IsValueType && !t.IsPrimitive && !t.IsEnum && !engine && !Serializer.IsEngineType(t) && Serializer.IsSerializableType(t, false))
+			{
+				// a serializable struct of the game may hold references into the copied hierarchy
+				object box = Activator.CreateInstance(t);
+				CopyPlainFields(v, box, map, false);
+				return box;
+			}
 			if (t.IsPrimitive || t.IsEnum || v is string || v is decimal || v is Delegate || t.IsValueType) return v;
 			object done;
 			if (map.TryGetValue(v, out done)) return done;
