@@ -110,7 +110,16 @@ static class Program
 				else if (selectable is Toggle)
 					Console.WriteLine("toggle " + selectable.gameObject.name + " " + (((Toggle)selectable).isOn ? "on" : "off"));
 			}
+			// how far the content of each scroll view has moved up: the top edge of its content
+			foreach (ScrollRect scroll in root.GetComponentsInChildren<ScrollRect>(false))
+			{
+				if (scroll.content != null)
+					Console.WriteLine("scroll " + scroll.gameObject.name + " " + Math.Round(scroll.content.offsetMax.y).ToString(CultureInfo.InvariantCulture));
+			}
 		}
+		// the clips that sound: sources playing, not muted, with some volume (the mixer is not applied)
+		Console.WriteLine("sound" + string.Concat(Engine.RootObjects.SelectMany(root => root.GetComponentsInChildren<AudioSource>(false))
+			.Where(a => a.isPlaying && !a.mute && a.volume > 0f).Select(a => " " + a.clip.name)));
 		if (UIManager.Instance != null)
 			Console.WriteLine("menu " + UIManager.Instance.GetTopMenuType() + (UIManager.Instance.GetTopMenu() is PopupScene ? " " + UIManager.Instance.GetTopPopupType() : ""));
 		if (ProfileMgr.Instance == null)

@@ -63,10 +63,16 @@ public class InputMgr : Singleton<InputMgr>
     }
 
     /// <summary>
-    /// True while the player holds a press.
+    /// True while the player holds a press. It reads the input itself: menus such as About ask
+    /// while Game.Update does not tick this class (the main menu's INIT state).
     /// </summary>
     public bool HasInteraction()
     {
-        return m_touchState == TouchState.DOWN || m_touchState == TouchState.DRAG;
+        if (Input.touchCount > 0)
+        {
+            TouchPhase phase = Input.GetTouch(0).phase;
+            return phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
+        }
+        return Input.GetMouseButton(0);
     }
 }

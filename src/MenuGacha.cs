@@ -435,6 +435,11 @@ public class MenuGacha : MenuScene
     {
         m_isAutoSpin = true;
         m_AutoSpinGachaType = type;
+        // A menu without an open animation has already opened when the caller sets this: spin now.
+        if (m_state == State.CHOOSE_GACHA)
+        {
+            SetSpinData(type);
+        }
     }
 
     private string GetLocalizeForRality(GlobalDefine.Rarity type)

@@ -34,6 +34,7 @@ public class ResultNotify : MonoBehaviour {
 
     public void ShowResult(Game.TimingResult result, bool isTrunkResult = true)
     {
+        StartCoroutine(Couroutine_ShowResult(result, isTrunkResult));
     }
 
     IEnumerator Couroutine_ShowResult(Game.TimingResult result, bool isTrunkResult = true)

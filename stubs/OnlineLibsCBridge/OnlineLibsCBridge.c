@@ -24,6 +24,8 @@
  *    shown at that location (default: the location's name, 1).
  *  - Gaia: one local data center; the game-campaign config is the file campaign.json in the
  *    application data folder when it is there, otherwise there is none (error 1, empty text).
+ *    The new-version status compares the game's version with the store's versions in the file
+ *    versions.txt there (none without it).
  *    Service and asset URLs are on the vendor's host (the one LoopWrapper's connectivity probe
  *    names); the game's HTTP sends them to the vendor server stand-in.
  *  - Saves (SaveGameManager) are files in the application data folder, named by the save name.
@@ -79,6 +81,8 @@ enum {
 /* Gaia (src/OnlineLibs/Gaia.cs). */
 enum { GAIA_OP_INIT = 0 };
 enum { GAIA_SUCCESS = 0, GAIA_NOT_FOUND = 1 };
+/* NewVersionUtils.PandoraUpdateStatus (src/NewVersionUtils.cs), by position. */
+enum { UPDATE_NONE = 0, UPDATE_OPTIONAL = 1, UPDATE_REQUIRED = 2 };
 
 /* telteno.SNS (src/telteno/SNS.cs). */
 enum { SNS_FACEBOOK = 1, SNS_GAMECENTER = 2, SNS_GAMEAPI = 3, SNS_COUNT = 5 };
@@ -96,6 +100,7 @@ enum { SAVE_OK = 0, SAVE_NO_DATA_FOLDER = 1, SAVE_NOT_FOUND = 2, SAVE_IO_ERROR =
 #define LOG_FILE "onlinelibs.log"
 #define SOCIAL_FILE "onlinelibs_social.txt"
 #define CAMPAIGN_FILE "campaign.json"
+#define VERSIONS_FILE "versions.txt"
 /* The vendor's host, as LoopWrapper's connectivity probe names it. Service and asset URLs are on
  * it; the game's HTTP (HTTPUtils) sends them to the server stand-in when ONLINE_SERVER_URL is set. */
 #define VENDOR_HOST "https://eve.example"
@@ -1509,10 +1514,59 @@ EXPORT void TELTENO_GetCrmConfig(void)
 	queue_job(JOB_GET_CRM_CONFIG, 1);
 }
 
-/* No new version is ever announced. */
+/* Compares two dotted versions part by part as numbers ("1.10" is newer than "1.9"); a missing
+ * part counts as 0. */
+static int compare_versions(const char *a, const char *b)
+{
+	for (;;) {
+		char *end_a, *end_b;
+		long x = strtol(a, &end_a, 10), y = strtol(b, &end_b, 10);
+		if (x != y)
+			return x < y ? -1 : 1;
+		if (*end_a != '.' && *end_b != '.')
+			return 0;
+		a = *end_a == '.' ? end_a + 1 : end_a;
+		b = *end_b == '.' ? end_b + 1 : end_b;
+	}
+}
+
+/* The game's version: "version" in the creation settings (the game config's JSON). Lock held. */
+static char *game_version(void)
+{
+	const char *p = g.settings ? strstr(g.settings, "\"version\"") : NULL;
+	if (!p || !(p = strchr(p + strlen("\"version\""), '"')))
+		return NULL;
+	const char *end = strchr(++p, '"');
+	return end ? strndup(p, (size_t)(end - p)) : NULL;
+}
+
+/* The store's versions are the file versions.txt in the data folder: a line "latest <version>",
+ * and optionally "required <version>", the oldest version still allowed. The game's version older
+ * than the required one: a required update (2); older than the latest: an optional one (1);
+ * otherwise, or without the file, none (0). */
 EXPORT int TELTENO_GetVersionUpdateStatus(void)
 {
-	return 0;
+	lock();
+	char *path = data_file(VERSIONS_FILE);
+	char *version = game_version();
+	unlock();
+	char *text = path ? read_file(path, NULL) : NULL;
+	int status = UPDATE_NONE;
+	char *save_line = NULL;
+	for (char *line = (text && version) ? strtok_r(text, "\n", &save_line) : NULL; line; line = strtok_r(NULL, "\n", &save_line)) {
+		char key[16], value[64];
+		if (sscanf(line, "%15s %63s", key, value) != 2 || compare_versions(version, value) >= 0)
+			continue;
+		if (strcmp(key, "required") == 0)
+			status = UPDATE_REQUIRED;
+		else if (strcmp(key, "latest") == 0 && status == UPDATE_NONE)
+			status = UPDATE_OPTIONAL;
+	}
+	log_line("GAIA VersionUpdateStatus %d version=%s", status, S(version));
+	free(text);
+	free(version);
+	free(path);
+	return status;
 }
 
 /* The Gaia credential: none before Gaia is up, then the local player's, through Facebook when
@@ -1809,8 +1863,17 @@ EXPORT int TELTENO_AdsManager_ShowInterstitial(const char *location)
 	return ADS_SUCCESS;
 }
 
+/* Updates that a rewarded video plays, between its view and its reward and finish (the game
+ * updates the bridge every 0.05 s, so four seconds): the game has opened its loading popup by
+ * then, and a countdown running beside the video (the end screen's three seconds) is over. */
+#define VIDEO_UPDATES 80
+
+/* Updates between the finish and a reward delivered after it: the game has closed its loading
+ * popup by then. */
+#define DELIVERY_UPDATES 20
+
 /* Shown at once and watched to the end: view, reward, finish. With waitForDelivery the reward
- * is delivered after the finish, on the update after it. */
+ * is delivered after the finish, DELIVERY_UPDATES later. */
 EXPORT int TELTENO_AdsManager_ShowIncentivized(const char *location, int wait_for_delivery)
 {
 	log_line("ADS ShowIncentivized %s", S(location));
@@ -1822,8 +1885,8 @@ EXPORT int TELTENO_AdsManager_ShowIncentivized(const char *location, int wait_fo
 
 	queue_ad_event(AD_CB_VIEW, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
 	if (wait_for_delivery)
-		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
-	job *reward = queue_job(JOB_AD_EVENT, wait_for_delivery ? 2 : 1);
+		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES, location);
+	job *reward = queue_job(JOB_AD_EVENT, 1 + VIDEO_UPDATES + (wait_for_delivery ? DELIVERY_UPDATES : 0));
 	reward->a = AD_CB_REWARD;
 	reward->b = AD_INCENTIVISED;
 	reward->c = PROVIDER_GLADS;
@@ -1831,7 +1894,7 @@ EXPORT int TELTENO_AdsManager_ShowIncentivized(const char *location, int wait_fo
 	reward->s1 = dup_str(location);
 	reward->s2 = reward_name;
 	if (!wait_for_delivery)
-		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
+		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES, location);
 	return ADS_SUCCESS;
 }
 

@@ -255,7 +255,8 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceModel { get; set; } = "StandIn Phone";
+		// The device's model; the environment variable UNITY_DEVICE_MODEL may name another.
+		public static string deviceModel { get; set; } = Environment.GetEnvironmentVariable("UNITY_DEVICE_MODEL") ?? "StandIn Phone";
 		public static string deviceName { get; set; } = "StandIn";
 		public static string deviceUniqueIdentifier { get; set; } = "00000000000000000000000000000000";
 		public static string graphicsDeviceName { get; set; } = "StandIn GPU";
