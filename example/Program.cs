@@ -21,7 +21,7 @@ static class Program
 		Engine.Reset(dataFolder);
 		SceneManager.LoadScene("boot");
 		Engine.RunFrames(1);
-		Console.WriteLine("ready; data folder " + dataFolder);
+		Console.WriteLine("ready");
 
 		string line;
 		while ((line = Console.ReadLine()) != null)

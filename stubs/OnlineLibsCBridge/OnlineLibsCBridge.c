@@ -19,8 +19,8 @@
  *    with a single request (IntPtr callback argument) is answered before the request returns.
  *  - CRM: a pointcut is written to the log. A pointcut parameter "action" names the campaign
  *    action the CRM answers with (popup, gift, gift_secured, launch_url, launch_store_item, log,
- *    log_name, log_stats, notification_icon, banner, interstitial, incentivized_video, native_ad;
- *    the CRM_ACTION_ names are taken too); "reward" and "amount" name the reward of a rewarded ad
+ *    log_name, log_stats, notification_icon, banner, interstitial, incentivized_video, native_ad);
+ *    "reward" and "amount" name the reward of a rewarded ad
  *    shown at that location (default: the location's name, 1).
  *  - Gaia: one local data center; the game-campaign config is the file campaign.json in the
  *    application data folder when it is there, otherwise there is none (error 1, empty text).
@@ -1379,22 +1379,15 @@ static const struct {
 	{ "log_stats", CRM_ACTION_LOG_STATS },
 	{ "notification_icon", CRM_ACTION_NOTIFICATION_ICON },
 	{ "banner", CRM_ACTION_GLADS_BANNER },
-	{ "glads_banner", CRM_ACTION_GLADS_BANNER },
 	{ "interstitial", CRM_ACTION_GLADS_INTERSTITIAL },
-	{ "glads_interstitial", CRM_ACTION_GLADS_INTERSTITIAL },
 	{ "incentivized_video", CRM_ACTION_GLADS_INCENTIVIZED_VIDEO },
-	{ "incentivized", CRM_ACTION_GLADS_INCENTIVIZED_VIDEO },
-	{ "glads_incentivized_video", CRM_ACTION_GLADS_INCENTIVIZED_VIDEO },
 	{ "native_ad", CRM_ACTION_NATIVE_AD },
-	{ "native", CRM_ACTION_NATIVE_AD },
 };
 
 static int crm_action_by_name(const char *name)
 {
 	if (!name)
 		return -1;
-	if (strncasecmp(name, "CRM_ACTION_", 11) == 0)
-		name += 11;
 	for (size_t i = 0; i < sizeof CRM_ACTION_NAMES / sizeof CRM_ACTION_NAMES[0]; i++)
 		if (strcasecmp(name, CRM_ACTION_NAMES[i].name) == 0)
 			return CRM_ACTION_NAMES[i].action;

@@ -5,10 +5,8 @@
 //   - the game portal that LoopWrapper posts leaderboard entries to
 //     (POST .../EntryPoint_portal.wsgi, form field op_code = post_leaderboad_entry): the entry is
 //     kept, and the answer is the place it took on its leaderboard;
-//   - the asset downloads of GetIrisAsset (GET /assets/<name>): the text that was put there with
-//     PutAsset, or an empty body.
-// Every answer has status 200 and a Date header (RFC 1123) from the server's clock. An unknown path
-// gets an empty body.
+// Every answer has status 200 and a Date header (RFC 1123) from the server's clock. Any other path
+// (an asset download of GetIrisAsset, say) gets an empty body.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,9 +37,7 @@ namespace VendorServer
 
 		readonly object m_Gate = new object();
 		readonly HttpListener m_Listener;
-		readonly Dictionary<string, string> m_Assets = new Dictionary<string, string>();
 		readonly Dictionary<string, Board> m_Boards = new Dictionary<string, Board>();
-		readonly List<string> m_Requests = new List<string>();
 		TimeSpan m_ClockOffset = TimeSpan.Zero;
 		Task m_Loop;
 		volatile bool m_Stopped;
@@ -108,23 +104,6 @@ namespace VendorServer
 				m_ClockOffset += t;
 		}
 
-		/// <summary>Puts the text that GET /assets/<name> answers.</summary>
-		public void PutAsset(string name, string body)
-		{
-			lock (m_Gate)
-				m_Assets[name] = body ?? string.Empty;
-		}
-
-		/// <summary>The requests answered so far, one "METHOD path" each, oldest first.</summary>
-		public string[] Requests
-		{
-			get
-			{
-				lock (m_Gate)
-					return m_Requests.ToArray();
-			}
-		}
-
 		public void Stop()
 		{
 			if (m_Stopped)
@@ -185,7 +164,6 @@ namespace VendorServer
 				string contentType = "text/plain; charset=utf-8";
 				lock (m_Gate)
 				{
-					m_Requests.Add(request.HttpMethod + " " + request.Url.PathAndQuery);
 					if (path == "/" && request.HttpMethod == "GET")
 					{
 						body = "{\"server_time\":\"" + (DateTime.UtcNow + m_ClockOffset).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) + "\"}";
@@ -195,12 +173,6 @@ namespace VendorServer
 					{
 						body = Portal(ParseForm(requestBody));
 						contentType = "application/json";
-					}
-					else if (path.StartsWith("/assets/", StringComparison.Ordinal))
-					{
-						string name = Uri.UnescapeDataString(path.Substring("/assets/".Length));
-						string asset;
-						body = m_Assets.TryGetValue(name, out asset) ? asset : string.Empty;
 					}
 					else
 					{
