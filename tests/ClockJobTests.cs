@@ -1,9 +1,7 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
@@ -14,57 +12,9 @@ namespace Tests
 	/// </summary>
 	public class ClockJobTests
 	{
-		// Consent; the basic tutorial (tap the trunk, tap the branch, miss the next trunk); the gift of
-		// one spin; the gacha tutorial's free roll. The main menu then offers every feature.
-		static readonly string[] Tutorials =
-		{
-			"wait 2", "click OnButtonOKPress", "wait 1",
-			"click OnPlayGamePressed", "wait 1", "click OnConfirmPressed", "wait 4", "tap", "wait 3", "tap", "wait 12",
-			"click OnButtonOKPress", "wait 2",
-			"click OnGachaPressed", "wait 2", "click OnButtonOKPress", "wait 1", "click OnFreeGachaRoll", "wait 8",
-			"click OnCollectButtonPressed", "wait 3",
-		};
-
-		// A run that ends without a tap, and the way back to the main menu.
-		static readonly string[] RunAndBack = { "click OnPlayGamePressed", "wait 15", "click OnBackPressed", "wait 10" };
-
 		// The internet check runs every 30 s of frames and its answer (the server's time) comes in
 		// real time: a minute of frames holds a check and at least 30 s of frames after it.
 		const string NextCheck = "wait 60";
-
-		static string[] Commands(params object[] parts)
-		{
-			return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-		}
-
-		/// <summary>What each "screen" command printed, in order.</summary>
-		static string[] Screens(string output)
-		{
-			List<string> screens = new List<string>();
-			string screen = "";
-			foreach (string line in output.Split('\n'))
-			{
-				screen += line + "\n";
-				if (line.StartsWith("score "))
-				{
-					screens.Add(screen);
-					screen = "";
-				}
-			}
-			return screens.ToArray();
-		}
-
-		/// <summary>The value after "label " on the screen's line that starts with it, or null.</summary>
-		static string Value(string screen, string label)
-		{
-			string line = screen.Split('\n').FirstOrDefault(l => l.StartsWith(label + " "));
-			return line == null ? null : line.Substring(label.Length + 1).Trim();
-		}
-
-		static int Gold(string screen)
-		{
-			return int.Parse(Value(screen, "gold"));
-		}
 
 		/// <summary>A countdown as the game writes it ("1h4m", "2m0s", "45s"), in seconds.</summary>
 		static int Seconds(string countdown)
@@ -83,32 +33,24 @@ namespace Tests
 			return seconds;
 		}
 
-		/// <summary>Writes campaign.json: the game's DB/DB changed as given, served as the remote config.</summary>
-		static void WriteCampaign(GameSession session, Action<JsonNode> change)
-		{
-			JsonNode db = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "DB", "DB.json")));
-			change(db);
-			Directory.CreateDirectory(session.DataFolder);
-			File.WriteAllText(Path.Combine(session.DataFolder, "campaign.json"), db.ToJsonString());
-		}
-
 		[Fact]
 		public void DailyRewardOpensOncePerServerDay()
 		{
 			GameSession session = new GameSession();
-			string[] screens = Screens(session.Run(Commands(Tutorials,
-				RunAndBack, "screen", "click OnClaimButtonPressed", "wait 2", "screen",
-				RunAndBack, "screen", "click OnBackPressed", "wait 1",
+			session.Run(Then(ThroughTutorials,
+				OneRun, "screen", "click OnClaimButtonPressed", "wait 2", "screen",
+				OneRun, "screen", "click OnBackPressed", "wait 1",
 				// At 00:xx the first day lasts a full 24 hours, so the clock moves a little more.
-				"clock 25", NextCheck, RunAndBack, "screen", "click OnClaimButtonPressed", "wait 2", "screen")));
+				"clock 25", NextCheck, OneRun, "screen", "click OnClaimButtonPressed", "wait 2", "screen"));
+			string[] screens = session.Screens();
 
 			Assert.Contains("button OnClaimButtonPressed", screens[0]);
 			Assert.DoesNotContain("text CheckMark: Claimed", screens[0]);
-			Assert.Equal(20, Gold(screens[1]) - Gold(screens[0]));
+			Assert.Equal(20, Number(screens[1], "gold") - Number(screens[0], "gold"));
 			Assert.DoesNotContain("button OnClaimButtonPressed", screens[2]);
 			Assert.Contains("button OnClaimButtonPressed", screens[3]);
 			Assert.Contains("text CheckMark: Claimed", screens[3]);
-			Assert.Equal(30, Gold(screens[4]) - Gold(screens[3]));
+			Assert.Equal(30, Number(screens[4], "gold") - Number(screens[3], "gold"));
 		}
 
 		[Fact]
@@ -116,12 +58,13 @@ namespace Tests
 		{
 			GameSession session = new GameSession();
 			// One row in the hourly table, of an amount no other table gives.
-			WriteCampaign(session, db => db["GachaHourlyReward"] = JsonNode.Parse(
+			session.WriteCampaign(db => db["GachaHourlyReward"] = JsonNode.Parse(
 				"[{\"ItemType\": \"GOLD\", \"Rarity\": \"COMMON\", \"Percentage\": 100, \"Amount\": 45}]"));
-			string[] screens = Screens(session.Run(Commands(Tutorials, "screen",
+			session.Run(Then(ThroughTutorials, "screen",
 				"clock 0.05", NextCheck, "screen", "click OnClaimPressed", "wait 1", "screen",
 				"clock 0.05", NextCheck, "screen", "click OnClaimPressed", "wait 2", "screen",
-				"click OnCollectButtonPressed", "wait 3", "screen")));
+				"click OnCollectButtonPressed", "wait 3", "screen"));
+			string[] screens = session.Screens();
 
 			// 5 minutes of short cooldown, 3 of them moved on the server's clock.
 			Assert.InRange(Seconds(Value(screens[0], "text TimerText:")), 290, 300);
@@ -130,7 +73,7 @@ namespace Tests
 			Assert.Equal("MENU_MAIN", Value(screens[2], "menu"));
 			Assert.Equal("Collect", Value(screens[3], "text TimerText:"));
 			Assert.Equal("45 Buds", Value(screens[4], "text ResultText:"));
-			Assert.Equal(45, Gold(screens[5]) - Gold(screens[3]));
+			Assert.Equal(45, Number(screens[5], "gold") - Number(screens[3], "gold"));
 			// The next chest follows the long cooldown of 30 minutes.
 			Assert.InRange(Seconds(Value(screens[5], "text TimerText:")), 1790, 1800);
 		}
@@ -139,24 +82,25 @@ namespace Tests
 		public void LimitedOfferGivesAFreeSpinForAnAd()
 		{
 			GameSession session = new GameSession();
-			WriteCampaign(session, db =>
+			session.WriteCampaign(db =>
 			{
-				db["GlobalConfig"]["EnableADS"]["Value"] = true;
+				AdsOn(db);
 				db["GachaLimit"] = JsonNode.Parse("[{\"ItemType\": \"GOLD\", \"Rarity\": \"COMMON\", \"Percentage\": 100, \"Amount\": 100}]");
 			});
-			string[] screens = Screens(session.Run(Commands(Tutorials, "wait 1", "screen",
+			session.Run(Then(ThroughTutorials, "wait 1", "screen",
 				"click Ads_MainMenu", "wait 1", "click OnBackPressed", "wait 1", "screen",
 				"click Ads_MainMenu", "wait 1", "click OnConfirmPressed", "wait 6", "screen",
 				"click OnCollectButtonPressed", "wait 3", "screen",
 				// The next offer comes 30 minutes later, when the main menu opens again.
-				"clock 0.6", NextCheck, "click OnGachaPressed", "wait 2", "click OnBackPressed", "wait 2", "screen")));
+				"clock 0.6", NextCheck, "click OnGachaPressed", "wait 2", "click OnBackPressed", "wait 2", "screen"));
+			string[] screens = session.Screens();
 
 			Assert.Contains("button Ads_MainMenu", screens[0]);
 			Assert.InRange(Seconds(screens[0].Split('\n').Last(l => l.StartsWith("text TimerText:")).Substring(16)), 590, 600);
 			// "No thanks" shows no ad.
 			Assert.Equal("MENU_MAIN", Value(screens[1], "menu"));
 			Assert.Equal("100 Buds", Value(screens[2], "text ResultText:"));
-			Assert.Equal(100, Gold(screens[3]) - Gold(screens[1]));
+			Assert.Equal(100, Number(screens[3], "gold") - Number(screens[1], "gold"));
 			Assert.DoesNotContain("button Ads_MainMenu", screens[3]);
 			Assert.Contains("button Ads_MainMenu", screens[4]);
 			Assert.Single(session.VendorLog.Split('\n').Where(l => l.StartsWith("ADS ShowIncentivized enter_section_time_limited_offer")));
@@ -168,25 +112,27 @@ namespace Tests
 			GameSession session = new GameSession();
 			session.Run("wait 2", "click OnButtonOKPress", "wait 1");
 			// Idle gold stacked in the save ("gold|calculated|collected").
-			string save = Path.Combine(session.DataFolder, "badass.sav");
-			File.WriteAllText(save, File.ReadAllText(save).Replace("IdleReward=0|", "IdleReward=40|"));
+			session.Save = session.Save.Replace("IdleReward=0|", "IdleReward=40|");
 
-			string later = Screens(session.Run("wait 3", "screen", "click OnBackPressed", "wait 2", "screen"))[1];
-			string[] screens = Screens(session.Run("wait 3", "screen", "click OnCollectPressed", "wait 2", "screen"));
+			session.Run("wait 3", "screen", "click OnBackPressed", "wait 2", "screen");
+			string later = session.Screens()[1];
+			session.Run("wait 3", "screen", "click OnCollectPressed", "wait 2", "screen");
+			string[] screens = session.Screens();
 
-			Assert.Equal(0, Gold(later));
+			Assert.Equal(0, Number(later, "gold"));
 			Assert.Equal("POPUP POPUP_COLLECTING_IDLE_REWARD", Value(screens[0], "menu"));
 			Assert.Equal("40", Value(screens[0], "text Gold:"));
-			Assert.Equal(40, Gold(screens[1]));
-			Assert.Contains("IdleReward=0|", File.ReadAllText(save));
+			Assert.Equal(40, Number(screens[1], "gold"));
+			Assert.Contains("IdleReward=0|", session.Save);
 		}
 
 		[Fact]
 		public void GameClockFollowsTheServerClock()
 		{
 			GameSession session = new GameSession();
-			string[] screens = Screens(session.Run(Commands(Tutorials, "screen",
-				"clock -1", NextCheck, "screen", "clock 1.05", NextCheck, "screen")));
+			session.Run(Then(ThroughTutorials, "screen",
+				"clock -1", NextCheck, "screen", "clock 1.05", NextCheck, "screen"));
+			string[] screens = session.Screens();
 
 			// The free chest counts down to a time on the game's clock (GetDateTimeNowSync): an hour
 			// back on the server adds an hour to it, and an hour and 3 minutes on takes off 3 minutes.

@@ -1,8 +1,7 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
@@ -12,20 +11,6 @@ namespace Tests
 	/// </summary>
 	public class CoreJobTests
 	{
-		/// <summary>
-		/// From a first start to the main menu with the Play button: consent OK, the basic tutorial's
-		/// run (help popup, a tap on the trunk, a tap on the branch, then a miss), the end screen's gift,
-		/// and the gacha tutorial's free spin. It leaves 3 gold and a best of 68 m.
-		/// </summary>
-		static readonly string[] PastTutorials =
-		{
-			"wait 2", "click OnButtonOKPress", "wait 1",
-			"click OnPlayGamePressed", "wait 1", "click OnConfirmPressed", "wait 3", "tap", "wait 2.5", "tap", "wait 5",
-			"click OnButtonOKPress", "wait 2",
-			"click OnGachaPressed", "wait 2", "click OnButtonOKPress", "wait 1", "click OnFreeGachaRoll", "wait 8",
-			"click OnCollectButtonPressed", "wait 3",
-		};
-
 		/// <summary>
 		/// Play, then six taps each in the PERFECT part of the marked zone (trunk, branch, trunk...):
 		/// the combo raises the gold from 3 to 37.
@@ -37,40 +22,6 @@ namespace Tests
 			"frames 179", "tap", "frames 139", "tap", "frames 179", "tap",
 		};
 
-		static string[] Then(params string[][] parts)
-		{
-			return parts.SelectMany(p => p).ToArray();
-		}
-
-		/// <summary>What each "screen" printed: the lines up to and with its "score" line.</summary>
-		static string[] Screens(string output)
-		{
-			List<string> screens = new List<string>();
-			string screen = "";
-			foreach (string line in output.Split('\n'))
-			{
-				screen += line + "\n";
-				if (line.StartsWith("score "))
-				{
-					screens.Add(screen);
-					screen = "";
-				}
-			}
-			return screens.ToArray();
-		}
-
-		/// <summary>The first number after "label " in one screen.</summary>
-		static int Value(string screen, string label)
-		{
-			string line = screen.Split('\n').Last(l => l.StartsWith(label + " "));
-			return int.Parse(line.Substring(label.Length + 1).Split(' ')[0]);
-		}
-
-		static string Save(GameSession game)
-		{
-			return File.ReadAllText(Path.Combine(game.DataFolder, "badass.sav"));
-		}
-
 		[Fact]
 		public void Launch_EndsOnTheMainMenuWithTheGold()
 		{
@@ -81,7 +32,7 @@ namespace Tests
 			Assert.Contains("button OnPlayGamePressed", game.Output);
 			Assert.Contains("text GoldText: 0", game.Output);
 			// The boot ran to its end: the launch is counted.
-			Assert.Contains("\"PlayTimes\"", File.ReadAllText(Path.Combine(game.DataFolder, "playerprefs.json")));
+			Assert.Contains("\"PlayTimes\"", game.Prefs);
 		}
 
 		[Fact]
@@ -91,10 +42,10 @@ namespace Tests
 			game.Run("wait 2", "click OnButtonOKPress", "wait 1", "click OnPlayGamePressed", "wait 1", "click OnConfirmPressed",
 				"wait 1", "screen", "wait 2", "tap", "wait 1", "screen", "wait 1.5", "tap", "wait 1");
 
-			string[] screens = Screens(game.Output);
+			string[] screens = game.Screens();
 			Assert.Contains("text BoldGuideText: Tap when it reaches the zone!", screens[0]);
 			Assert.Contains("text BoldGuideText: Tap when its water reaches the zone!", screens[1]);
-			Assert.Contains("StepsCompletedTutorial=2;", Save(game));
+			Assert.Contains("StepsCompletedTutorial=2;", game.Save);
 		}
 
 		[Fact]
@@ -103,59 +54,51 @@ namespace Tests
 			GameSession game = new GameSession();
 			// A GREAT on the trunk, a PERFECT on the branch, no tap on the next trunk; then a replay
 			// tapped far too early.
-			game.Run(Then(PastTutorials, new[]
-			{
+			game.Run(Then(ThroughTutorials,
 				"click OnPlayGamePressed", "frames 120", "tap", "wait 2", "screen",
 				"frames 50", "tap", "wait 2", "screen", "wait 3", "screen",
-				"click OnReplayPressed", "frames 60", "tap", "frames 5", "screen",
-			}));
+				"click OnReplayPressed", "frames 60", "tap", "frames 5", "screen"));
 
-			string[] screens = Screens(game.Output);
+			string[] screens = game.Screens();
 			string great = screens[screens.Length - 4], perfect = screens[screens.Length - 3];
 			// A GREAT is worth one gold, a PERFECT its combo's gold (2).
-			Assert.Equal(4, Value(great, "gold"));
-			Assert.Equal(6, Value(perfect, "gold"));
+			Assert.Equal(4, Number(great, "gold"));
+			Assert.Equal(6, Number(perfect, "gold"));
 			// The first trunk is 35 m high: the water now rises in the next one, above it.
-			Assert.True(Value(perfect, "score") > 35);
+			Assert.True(Number(perfect, "score") > 35);
 			Assert.Contains("menu MENU_ENDSCREEN", screens[screens.Length - 2]);
 			Assert.Contains("menu MENU_ENDSCREEN", screens[screens.Length - 1]);
-			Assert.True(Value(screens[screens.Length - 1], "score") < 35);
+			Assert.True(Number(screens[screens.Length - 1], "score") < 35);
 			// Runs saved at the end screen: one more PERFECT branch (the second record).
-			Assert.Contains("RunRecord=1,1,", Save(game));
+			Assert.Contains("RunRecord=1,1,", game.Save);
 		}
 
 		[Fact]
 		public void Revive_PayingGold_CountsDownAndResumesTheRun()
 		{
 			GameSession game = new GameSession();
-			game.Run(Then(PastTutorials, PerfectRun, new[]
-			{
-				"wait 3", "screen", "click OnPayToRevivePressed", "frames 30", "screen", "wait 2", "screen", "wait 1.5", "screen",
-			}));
+			game.Run(Then(ThroughTutorials, PerfectRun,
+				"wait 3", "screen", "click OnPayToRevivePressed", "frames 30", "screen", "wait 2", "screen", "wait 1.5", "screen"));
 
-			string[] screens = Screens(game.Output);
+			string[] screens = game.Screens();
 			string offer = screens[screens.Length - 4], counting = screens[screens.Length - 3];
 			string stillCounting = screens[screens.Length - 2], resumed = screens[screens.Length - 1];
 			Assert.Contains("text Price: 30", offer);
-			Assert.Equal(Value(offer, "gold") - 30, Value(counting, "gold"));
+			Assert.Equal(Number(offer, "gold") - 30, Number(counting, "gold"));
 			Assert.Contains("menu POPUP POPUP_COUNT_DOWN", counting);
 			Assert.Contains("menu POPUP POPUP_COUNT_DOWN", stillCounting);
 			// The run waits for the count, then goes on.
-			Assert.Equal(Value(counting, "score"), Value(stillCounting, "score"));
+			Assert.Equal(Number(counting, "score"), Number(stillCounting, "score"));
 			Assert.Contains("menu NONE", resumed);
-			Assert.True(Value(resumed, "score") > Value(counting, "score"));
+			Assert.True(Number(resumed, "score") > Number(counting, "score"));
 		}
 
 		[Fact]
 		public void Revive_WatchingAnAd_ResumesTheRun_AndDecliningEndsIt()
 		{
 			GameSession game = new GameSession();
-			game.Run(PastTutorials);
-			// The remote config that enables ads: DB/DB with EnableADS on.
-			string db = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "DB", "DB.json"));
-			string campaign = db.Replace("\"EnableADS\": {\"Value\": false}", "\"EnableADS\": {\"Value\": true}");
-			Assert.NotEqual(db, campaign);
-			File.WriteAllText(Path.Combine(game.DataFolder, "campaign.json"), campaign);
+			game.Run(ThroughTutorials);
+			game.WriteCampaign(AdsOn);
 
 			// The video, then the count; a tap right after the count goes on with the run. A replay's
 			// offer is declined.
@@ -163,12 +106,12 @@ namespace Tests
 				"frames 156", "tap", "wait 1", "screen",
 				"wait 8", "click OnReplayPressed", "wait 4", "screen", "click OnSkipPressed", "wait 1", "screen");
 
-			string[] screens = Screens(game.Output);
+			string[] screens = game.Screens();
 			Assert.Contains("button AdsRevive", screens[0]);
 			Assert.Contains("ADS Reward enter_section_revive_once", game.VendorLog);
 			Assert.Contains("menu POPUP POPUP_COUNT_DOWN", screens[1]);
 			Assert.Contains("menu NONE", screens[2]);
-			Assert.True(Value(screens[2], "gold") > Value(screens[1], "gold"));
+			Assert.True(Number(screens[2], "gold") > Number(screens[1], "gold"));
 			Assert.Contains("button AdsRevive", screens[3]);
 			Assert.Contains("menu MENU_ENDSCREEN", screens[4]);
 			Assert.Contains("button OnReplayPressed", screens[4]);
@@ -180,13 +123,11 @@ namespace Tests
 		{
 			GameSession game = new GameSession();
 			// Back on the main menu, the first daily reward opens over it: claim it.
-			game.Run(Then(PastTutorials, new[]
-			{
+			game.Run(Then(ThroughTutorials,
 				"click OnPlayGamePressed", "wait 3", "screen", "click OnSharePressed", "click OnReplayPressed", "wait 1", "screen",
-				"wait 3", "click OnBackPressed", "wait 1", "click OnClaimButtonPressed", "wait 2", "screen",
-			}));
+				"wait 3", "click OnBackPressed", "wait 1", "click OnClaimButtonPressed", "wait 2", "screen"));
 
-			string[] screens = Screens(game.Output);
+			string[] screens = game.Screens();
 			string end = screens[screens.Length - 3], replay = screens[screens.Length - 2], back = screens[screens.Length - 1];
 			Assert.Contains("text ScoreText: 36m", end);
 			Assert.Contains("score 36 best 68", end);
@@ -195,7 +136,7 @@ namespace Tests
 			Assert.Contains(" " + screenShot + " ", game.VendorLog);
 			Assert.True(File.Exists(screenShot));
 			Assert.Contains("menu NONE", replay);
-			Assert.True(Value(replay, "score") < 36);
+			Assert.True(Number(replay, "score") < 36);
 			Assert.Contains("button OnPlayGamePressed", back);
 		}
 
@@ -204,9 +145,9 @@ namespace Tests
 		{
 			GameSession game = new GameSession();
 			// Two PERFECT taps (5 gold), a miss at 69 m; quit on the end screen.
-			game.Run(Then(PastTutorials, new[] { "click OnPlayGamePressed", "frames 141", "tap", "frames 179", "tap", "wait 6", "screen" }));
+			game.Run(Then(ThroughTutorials, "click OnPlayGamePressed", "frames 141", "tap", "frames 179", "tap", "wait 6", "screen"));
 			Assert.Equal("8", game.Last("gold"));
-			Assert.Contains("RunRecord=2,1,69,0,2,", Save(game));
+			Assert.Contains("RunRecord=2,1,69,0,2,", game.Save);
 
 			game.Run("wait 2", "screen", "click OnPlayGamePressed", "wait 4");
 			Assert.Equal("8", game.Last("gold"));
@@ -215,19 +156,19 @@ namespace Tests
 			Assert.Contains("button OnPlayGamePressed", game.Output);
 			Assert.DoesNotContain("text Hand", game.Output);
 			// The records go on from the saved ones: a third run played.
-			Assert.Contains("RunRecord=2,1,69,0,3,", Save(game));
+			Assert.Contains("RunRecord=2,1,69,0,3,", game.Save);
 		}
 
 		[Fact]
 		public void Revive_WithTooLittleGold_IsNotOffered()
 		{
 			GameSession game = new GameSession();
-			game.Run(Then(PastTutorials, new[] { "click OnPlayGamePressed", "wait 3", "screen" }));
+			game.Run(Then(ThroughTutorials, "click OnPlayGamePressed", "wait 3", "screen"));
 
 			Assert.Equal("3", game.Last("gold"));
 			Assert.Equal("MENU_ENDSCREEN", game.Last("menu"));
 			Assert.DoesNotContain("button OnPayToRevivePressed", game.Output);
-			Assert.Contains("button OnReplayPressed", Screens(game.Output).Last());
+			Assert.Contains("button OnReplayPressed", game.Screens().Last());
 		}
 	}
 }

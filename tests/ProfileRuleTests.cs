@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -174,16 +173,14 @@ namespace Tests
 		public void SaveOfAnotherVersionIsWiped()
 		{
 			GameSession session = new GameSession();
-			Directory.CreateDirectory(session.DataFolder);
-			string save = Path.Combine(session.DataFolder, "badass.sav");
-			File.WriteAllText(save, "SaveVersion=11;StepsCompletedTutorial=6;HasShownConsentPopup=1;"
+			session.Save = "SaveVersion=11;StepsCompletedTutorial=6;HasShownConsentPopup=1;"
 				+ "Inventory={\"gold\":40,\"firefly\":0,\"flowerUnlockedList\":[\"flower_01\"],\"themeUnlockedList\":[\"theme1_canyon\"],"
-				+ "\"selectedFlowerList\":[\"flower_01\"],\"selectedTheme\":\"theme1_canyon\",\"rewardGoldList\":[]}");
+				+ "\"selectedFlowerList\":[\"flower_01\"],\"selectedTheme\":\"theme1_canyon\",\"rewardGoldList\":[]}";
 			session.Run("wait 3", "screen");
 			Assert.Equal("0", session.Last("gold"));
 			Assert.Equal("POPUP NONE", session.Last("menu")); // the consent popup of a new profile
-			Assert.StartsWith("SaveVersion=12", File.ReadAllText(save));
-			Assert.DoesNotContain("\"gold\":40", File.ReadAllText(save));
+			Assert.StartsWith("SaveVersion=12", session.Save);
+			Assert.DoesNotContain("\"gold\":40", session.Save);
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -21,8 +20,7 @@ namespace Tests
 		static GameSession Session()
 		{
 			GameSession session = new GameSession();
-			Directory.CreateDirectory(session.DataFolder);
-			File.WriteAllText(Path.Combine(session.DataFolder, "badass.sav"), "SaveVersion=12;StepsCompletedTutorial=6;HasShownConsentPopup=1");
+			session.Save = "SaveVersion=12;StepsCompletedTutorial=6;HasShownConsentPopup=1";
 			return session;
 		}
 
@@ -31,16 +29,10 @@ namespace Tests
 			return new[] { "wait 3", "click OnPlayGamePressed" }.Concat(taps).ToArray();
 		}
 
-		static string[] Menus(GameSession session)
-		{
-			return session.Output.Split('\n').Where(l => l.StartsWith("menu ")).Select(l => l.Substring(5).Trim()).ToArray();
-		}
-
 		/// <summary>The saved PERFECT_RELEASE and PERFECT_TAP counts.</summary>
 		static string Perfects(GameSession session)
 		{
-			string save = File.ReadAllText(Path.Combine(session.DataFolder, "badass.sav"));
-			string record = save.Split(';').Single(e => e.StartsWith("RunRecord=")).Substring("RunRecord=".Length);
+			string record = session.Save.Split(';').Single(e => e.StartsWith("RunRecord=")).Substring("RunRecord=".Length);
 			return string.Join(",", record.Split(',').Take(2));
 		}
 
@@ -52,7 +44,7 @@ namespace Tests
 				"frames 138", "tap", "frames 3", "screen", // trunk at 345: PERFECT
 				"frames 75", "tap", "frames 3", "screen",  // branch at 100: early
 				"wait 3", "screen"));
-			Assert.Equal(new[] { "NONE", "MENU_ENDSCREEN", "MENU_ENDSCREEN" }, Menus(session));
+			Assert.Equal(new[] { "NONE", "MENU_ENDSCREEN", "MENU_ENDSCREEN" }, session.All("menu"));
 			Assert.Equal("2", session.Last("gold"));
 			Assert.Equal("1,0", Perfects(session));
 		}
@@ -65,7 +57,7 @@ namespace Tests
 		{
 			GameSession session = Session();
 			session.Run(Play(taps.Split(';').Concat(new[] { "screen", "wait 3", "screen" }).ToArray()));
-			Assert.Equal(new[] { "MENU_ENDSCREEN", "MENU_ENDSCREEN" }, Menus(session));
+			Assert.Equal(new[] { "MENU_ENDSCREEN", "MENU_ENDSCREEN" }, session.All("menu"));
 			Assert.Equal(gold, session.Last("gold"));
 			Assert.Equal(perfects, Perfects(session));
 		}

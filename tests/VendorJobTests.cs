@@ -1,9 +1,7 @@
-using System;
-using System.IO;
-using System.Text.RegularExpressions;
 using System.Linq;
-using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
@@ -15,22 +13,7 @@ namespace Tests
 	public class VendorJobTests
 	{
 		/// <summary>
-		/// From a fresh data folder to the main menu with every button open: accept the consent
-		/// popup, play the basic tutorial's run (tap the trunk, tap the branch, then the run ends;
-		/// with ads on, the revive offer runs out first), take the tutorial's gift, and roll the
-		/// wheel once in the gacha tutorial.
-		/// </summary>
-		static readonly string[] ThroughTutorials =
-		{
-			"wait 3", "click OnButtonOKPress", "wait 1",
-			"click OnPlayGamePressed", "wait 2", "click OnConfirmPressed",
-			"wait 8", "tap", "wait 8", "tap", "wait 8", "click OnButtonOKPress",
-			"wait 3", "click OnGachaPressed", "wait 3", "click OnButtonOKPress",
-			"wait 1", "click OnFreeGachaRoll", "wait 8", "click OnCollectButtonPressed", "wait 3",
-		};
-
-		/// <summary>
-		/// A run after the tutorials that beats the tutorial's best (69 m): four taps in the
+		/// A run after the tutorials that beats the tutorial's best (68 m): four taps in the
 		/// marked zones of the first two trunks and branches, then the third trunk runs over at
 		/// 104 m. Back then leaves the end screen, and the day's reward that opens is claimed.
 		/// </summary>
@@ -39,25 +22,6 @@ namespace Tests
 			"click OnPlayGamePressed", "wait 2.3", "tap", "wait 2.8", "tap", "wait 2.05", "tap", "wait 2.8", "tap",
 			"wait 6", "click OnBackPressed", "wait 3", "click OnClaimButtonPressed", "wait 2",
 		};
-
-		static string[] Then(string[] first, params string[] more)
-		{
-			return first.Concat(more).ToArray();
-		}
-
-		/// <summary>The campaign config the stand-in serves: DB/DB with the given changes.</summary>
-		static void WriteCampaign(GameSession game, Action<JsonNode> change)
-		{
-			JsonNode db = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "DB", "DB.json")));
-			change(db);
-			Directory.CreateDirectory(game.DataFolder);
-			File.WriteAllText(Path.Combine(game.DataFolder, "campaign.json"), db.ToJsonString());
-		}
-
-		static void AdsOn(JsonNode db)
-		{
-			db["GlobalConfig"]["EnableADS"]["Value"] = true;
-		}
 
 		static string Tracking(TrackingEvents.TRACKING_EVENTS id)
 		{
@@ -91,7 +55,7 @@ namespace Tests
 		public void EachPlacementReachesTheStandInWhenTheCampaignTurnsAdsOn()
 		{
 			GameSession game = new GameSession();
-			WriteCampaign(game, AdsOn);
+			game.WriteCampaign(AdsOn);
 			// The revive video is pressed twice: the second press finds the button off while the
 			// first one's video plays.
 			game.Run(Then(ThroughTutorials,
@@ -120,14 +84,14 @@ namespace Tests
 		public void TheSignedInPlayersBestIsPostedAndTheLeaderboardAnswersWithIt()
 		{
 			GameSession game = new GameSession();
-			// The tutorial's run (69 m) is played before signing in.
-			game.Run(Then(Then(ThroughTutorials, "click OnGoogleLoginPressed", "wait 1"),
-				Then(RunTo104, "click OnLeaderboardPressed", "wait 1", "screen")));
+			// The tutorial's run (68 m) is played before signing in.
+			game.Run(Then(ThroughTutorials, "click OnGoogleLoginPressed", "wait 1",
+				RunTo104, "click OnLeaderboardPressed", "wait 1", "screen"));
 
 			Assert.Contains("button OnLeaderboardPressed", game.Output);
 			Assert.Equal("0 best 104", game.Last("score"));
 			Assert.Contains("SOCIAL Login GameAPI local_player", game.VendorLog);
-			Assert.DoesNotContain("SOCIAL Score YOUR_LEADERBOARD_ID 69", game.VendorLog);
+			Assert.DoesNotContain("SOCIAL Score YOUR_LEADERBOARD_ID 68", game.VendorLog);
 			Assert.Contains("SOCIAL Score YOUR_LEADERBOARD_ID 104", game.VendorLog);
 			Assert.Contains("SOCIAL Leaderboard YOUR_LEADERBOARD_ID 1:Player=104", game.VendorLog);
 		}
@@ -144,8 +108,8 @@ namespace Tests
 			Assert.Contains(Tracking(TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_TUTORIAL_INTERACTION), first);
 			Assert.Contains(Tracking(TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_SINGLE_MISSION_PLAYED) + "result=" + (int)TrackingEvents.TRACKING_RESULT.TRACKING_RESULT_LOSE
 				+ " result_param=" + (int)TrackingEvents.TRACKING_RESULT_PARAM.TRACKING_RESULT_PARAM_BACK_TO_MAIN_MENU_YES, first);
-			Assert.Contains("mode=0 stage=0 score=69 max_combo=2 use_revive=0 progress_index=69", first);
-			Assert.Contains(Tracking(TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_PROGRESSION) + "progress_index=69", first);
+			Assert.Contains("mode=0 stage=0 score=68 max_combo=1 use_revive=0 progress_index=68", first);
+			Assert.Contains(Tracking(TrackingEvents.TRACKING_EVENTS.TRACKING_EVENTS_PROGRESSION) + "progress_index=68", first);
 
 			// The next start reports the interrupted run, then a launch that is not the first.
 			game.Run("wait 3");
@@ -156,16 +120,16 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(0.7, "60", "65", true)]
-		[InlineData(0, "100", "105", false)]
+		[InlineData(0.7, "60", "63", true)]
+		[InlineData(0, "100", "103", false)]
 		public void ACampaignConfigReplacesTheDefaultsUnlessAListenerRejectsIt(double slowDownRatio, string giftText, string gold, bool adsOn)
 		{
 			GameSession game = new GameSession();
 			// A slow-down ratio of 0 is a config the game settings reject.
-			WriteCampaign(game, db =>
+			game.WriteCampaign(db =>
 			{
 				db["GlobalConfig"]["Open Gacha"]["Value"] = 60;
-				db["GlobalConfig"]["EnableADS"]["Value"] = true;
+				AdsOn(db);
 				db["GlobalConfig"]["SlowDownRatio"]["Value"] = slowDownRatio;
 			});
 			game.Run(Then(ThroughTutorials.Take(11).ToArray(), "screen", "click OnButtonOKPress", "wait 3", "screen"));
@@ -182,13 +146,13 @@ namespace Tests
 		{
 			GameSession game = new GameSession();
 			game.Run(Then(ThroughTutorials.Take(12).ToArray(), "wait 3"));
-			Assert.Contains("StepsCompletedTutorial=2;", File.ReadAllText(Path.Combine(game.DataFolder, "badass.sav")));
+			Assert.Contains("StepsCompletedTutorial=2;", game.Save);
 
 			game.Run("wait 3", "screen");
 			// Gold, best, the consent given and the basic tutorial done: the gacha tutorial points
 			// at its button.
-			Assert.Equal("105", game.Last("gold"));
-			Assert.Equal("0 best 69", game.Last("score"));
+			Assert.Equal("103", game.Last("gold"));
+			Assert.Equal("0 best 68", game.Last("score"));
 			Assert.DoesNotContain("button OnButtonOKPress", game.Output);
 			Assert.Contains("text HandMainMenu: -> Gacha", game.Output);
 		}
@@ -197,7 +161,7 @@ namespace Tests
 		public void TheReviveVideoRevives()
 		{
 			GameSession game = new GameSession();
-			WriteCampaign(game, AdsOn);
+			game.WriteCampaign(AdsOn);
 			game.Run(Then(ThroughTutorials, "click OnPlayGamePressed", "wait 4", "screen", "click AdsRevive", "wait 8", "screen"));
 
 			// The first trunk runs over at 36 m; after the video the run goes on up the next trunk.
