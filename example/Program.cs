@@ -63,6 +63,11 @@ static class Program
 				case "screen":
 					PrintScreen();
 					break;
+				case "back":
+					// the phone's back key
+					Engine.PressKey(KeyCode.Escape);
+					Engine.RunFrames(1);
+					break;
 				case "quit":
 					Engine.SetApplicationPause(true);
 					server.Stop();
@@ -70,6 +75,11 @@ static class Program
 				default:
 					Console.WriteLine("unknown command: " + words[0]);
 					break;
+			}
+			if (Engine.QuitRequested)
+			{
+				Console.WriteLine("the game quit");
+				break;
 			}
 		}
 		server.Stop();

@@ -663,7 +663,6 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return Engine.FrameStep * s_TimeScale; } }
 		public static float unscaledDeltaTime { get { return Engine.FrameStep; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float fixedDeltaTime { get { return 0.02f; } set { } }
 		public static float time { get { return (float)s_Time; } }
 		public static float unscaledTime { get { return (float)s_UnscaledTime; } }
@@ -691,12 +690,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -755,13 +748,6 @@ namespace UnityEngine
 			s_PendingKeys.Clear();
 		}
 
-		public static Vector3 mousePosition { get { return new Vector3(s_Pos.x, s_Pos.y, 0f); } }
-		public static bool mousePresent { get { return false; } }
-		public static bool touchSupported { get { return true; } }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool anyKey { get { return s_Held || s_KeysDown.Count > 0; } }
-		public static bool anyKeyDown { get { return s_Down || s_KeysDown.Count > 0; } }
 
 		public static bool GetMouseButton(int button) { return button == 0 && s_Held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_Down; }
@@ -773,12 +759,6 @@ namespace UnityEngine
 		{
 			if (index != 0 || touchCount == 0) throw new ArgumentException("Index out of bounds.");
 			Touch t = new Touch();
-			t.fingerId = 0;
-			t.position = s_Pos;
-			t.rawPosition = s_Pos;
-			t.deltaPosition = new Vector2(s_Pos.x - s_PrevPos.x, s_Pos.y - s_PrevPos.y);
-			t.deltaTime = Time.unscaledDeltaTime;
-			t.tapCount = 1;
 			if (s_Down) t.phase = TouchPhase.Began;
 			else if (s_Up) t.phase = TouchPhase.Ended;
 			else if (s_Pos.x != s_PrevPos.x || s_Pos.y != s_PrevPos.y) t.phase = TouchPhase.Moved;
@@ -786,13 +766,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public static Touch[] touches
-		{
-			get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; }
-		}
-
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return s_KeysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 	}
 }
