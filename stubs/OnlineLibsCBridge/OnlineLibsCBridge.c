@@ -9,8 +9,8 @@
  * because the runtime frees it.
  *
  * What it does:
- *  - It keeps what it is given (settings, callbacks, positions, ages, scores...) and answers from
- *    that, or with a plain default.
+ *  - It keeps what its answers need (settings, callbacks, ad locations, scores...) and answers
+ *    from that, or with a plain default; what none needs (positions, ages, layouts...) is dropped.
  *  - Bridge start: TELTENO_InitializeBridge is answered on the next TELTENO_OnUpdate, on the
  *    thread that calls it: bridge initialized, data-center list, Gaia initialized, CRM
  *    initialized, CRM configs refreshed (in that order; the status bits are cleared first).
@@ -173,19 +173,25 @@ static void sb_puts(strbuf *b, const char *s)
 	sb_putn(b, S(s), strlen(S(s)));
 }
 
+static void sb_vprintf(strbuf *b, const char *fmt, va_list ap)
+{
+	va_list again;
+	va_copy(again, ap);
+	int n = vsnprintf(NULL, 0, fmt, ap);
+	if (n >= 0) {
+		sb_grow(b, (size_t)n);
+		vsnprintf(b->p + b->n, (size_t)n + 1, fmt, again);
+		b->n += (size_t)n;
+	}
+	va_end(again);
+}
+
 static void sb_printf(strbuf *b, const char *fmt, ...)
 {
 	va_list ap;
 	va_start(ap, fmt);
-	int n = vsnprintf(NULL, 0, fmt, ap);
+	sb_vprintf(b, fmt, ap);
 	va_end(ap);
-	if (n < 0)
-		return;
-	sb_grow(b, (size_t)n);
-	va_start(ap, fmt);
-	vsnprintf(b->p + b->n, (size_t)n + 1, fmt, ap);
-	va_end(ap);
-	b->n += (size_t)n;
 }
 
 /* A JSON string literal, quotes included. */
@@ -266,6 +272,21 @@ static void copy_out(char *buffer, int size, const char *text)
 	buffer[n] = '\0';
 }
 
+/* The same with a made text (NULL: none, copied as empty), which it frees. */
+static void give_out(char *buffer, int size, char *text)
+{
+	copy_out(buffer, size, text);
+	free(text);
+}
+
+/* The buffer size a made text needs, terminating NUL included (0 for none). Frees it. */
+static int buffer_size_of(char *text)
+{
+	int size = text ? (int)strlen(text) + 1 : 0;
+	free(text);
+	return size;
+}
+
 static int make_dirs(const char *dir)
 {
 	char *p = dup_str(dir);
@@ -322,6 +343,34 @@ static int write_file(const char *path, const char *data, size_t size)
 	return ok ? 0 : -1;
 }
 
+/* Growable arrays (records, count, cap) of records whose first member is their key, a string. */
+
+/* The record with the key, or NULL. */
+static void *find_record(void *records, int count, size_t size, const char *key)
+{
+	for (int i = 0; i < count; i++) {
+		char *record = (char *)records + size * (size_t)i;
+		if (strcmp(*(char **)record, S(key)) == 0)
+			return record;
+	}
+	return NULL;
+}
+
+/* Doubles the room of a growable array (room for 8 the first time). */
+static void *grow(void *records, int *cap, size_t size)
+{
+	*cap = *cap ? *cap * 2 : 8;
+	records = realloc(records, size * (size_t)*cap);
+	if (!records)
+		abort();
+	return records;
+}
+
+/* A new record, zeroed, at the end of a growable array. */
+#define ADD_RECORD(records, count, cap) \
+	((count) == (cap) ? (void)((records) = grow((records), &(cap), sizeof *(records))) : (void)0, \
+	 memset(&(records)[(count)++], 0, sizeof *(records)))
+
 static void now_iso(char *out, size_t size)
 {
 	time_t t = time(NULL);
@@ -367,52 +416,34 @@ static struct {
 	/* bridge */
 	int status;
 	int init_requested;
-	int paused;
 	unsigned long long updates;
-	unsigned long long elapsed_ms;
 	char *settings;
 	char *data_path;
-	char *language;
 	int console_logs;
 	strbuf pending_log; /* lines logged before the data folder is known */
 	job *jobs, *jobs_tail;
 
-	/* registered callbacks */
-	cb_void bridge_init;
-	cb_str log;
-	void *read_streaming_asset;
-	void *transaction_completed;
+	/* registered callbacks, cast to their shape where they are called */
+	void *bridge_init;
+	void *log;
 	void *get_signature;
-	cb_int user_music_status;
-	cb_trigger trigger_pointcut;
-	cb_void config_refreshed;
-	cb_gaia_init gaia_init;
-	cb_int_str list_datacenters;
-	cb_int_str get_crm_config;
-	cb_int import_friends;
+	void *trigger_pointcut;
+	void *config_refreshed;
+	void *gaia_init;
+	void *list_datacenters;
+	void *get_crm_config;
+	void *import_friends;
 	void *social[SNS_COUNT][SOC_KIND_COUNT];
 	void *ads[AD_CB_COUNT];
-	cb_str popup_redirect;
-	cb_int popup_closed;
-	cb_int popup_shown;
+	void *popup_closed;
+	void *popup_shown;
 
-	/* ads */
-	int banner_shown, banner_x, banner_y, banner_anchor;
-	char *banner_location;
-	int native_shown;
-	unsigned native_x, native_y, native_w, native_h;
-	int native_render_w, native_render_h;
-	char *native_location, *native_layout;
-	int ads_gender, ads_birth_year, ads_birth_month, ads_birth_day, ads_coppa;
-	char *glads_language;
+	/* ads: where the banner and the native ad shown last are */
+	char *banner_location, *native_location;
 
 	/* crm */
 	crm_location *crm_locations;
 	int crm_location_count, crm_location_cap;
-
-	/* gaia / profile */
-	unsigned user_age, user_gender;
-	int user_age_sent, user_gender_sent;
 
 	/* social */
 	int logged_in[SNS_COUNT];
@@ -420,12 +451,6 @@ static struct {
 	int leaderboard_count, leaderboard_cap;
 	achievement *achievements;
 	int achievement_count, achievement_cap;
-
-	/* pop-ups, notifications */
-	char *popup_layout, *popup_animated_layout;
-	int notifications_scheduled;
-	int push_registered;
-	int notification_permission_asked;
 
 	/* saves */
 	char *last_load; /* the buffer handed out by the last TELTENO_LoadGame */
@@ -439,6 +464,38 @@ static void lock(void)
 static void unlock(void)
 {
 	pthread_mutex_unlock(&g_lock);
+}
+
+static void set_callback(void **slot, void *fp)
+{
+	lock();
+	*slot = fp;
+	unlock();
+}
+
+static void *get_callback(void **slot)
+{
+	lock();
+	void *fp = *slot;
+	unlock();
+	return fp;
+}
+
+/* Keeps a copy of a string. */
+static void keep_str(char **slot, const char *s)
+{
+	lock();
+	set_str(slot, s);
+	unlock();
+}
+
+/* A text made under the lock. */
+static char *made_locked(char *(*make)(void))
+{
+	lock();
+	char *text = make();
+	unlock();
+	return text;
 }
 
 /* A path in the data folder, or NULL when the data folder is not known yet. Lock held. */
@@ -484,21 +541,16 @@ static void log_line(const char *fmt, ...)
 	strbuf b = { 0 };
 	va_list ap;
 	va_start(ap, fmt);
-	int n = vsnprintf(NULL, 0, fmt, ap);
+	sb_vprintf(&b, fmt, ap);
 	va_end(ap);
-	if (n < 0)
+	if (!b.p)
 		return;
-	sb_grow(&b, (size_t)n + 1);
-	va_start(ap, fmt);
-	vsnprintf(b.p, (size_t)n + 1, fmt, ap);
-	va_end(ap);
-	b.n = (size_t)n;
 	for (size_t i = 0; i < b.n; i++)
 		if (b.p[i] == '\n' || b.p[i] == '\r')
 			b.p[i] = ' ';
 
 	lock();
-	cb_str forward = g.console_logs ? g.log : NULL;
+	cb_str forward = g.console_logs ? (cb_str)g.log : NULL;
 	sb_putn(&b, "\n", 1);
 	if (g.data_path)
 		append_to_log_file(b.p, b.n);
@@ -566,13 +618,14 @@ static void drop_jobs(void)
 	g.jobs = g.jobs_tail = NULL;
 }
 
-static void queue_ad_event(int callback, int ad_type, int second, unsigned delay, const char *location)
+static job *queue_ad_event(int callback, int ad_type, int second, unsigned delay, const char *location)
 {
 	job *j = queue_job(JOB_AD_EVENT, delay);
 	j->a = callback;
 	j->b = ad_type;
 	j->c = second;
 	j->s1 = dup_str(location);
+	return j;
 }
 
 static void run_job(job *j)
@@ -582,47 +635,39 @@ static void run_job(job *j)
 		lock();
 		/* Every module is up from here on: the bridge-init handler may read the status. */
 		g.status = STATUS_INITIALIZED;
-		cb_void cb = g.bridge_init;
+		cb_void cb = (cb_void)g.bridge_init;
 		unlock();
 		if (cb)
 			cb();
 		break;
 	}
 	case JOB_LIST_DATACENTERS: {
-		lock();
-		cb_int_str cb = g.list_datacenters;
-		unlock();
+		cb_int_str cb = (cb_int_str)get_callback(&g.list_datacenters);
 		if (cb)
 			cb(GAIA_SUCCESS, "[\"" LOCAL_DATACENTER "\"]");
 		break;
 	}
 	case JOB_GAIA_INIT: {
-		lock();
-		cb_gaia_init cb = g.gaia_init;
-		unlock();
+		cb_gaia_init cb = (cb_gaia_init)get_callback(&g.gaia_init);
 		if (cb)
 			cb(GAIA_OP_INIT, GAIA_SUCCESS, "{\"datacenter\":\"" LOCAL_DATACENTER "\"}");
 		break;
 	}
 	case JOB_CRM_ACTION: {
-		lock();
-		cb_trigger cb = g.trigger_pointcut;
-		unlock();
+		cb_trigger cb = (cb_trigger)get_callback(&g.trigger_pointcut);
 		if (cb)
 			cb(j->a, 1, S(j->s1));
 		break;
 	}
 	case JOB_CONFIG_REFRESHED: {
-		lock();
-		cb_void cb = g.config_refreshed;
-		unlock();
+		cb_void cb = (cb_void)get_callback(&g.config_refreshed);
 		if (cb)
 			cb();
 		break;
 	}
 	case JOB_GET_CRM_CONFIG: {
 		lock();
-		cb_int_str cb = g.get_crm_config;
+		cb_int_str cb = (cb_int_str)g.get_crm_config;
 		char *path = data_file(CAMPAIGN_FILE);
 		unlock();
 		char *config = path ? read_file(path, NULL) : NULL;
@@ -641,9 +686,7 @@ static void run_job(job *j)
 		break;
 	}
 	case JOB_AD_EVENT: {
-		lock();
-		void *cb = g.ads[j->a];
-		unlock();
+		void *cb = get_callback(&g.ads[j->a]);
 		if (j->a == AD_CB_REWARD)
 			log_line("ADS Reward %s %s %d", S(j->s1), S(j->s2), j->d);
 		if (!cb)
@@ -661,18 +704,9 @@ static void run_job(job *j)
 		}
 		break;
 	}
-	case JOB_POPUP_SHOWN: {
-		lock();
-		cb_int cb = g.popup_shown;
-		unlock();
-		if (cb)
-			cb(0);
-		break;
-	}
+	case JOB_POPUP_SHOWN:
 	case JOB_POPUP_CLOSED: {
-		lock();
-		cb_int cb = g.popup_closed;
-		unlock();
+		cb_int cb = (cb_int)get_callback(j->kind == JOB_POPUP_SHOWN ? &g.popup_shown : &g.popup_closed);
 		if (cb)
 			cb(0);
 		break;
@@ -722,19 +756,10 @@ static void run_due_jobs(void)
 
 static leaderboard *find_leaderboard(const char *id, int create)
 {
-	for (int i = 0; i < g.leaderboard_count; i++)
-		if (strcmp(g.leaderboards[i].id, S(id)) == 0)
-			return &g.leaderboards[i];
-	if (!create)
-		return NULL;
-	if (g.leaderboard_count == g.leaderboard_cap) {
-		g.leaderboard_cap = g.leaderboard_cap ? g.leaderboard_cap * 2 : 4;
-		g.leaderboards = realloc(g.leaderboards, sizeof *g.leaderboards * (size_t)g.leaderboard_cap);
-		if (!g.leaderboards)
-			abort();
-	}
-	leaderboard *lb = &g.leaderboards[g.leaderboard_count++];
-	memset(lb, 0, sizeof *lb);
+	leaderboard *lb = find_record(g.leaderboards, g.leaderboard_count, sizeof *lb, id);
+	if (lb || !create)
+		return lb;
+	lb = ADD_RECORD(g.leaderboards, g.leaderboard_count, g.leaderboard_cap);
 	lb->id = one_line(id);
 	char created[32];
 	now_iso(created, sizeof created);
@@ -744,34 +769,33 @@ static leaderboard *find_leaderboard(const char *id, int create)
 
 static lb_entry *find_entry(leaderboard *lb, const char *player_id, int create)
 {
-	for (int i = 0; i < lb->count; i++)
-		if (strcmp(lb->entries[i].player_id, player_id) == 0)
-			return &lb->entries[i];
-	if (!create)
-		return NULL;
-	if (lb->count == lb->cap) {
-		lb->cap = lb->cap ? lb->cap * 2 : 4;
-		lb->entries = realloc(lb->entries, sizeof *lb->entries * (size_t)lb->cap);
-		if (!lb->entries)
-			abort();
-	}
-	lb_entry *e = &lb->entries[lb->count++];
+	lb_entry *e = find_record(lb->entries, lb->count, sizeof *e, player_id);
+	if (e || !create)
+		return e;
+	e = ADD_RECORD(lb->entries, lb->count, lb->cap);
 	e->player_id = one_line(player_id);
 	e->display_name = dup_str("");
-	e->score = 0;
 	return e;
+}
+
+/* By score (sign 1: ascending, -1: descending), then by player id. */
+static int by_score(const lb_entry *a, const lb_entry *b, int sign)
+{
+	if (a->score < b->score)
+		return -sign;
+	if (a->score > b->score)
+		return sign;
+	return strcmp(a->player_id, b->player_id);
 }
 
 static int ascending_scores(const void *a, const void *b)
 {
-	double x = ((const lb_entry *)a)->score, y = ((const lb_entry *)b)->score;
-	return x < y ? -1 : x > y ? 1 : strcmp(((const lb_entry *)a)->player_id, ((const lb_entry *)b)->player_id);
+	return by_score(a, b, 1);
 }
 
 static int descending_scores(const void *a, const void *b)
 {
-	double x = ((const lb_entry *)a)->score, y = ((const lb_entry *)b)->score;
-	return x > y ? -1 : x < y ? 1 : strcmp(((const lb_entry *)a)->player_id, ((const lb_entry *)b)->player_id);
+	return by_score(a, b, -1);
 }
 
 static void sort_leaderboard(leaderboard *lb, int ascending)
@@ -782,26 +806,26 @@ static void sort_leaderboard(leaderboard *lb, int ascending)
 
 static achievement *find_achievement(const char *id, int create)
 {
-	for (int i = 0; i < g.achievement_count; i++)
-		if (strcmp(g.achievements[i].id, S(id)) == 0)
-			return &g.achievements[i];
-	if (!create)
-		return NULL;
-	if (g.achievement_count == g.achievement_cap) {
-		g.achievement_cap = g.achievement_cap ? g.achievement_cap * 2 : 8;
-		g.achievements = realloc(g.achievements, sizeof *g.achievements * (size_t)g.achievement_cap);
-		if (!g.achievements)
-			abort();
-	}
-	achievement *a = &g.achievements[g.achievement_count++];
+	achievement *a = find_record(g.achievements, g.achievement_count, sizeof *a, id);
+	if (a || !create)
+		return a;
+	a = ADD_RECORD(g.achievements, g.achievement_count, g.achievement_cap);
 	a->id = one_line(id);
-	a->progress = 0;
 	return a;
 }
 
 static int by_achievement_id(const void *a, const void *b)
 {
 	return strcmp(((const achievement *)a)->id, ((const achievement *)b)->id);
+}
+
+static void clear_achievements(void)
+{
+	for (int i = 0; i < g.achievement_count; i++)
+		free(g.achievements[i].id);
+	free(g.achievements);
+	g.achievements = NULL;
+	g.achievement_count = g.achievement_cap = 0;
 }
 
 static void clear_social_store(void)
@@ -819,11 +843,7 @@ static void clear_social_store(void)
 	free(g.leaderboards);
 	g.leaderboards = NULL;
 	g.leaderboard_count = g.leaderboard_cap = 0;
-	for (int i = 0; i < g.achievement_count; i++)
-		free(g.achievements[i].id);
-	free(g.achievements);
-	g.achievements = NULL;
-	g.achievement_count = g.achievement_cap = 0;
+	clear_achievements();
 }
 
 /* The store file: one tab-separated record a line,
@@ -914,22 +934,17 @@ static void reset_session(void)
 	drop_jobs();
 	g.status = STATUS_INITIAL;
 	g.init_requested = 0;
-	g.paused = 0;
 	g.updates = 0;
-	g.elapsed_ms = 0;
 	free(g.settings);
 	g.settings = NULL;
 	/* Lines still waiting for a data folder stay: they go to the folder this start sets. */
 	free(g.data_path);
 	g.data_path = NULL;
 
-	g.banner_shown = g.native_shown = 0;
 	free(g.banner_location);
 	g.banner_location = NULL;
 	free(g.native_location);
 	g.native_location = NULL;
-	free(g.native_layout);
-	g.native_layout = NULL;
 
 	for (int i = 0; i < g.crm_location_count; i++) {
 		free(g.crm_locations[i].location);
@@ -939,18 +954,9 @@ static void reset_session(void)
 	g.crm_locations = NULL;
 	g.crm_location_count = g.crm_location_cap = 0;
 
-	g.user_age = g.user_gender = 0;
-	g.user_age_sent = g.user_gender_sent = 0;
 	memset(g.logged_in, 0, sizeof g.logged_in);
 	clear_social_store();
 
-	free(g.popup_layout);
-	g.popup_layout = NULL;
-	free(g.popup_animated_layout);
-	g.popup_animated_layout = NULL;
-	g.notifications_scheduled = 0;
-	g.push_registered = 0;
-	g.notification_permission_asked = 0;
 	free(g.last_load);
 	g.last_load = NULL;
 }
@@ -963,7 +969,7 @@ EXPORT void TELTENO_OnInit(cb_void bridge_initialized, const char *creation_sett
 {
 	lock();
 	reset_session();
-	g.bridge_init = bridge_initialized;
+	g.bridge_init = (void *)bridge_initialized;
 	g.settings = dup_str(creation_settings);
 	g.status = STATUS_CREATED;
 	unlock();
@@ -971,9 +977,9 @@ EXPORT void TELTENO_OnInit(cb_void bridge_initialized, const char *creation_sett
 
 EXPORT void TELTENO_OnUpdate(unsigned int dt_ms)
 {
+	(void)dt_ms;
 	lock();
 	g.updates++;
-	g.elapsed_ms += dt_ms;
 	unlock();
 	run_due_jobs();
 }
@@ -981,16 +987,13 @@ EXPORT void TELTENO_OnUpdate(unsigned int dt_ms)
 EXPORT void TELTENO_OnPause(void)
 {
 	lock();
-	g.paused = 1;
 	save_social_store();
 	unlock();
 }
 
+/* Nothing waits for a resume here. */
 EXPORT void TELTENO_OnResume(void)
 {
-	lock();
-	g.paused = 0;
-	unlock();
 }
 
 EXPORT void TELTENO_OnDestroy(void)
@@ -1032,9 +1035,7 @@ EXPORT int TELTENO_GetStatus(void)
 
 EXPORT void TELTENO_RegisterLogCallback(cb_str fp)
 {
-	lock();
-	g.log = fp;
-	unlock();
+	set_callback(&g.log, (void *)fp);
 }
 
 EXPORT void TELTENO_EnableConsoleLogs(void)
@@ -1044,11 +1045,10 @@ EXPORT void TELTENO_EnableConsoleLogs(void)
 	unlock();
 }
 
+/* No streaming asset is read through the bridge here. */
 EXPORT void TELTENO_RegisterReadStreamingAssetCallback(void *fp)
 {
-	lock();
-	g.read_streaming_asset = fp;
-	unlock();
+	(void)fp;
 }
 
 EXPORT void TELTENO_ShowCannotGoBack(void)
@@ -1068,11 +1068,10 @@ EXPORT int TELTENO_CanUseSystemRateGameFunction(void)
 	return 0;
 }
 
+/* No music player runs: its status never changes. */
 EXPORT void TELTENO_RegisterUserMusicStatusChanged(cb_int fp)
 {
-	lock();
-	g.user_music_status = fp;
-	unlock();
+	(void)fp;
 }
 
 EXPORT void TELTENO_SetApplicationDataPath(const char *path)
@@ -1096,9 +1095,6 @@ EXPORT void TELTENO_SendLocalNotification(const char *subject, const char *body,
 {
 	(void)body;
 	(void)sound_path;
-	lock();
-	g.notifications_scheduled++;
-	unlock();
 	char *s = one_line(subject);
 	log_line("NOTIFICATION Send %s %u %s", S(type), delay, s);
 	free(s);
@@ -1106,25 +1102,16 @@ EXPORT void TELTENO_SendLocalNotification(const char *subject, const char *body,
 
 EXPORT void TELTENO_RegisterForPushNotifications(void)
 {
-	lock();
-	g.push_registered = 1;
-	unlock();
 	log_line("NOTIFICATION RegisterForPush");
 }
 
 EXPORT void TELTENO_CancelAllLocalNotifications(void)
 {
-	lock();
-	g.notifications_scheduled = 0;
-	unlock();
 	log_line("NOTIFICATION CancelAll");
 }
 
 EXPORT void TELTENO_AskForNotificationPermission(void)
 {
-	lock();
-	g.notification_permission_asked = 1;
-	unlock();
 	log_line("NOTIFICATION AskPermission");
 }
 
@@ -1146,17 +1133,13 @@ EXPORT char *TELTENO_GetCountryCode(void)
 
 EXPORT int TELTENO_PopUpsSetDefaultLayout(const char *json_position)
 {
-	lock();
-	set_str(&g.popup_layout, json_position);
-	unlock();
+	(void)json_position;
 	return 0;
 }
 
 EXPORT int TELTENO_PopUpsSetDefaultAnimatedLayout(const char *json_position)
 {
-	lock();
-	set_str(&g.popup_animated_layout, json_position);
-	unlock();
+	(void)json_position;
 	return 0;
 }
 
@@ -1170,27 +1153,22 @@ EXPORT int TELTENO_PopUpsShowPopUpsView(const char *url, const char *crm_data)
 	return 0;
 }
 
+/* A pop-up closes before anything in it is tapped: it never redirects. */
 EXPORT int TELTENO_PopUps_SetOnRedirectCallback(cb_str fp)
 {
-	lock();
-	g.popup_redirect = fp;
-	unlock();
+	(void)fp;
 	return 0;
 }
 
 EXPORT int TELTENO_PopUps_SetOnPopUpClosedCallback(cb_int fp)
 {
-	lock();
-	g.popup_closed = fp;
-	unlock();
+	set_callback(&g.popup_closed, (void *)fp);
 	return 0;
 }
 
 EXPORT int TELTENO_PopUps_SetOnPopUpShownCallback(cb_int fp)
 {
-	lock();
-	g.popup_shown = fp;
-	unlock();
+	set_callback(&g.popup_shown, (void *)fp);
 	return 0;
 }
 
@@ -1198,11 +1176,15 @@ EXPORT int TELTENO_PopUps_SetOnPopUpShownCallback(cb_int fp)
 /* OnlineLibs.SaveGameManager                                                                  */
 /* ------------------------------------------------------------------------------------------ */
 
-static int valid_save_name(const char *name)
+/* The path of a save in the data folder; otherwise the reason there is none. */
+static int save_path(const char *name, int arguments_given, char **path)
 {
-	if (!name || !*name || name[0] == '/')
-		return 0;
-	return strstr(name, "..") == NULL;
+	if (!arguments_given || !name || !*name || name[0] == '/' || strstr(name, ".."))
+		return SAVE_BAD_ARGUMENT;
+	lock();
+	*path = data_file(name);
+	unlock();
+	return *path ? SAVE_OK : SAVE_NO_DATA_FOLDER;
 }
 
 /* data_size is the C# string's length in UTF-16 units; the whole UTF-8 text is what was given,
@@ -1210,13 +1192,10 @@ static int valid_save_name(const char *name)
 EXPORT int TELTENO_SaveGame(const char *save_file_name, const char *data, int data_size)
 {
 	(void)data_size;
-	if (!valid_save_name(save_file_name) || !data)
-		return SAVE_BAD_ARGUMENT;
-	lock();
-	char *path = data_file(save_file_name);
-	unlock();
-	if (!path)
-		return SAVE_NO_DATA_FOLDER;
+	char *path;
+	int result = save_path(save_file_name, data != NULL, &path);
+	if (result != SAVE_OK)
+		return result;
 	char *slash = strrchr(path, '/');
 	if (slash) {
 		*slash = '\0';
@@ -1224,7 +1203,7 @@ EXPORT int TELTENO_SaveGame(const char *save_file_name, const char *data, int da
 		*slash = '/';
 	}
 	size_t n = strlen(data);
-	int result = write_file(path, data, n) == 0 ? SAVE_OK : SAVE_IO_ERROR;
+	result = write_file(path, data, n) == 0 ? SAVE_OK : SAVE_IO_ERROR;
 	free(path);
 	log_line("SAVE %s %zu%s", save_file_name, n, result == SAVE_OK ? "" : " failed");
 	return result;
@@ -1234,13 +1213,10 @@ EXPORT int TELTENO_SaveGame(const char *save_file_name, const char *data, int da
  * and the next load frees it. */
 EXPORT int TELTENO_LoadGame(const char *save_file_name, void **data, int *data_size)
 {
-	if (!valid_save_name(save_file_name) || !data || !data_size)
-		return SAVE_BAD_ARGUMENT;
-	lock();
-	char *path = data_file(save_file_name);
-	unlock();
-	if (!path)
-		return SAVE_NO_DATA_FOLDER;
+	char *path;
+	int result = save_path(save_file_name, data && data_size, &path);
+	if (result != SAVE_OK)
+		return result;
 	size_t size = 0;
 	errno = 0;
 	char *text = read_file(path, &size);
@@ -1264,12 +1240,10 @@ EXPORT int TELTENO_LoadGame(const char *save_file_name, void **data, int *data_s
 /* OnlineLibs.IAP.IAPManager, OnlineLibs.offlineitems.OfflineStore                             */
 /* ------------------------------------------------------------------------------------------ */
 
-/* Kept, never called: nothing is ever bought. */
+/* Never called: nothing is ever bought. */
 EXPORT void TELTENO_RegisterTransactionCompletedCallback(void *fp)
 {
-	lock();
-	g.transaction_completed = fp;
-	unlock();
+	(void)fp;
 }
 
 /* Answers the callback registered before this one. */
@@ -1353,16 +1327,12 @@ EXPORT void TELTENO_LaunchIGP(void)
 
 EXPORT void TELTENO_RegisterTiggerPointcutCallback(cb_trigger fp)
 {
-	lock();
-	g.trigger_pointcut = fp;
-	unlock();
+	set_callback(&g.trigger_pointcut, (void *)fp);
 }
 
 EXPORT void TELTENO_RegisterConfigRefreshedCallback(cb_void fp)
 {
-	lock();
-	g.config_refreshed = fp;
-	unlock();
+	set_callback(&g.config_refreshed, (void *)fp);
 }
 
 static const struct {
@@ -1397,21 +1367,11 @@ static int crm_action_by_name(const char *name)
 /* Lock held. */
 static crm_location *crm_location_for(const char *location, int create)
 {
-	for (int i = 0; i < g.crm_location_count; i++)
-		if (strcmp(g.crm_locations[i].location, S(location)) == 0)
-			return &g.crm_locations[i];
-	if (!create)
-		return NULL;
-	if (g.crm_location_count == g.crm_location_cap) {
-		g.crm_location_cap = g.crm_location_cap ? g.crm_location_cap * 2 : 8;
-		g.crm_locations = realloc(g.crm_locations, sizeof *g.crm_locations * (size_t)g.crm_location_cap);
-		if (!g.crm_locations)
-			abort();
-	}
-	crm_location *l = &g.crm_locations[g.crm_location_count++];
+	crm_location *l = find_record(g.crm_locations, g.crm_location_count, sizeof *l, location);
+	if (l || !create)
+		return l;
+	l = ADD_RECORD(g.crm_locations, g.crm_location_count, g.crm_location_cap);
 	l->location = dup_str(location);
-	l->reward_name = NULL;
-	l->reward_amount = 0;
 	return l;
 }
 
@@ -1475,30 +1435,22 @@ EXPORT void TELTENO_CrmRefreshConfigs(void)
 
 EXPORT void TELTENO_RegisterGaiaInitCallback(cb_gaia_init fp)
 {
-	lock();
-	g.gaia_init = fp;
-	unlock();
+	set_callback(&g.gaia_init, (void *)fp);
 }
 
 EXPORT void TELTENO_RegisterGaiaListDatacentersCallback(cb_int_str fp)
 {
-	lock();
-	g.list_datacenters = fp;
-	unlock();
+	set_callback(&g.list_datacenters, (void *)fp);
 }
 
 EXPORT void TELTENO_RegisterGetCrmConfigCallback(cb_int_str fp)
 {
-	lock();
-	g.get_crm_config = fp;
-	unlock();
+	set_callback(&g.get_crm_config, (void *)fp);
 }
 
 EXPORT void TELTENO_RegisterOsirisImportFriendsResultCallback(cb_int fp)
 {
-	lock();
-	g.import_friends = fp;
-	unlock();
+	set_callback(&g.import_friends, (void *)fp);
 }
 
 /* The game-campaign config: answered on the next update from campaign.json. */
@@ -1582,45 +1534,24 @@ static char *access_token(void)
 	return sb_take(&b);
 }
 
-static int buffer_size_of(char *text)
-{
-	int size = text ? (int)strlen(text) + 1 : 0;
-	free(text);
-	return size;
-}
-
 EXPORT int TELTENO_GetCredentialBufferSize(void)
 {
-	lock();
-	int size = buffer_size_of(credential());
-	unlock();
-	return size;
+	return buffer_size_of(made_locked(credential));
 }
 
 EXPORT void TELTENO_GetCredential(char *buffer, int size)
 {
-	lock();
-	char *c = credential();
-	unlock();
-	copy_out(buffer, size, c ? c : "");
-	free(c);
+	give_out(buffer, size, made_locked(credential));
 }
 
 EXPORT int TELTENO_GetAccessTokenBufferSize(void)
 {
-	lock();
-	int size = buffer_size_of(access_token());
-	unlock();
-	return size;
+	return buffer_size_of(made_locked(access_token));
 }
 
 EXPORT void TELTENO_GetAccessToken(char *buffer, int size)
 {
-	lock();
-	char *t = access_token();
-	unlock();
-	copy_out(buffer, size, t ? t : "");
-	free(t);
+	give_out(buffer, size, made_locked(access_token));
 }
 
 static void url_escape(strbuf *b, const char *s)
@@ -1651,9 +1582,7 @@ EXPORT int TELTENO_GetServiceURLBufferSize(const char *service_name)
 
 EXPORT void TELTENO_GetServiceURL(const char *service_name, char *url, int buffer_size)
 {
-	char *u = service_url(service_name);
-	copy_out(url, buffer_size, u ? u : "");
-	free(u);
+	give_out(url, buffer_size, service_url(service_name));
 }
 
 /* Answered before it returns: the C# side does not keep the callback's delegate. */
@@ -1742,33 +1671,30 @@ EXPORT void TELTENO_GetLeaderboard(int type, const char *name, int is_ascending,
 }
 
 /* Answered before it returns: the C# side does not keep the callback's delegate. */
-EXPORT void TELTENO_SetUserAge(unsigned int age, int send_to_server, cb_int callback)
+static void set_profile(const char *field, unsigned int value, cb_int callback)
 {
-	lock();
-	g.user_age = age;
-	g.user_age_sent = send_to_server ? 1 : 0;
-	unlock();
-	log_line("PROFILE age=%u", age);
+	log_line("PROFILE %s=%u", field, value);
 	if (callback)
 		callback(GAIA_SUCCESS);
 }
 
+EXPORT void TELTENO_SetUserAge(unsigned int age, int send_to_server, cb_int callback)
+{
+	(void)send_to_server;
+	set_profile("age", age, callback);
+}
+
 EXPORT void TELTENO_SetUserGender(unsigned int gender, int send_to_server, cb_int callback)
 {
-	lock();
-	g.user_gender = gender;
-	g.user_gender_sent = send_to_server ? 1 : 0;
-	unlock();
-	log_line("PROFILE gender=%u", gender);
-	if (callback)
-		callback(GAIA_SUCCESS);
+	(void)send_to_server;
+	set_profile("gender", gender, callback);
 }
 
 /* The local player has no friends to import; the import itself works when Facebook is signed in. */
 EXPORT void TELTENO_OsirisImportFriends(const char *token)
 {
 	lock();
-	cb_int cb = g.import_friends;
+	cb_int cb = (cb_int)g.import_friends;
 	int ok = g.logged_in[SNS_FACEBOOK] && token && *token;
 	unlock();
 	if (cb)
@@ -1784,76 +1710,71 @@ static const char *ad_type_name(int ad_type)
 	return ad_type >= 0 && ad_type <= AD_INCENTIVISED ? AD_TYPE_NAMES[ad_type] : "UNKNOWN";
 }
 
+/* Writes "ADS <what> <location>"; the two events of the ad come on the next update. */
+static int show_ad(const char *what, const char *location, int ad_type, int first_event, int second_event)
+{
+	log_line("ADS %s %s", what, S(location));
+	queue_ad_event(first_event, ad_type, PROVIDER_GLADS, 1, location);
+	queue_ad_event(second_event, ad_type, PROVIDER_GLADS, 1, location);
+	return ADS_SUCCESS;
+}
+
+/* Writes "ADS <what> <location>" with the location of the ad shown last. */
+static int move_ad(const char *what, char **shown_location)
+{
+	lock();
+	char *location = dup_str(*shown_location);
+	unlock();
+	log_line("ADS %s %s", what, location);
+	free(location);
+	return ADS_SUCCESS;
+}
+
 EXPORT int TELTENO_AdsManager_ShowBanner(const char *location, int pos_x, int pos_y, int anchor)
 {
-	log_line("ADS ShowBanner %s", S(location));
-	lock();
-	g.banner_shown = 1;
-	set_str(&g.banner_location, location);
-	g.banner_x = pos_x;
-	g.banner_y = pos_y;
-	g.banner_anchor = anchor;
-	unlock();
-	queue_ad_event(AD_CB_LOADED, AD_BANNER, PROVIDER_GLADS, 1, location);
-	queue_ad_event(AD_CB_VIEW, AD_BANNER, PROVIDER_GLADS, 1, location);
-	return ADS_SUCCESS;
+	(void)pos_x;
+	(void)pos_y;
+	(void)anchor;
+	keep_str(&g.banner_location, location);
+	return show_ad("ShowBanner", location, AD_BANNER, AD_CB_LOADED, AD_CB_VIEW);
 }
 
 EXPORT int TELTENO_AdsManager_ChangeBannerPosition(int pos_x, int pos_y, int anchor)
 {
-	lock();
-	g.banner_x = pos_x;
-	g.banner_y = pos_y;
-	g.banner_anchor = anchor;
-	char *location = dup_str(g.banner_location);
-	unlock();
-	log_line("ADS ChangeBannerPosition %s", location);
-	free(location);
-	return ADS_SUCCESS;
+	(void)pos_x;
+	(void)pos_y;
+	(void)anchor;
+	return move_ad("ChangeBannerPosition", &g.banner_location);
 }
 
 EXPORT int TELTENO_AdsManager_ShowNativeAds(const char *location, unsigned int pos_x, unsigned int pos_y, unsigned int size_x, unsigned int size_y, int render_width, int render_height, const char *layout_name)
 {
-	log_line("ADS ShowNativeAds %s", S(location));
-	lock();
-	g.native_shown = 1;
-	set_str(&g.native_location, location);
-	set_str(&g.native_layout, layout_name);
-	g.native_x = pos_x;
-	g.native_y = pos_y;
-	g.native_w = size_x;
-	g.native_h = size_y;
-	g.native_render_w = render_width;
-	g.native_render_h = render_height;
-	unlock();
-	queue_ad_event(AD_CB_LOADED, AD_NATIVE, PROVIDER_GLADS, 1, location);
-	queue_ad_event(AD_CB_VIEW, AD_NATIVE, PROVIDER_GLADS, 1, location);
-	return ADS_SUCCESS;
+	(void)pos_x;
+	(void)pos_y;
+	(void)size_x;
+	(void)size_y;
+	(void)render_width;
+	(void)render_height;
+	(void)layout_name;
+	keep_str(&g.native_location, location);
+	return show_ad("ShowNativeAds", location, AD_NATIVE, AD_CB_LOADED, AD_CB_VIEW);
 }
 
 EXPORT int TELTENO_AdsManager_ChangeNativePosition(unsigned int pos_x, unsigned int pos_y, unsigned int size_x, unsigned int size_y, int render_width, int render_height)
 {
-	lock();
-	g.native_x = pos_x;
-	g.native_y = pos_y;
-	g.native_w = size_x;
-	g.native_h = size_y;
-	g.native_render_w = render_width;
-	g.native_render_h = render_height;
-	char *location = dup_str(g.native_location);
-	unlock();
-	log_line("ADS ChangeNativePosition %s", location);
-	free(location);
-	return ADS_SUCCESS;
+	(void)pos_x;
+	(void)pos_y;
+	(void)size_x;
+	(void)size_y;
+	(void)render_width;
+	(void)render_height;
+	return move_ad("ChangeNativePosition", &g.native_location);
 }
 
 /* Shown and closed at once. */
 EXPORT int TELTENO_AdsManager_ShowInterstitial(const char *location)
 {
-	log_line("ADS ShowInterstitial %s", S(location));
-	queue_ad_event(AD_CB_VIEW, AD_INTERSTITIAL, PROVIDER_GLADS, 1, location);
-	queue_ad_event(AD_CB_FINISHED, AD_INTERSTITIAL, PROVIDER_GLADS, 1, location);
-	return ADS_SUCCESS;
+	return show_ad("ShowInterstitial", location, AD_INTERSTITIAL, AD_CB_VIEW, AD_CB_FINISHED);
 }
 
 /* Updates that a rewarded video plays, between its view and its reward and finish (the game
@@ -1877,29 +1798,16 @@ EXPORT int TELTENO_AdsManager_ShowIncentivized(const char *location, int wait_fo
 	unlock();
 
 	queue_ad_event(AD_CB_VIEW, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
-	if (wait_for_delivery)
-		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES, location);
-	job *reward = queue_job(JOB_AD_EVENT, 1 + VIDEO_UPDATES + (wait_for_delivery ? DELIVERY_UPDATES : 0));
-	reward->a = AD_CB_REWARD;
-	reward->b = AD_INCENTIVISED;
-	reward->c = PROVIDER_GLADS;
+	job *reward = queue_ad_event(AD_CB_REWARD, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES + (wait_for_delivery ? DELIVERY_UPDATES : 0), location);
 	reward->d = reward_amount;
-	reward->s1 = dup_str(location);
 	reward->s2 = reward_name;
-	if (!wait_for_delivery)
-		queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES, location);
+	queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES, location);
 	return ADS_SUCCESS;
 }
 
 EXPORT int TELTENO_AdsManager_HideAd(int ad_type)
 {
 	log_line("ADS HideAd %s", ad_type_name(ad_type));
-	lock();
-	if (ad_type == AD_BANNER)
-		g.banner_shown = 0;
-	else if (ad_type == AD_NATIVE)
-		g.native_shown = 0;
-	unlock();
 	return ADS_SUCCESS;
 }
 
@@ -1913,27 +1821,16 @@ EXPORT int TELTENO_AdsManager_CheckAdAvailable(int ad_type, const char *location
 
 EXPORT void TELTENO_AdsManager_SetGender(int gender)
 {
-	lock();
-	g.ads_gender = gender;
-	unlock();
 	log_line("ADS SetGender %d", gender);
 }
 
 EXPORT void TELTENO_AdsManager_SetBirthday(int year, int month, int day)
 {
-	lock();
-	g.ads_birth_year = year;
-	g.ads_birth_month = month;
-	g.ads_birth_day = day;
-	unlock();
 	log_line("ADS SetBirthday %04d-%02d-%02d", year, month, day);
 }
 
 EXPORT void TELTENO_AdsManager_SetCoppa(int is_coppa)
 {
-	lock();
-	g.ads_coppa = is_coppa;
-	unlock();
 	log_line("ADS SetCoppa %d", is_coppa ? 1 : 0);
 }
 
@@ -1952,27 +1849,20 @@ EXPORT int TELTENO_AdsManager_GetBannerSize(int *size_x, int *size_y)
 	return ADS_SUCCESS;
 }
 
-static void register_ad_callback(int kind, void *fp)
-{
-	lock();
-	g.ads[kind] = fp;
-	unlock();
-}
-
-EXPORT void TELTENO_AdsManager_Register_OnAdLoaded(cb_int_int_str fp) { register_ad_callback(AD_CB_LOADED, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdView(cb_int_int_str fp) { register_ad_callback(AD_CB_VIEW, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdError(cb_int_int_int_str fp) { register_ad_callback(AD_CB_ERROR, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdClicked(cb_int_int_str fp) { register_ad_callback(AD_CB_CLICKED, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdFinished(cb_int_int_str fp) { register_ad_callback(AD_CB_FINISHED, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdRequest(cb_int_int_str fp) { register_ad_callback(AD_CB_REQUEST, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdChangeProvider(cb_int_int_str fp) { register_ad_callback(AD_CB_CHANGE_PROVIDER, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdCheckAdAvailable(cb_int_int_str fp) { register_ad_callback(AD_CB_CHECK_AVAILABLE, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnIncentivizedAdReward(cb_int_int_int_int_str_str fp) { register_ad_callback(AD_CB_REWARD, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdInGameRedirectTo(cb_int_str fp) { register_ad_callback(AD_CB_REDIRECT, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdHasResumedUserMusic(cb_void fp) { register_ad_callback(AD_CB_RESUMED_MUSIC, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWillExpand(cb_str fp) { register_ad_callback(AD_CB_MRAID_EXPAND, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnAdWillPauseUserMusic(cb_void fp) { register_ad_callback(AD_CB_PAUSE_MUSIC, (void *)fp); }
-EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWasClosed(cb_str fp) { register_ad_callback(AD_CB_MRAID_CLOSED, (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdLoaded(cb_int_int_str fp) { set_callback(&g.ads[AD_CB_LOADED], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdView(cb_int_int_str fp) { set_callback(&g.ads[AD_CB_VIEW], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdError(cb_int_int_int_str fp) { set_callback(&g.ads[AD_CB_ERROR], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdClicked(cb_int_int_str fp) { set_callback(&g.ads[AD_CB_CLICKED], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdFinished(cb_int_int_str fp) { set_callback(&g.ads[AD_CB_FINISHED], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdRequest(cb_int_int_str fp) { set_callback(&g.ads[AD_CB_REQUEST], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdChangeProvider(cb_int_int_str fp) { set_callback(&g.ads[AD_CB_CHANGE_PROVIDER], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdCheckAdAvailable(cb_int_int_str fp) { set_callback(&g.ads[AD_CB_CHECK_AVAILABLE], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnIncentivizedAdReward(cb_int_int_int_int_str_str fp) { set_callback(&g.ads[AD_CB_REWARD], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdInGameRedirectTo(cb_int_str fp) { set_callback(&g.ads[AD_CB_REDIRECT], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdHasResumedUserMusic(cb_void fp) { set_callback(&g.ads[AD_CB_RESUMED_MUSIC], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWillExpand(cb_str fp) { set_callback(&g.ads[AD_CB_MRAID_EXPAND], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnAdWillPauseUserMusic(cb_void fp) { set_callback(&g.ads[AD_CB_PAUSE_MUSIC], (void *)fp); }
+EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWasClosed(cb_str fp) { set_callback(&g.ads[AD_CB_MRAID_CLOSED], (void *)fp); }
 
 /* ------------------------------------------------------------------------------------------ */
 /* OnlineLibs.GLAds                                                                            */
@@ -1980,9 +1870,7 @@ EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWasClosed(cb_str fp) { regi
 
 EXPORT void TELTENO_GLAds_SetGameLanguage(const char *iso_code)
 {
-	lock();
-	set_str(&g.glads_language, iso_code);
-	unlock();
+	(void)iso_code;
 }
 
 /* The banner spans the render width, at the banner's proportions. */
@@ -2014,12 +1902,7 @@ static int valid_sns(int sns)
 
 static void *social_callback(int sns, int kind)
 {
-	if (!valid_sns(sns))
-		return NULL;
-	lock();
-	void *cb = g.social[sns][kind];
-	unlock();
-	return cb;
+	return valid_sns(sns) ? get_callback(&g.social[sns][kind]) : NULL;
 }
 
 static int is_logged_in(int sns)
@@ -2032,13 +1915,6 @@ static int is_logged_in(int sns)
 	return logged;
 }
 
-static void register_social(int sns, int kind, void *fp)
-{
-	lock();
-	g.social[sns][kind] = fp;
-	unlock();
-}
-
 static void answer_bool(int sns, int kind, int value)
 {
 	cb_int cb = (cb_int)social_callback(sns, kind);
@@ -2046,32 +1922,33 @@ static void answer_bool(int sns, int kind, int value)
 		cb(value ? 1 : 0);
 }
 
-EXPORT void TELTENO_GLSocialLogin(int sns)
+/* Signs the local player in (1) or out (0); the login-changed callback is told. */
+static void sign_in(int sns, int logged)
 {
 	if (!valid_sns(sns))
 		return;
 	lock();
-	g.logged_in[sns] = 1;
+	g.logged_in[sns] = logged;
 	unlock();
-	log_line("SOCIAL Login %s %s", SNS_NAMES[sns], LOCAL_PLAYER_ID);
+	if (logged)
+		log_line("SOCIAL Login %s %s", SNS_NAMES[sns], LOCAL_PLAYER_ID);
+	else
+		log_line("SOCIAL Logout %s", SNS_NAMES[sns]);
 	cb_int_str cb = (cb_int_str)social_callback(sns, SOC_LOGIN_CHANGED);
 	if (cb)
-		cb(1, "");
+		cb(logged, "");
+}
+
+EXPORT void TELTENO_GLSocialLogin(int sns)
+{
+	sign_in(sns, 1);
 	if (sns == SNS_FACEBOOK)
 		answer_bool(sns, SOC_LOGIN_GAIA, 1);
 }
 
 EXPORT void TELTENO_GLSocialLogout(int sns)
 {
-	if (!valid_sns(sns))
-		return;
-	lock();
-	g.logged_in[sns] = 0;
-	unlock();
-	log_line("SOCIAL Logout %s", SNS_NAMES[sns]);
-	cb_int_str cb = (cb_int_str)social_callback(sns, SOC_LOGIN_CHANGED);
-	if (cb)
-		cb(0, "");
+	sign_in(sns, 0);
 }
 
 EXPORT void TELTENO_GLSocialAccessToken(int sns)
@@ -2139,35 +2016,33 @@ EXPORT void TELTENO_GLSocialFbShare(const char *msg, const char *link, const cha
 		cb(ok, ok ? "" : "Not logged in");
 }
 
-EXPORT void TELTENO_GLSocialPostAchievement(int sns, const char *achievement_id)
-{
-	int ok = is_logged_in(sns) && achievement_id && *achievement_id;
-	if (ok) {
-		lock();
-		find_achievement(achievement_id, 1)->progress = 100;
-		save_social_store();
-		unlock();
-		log_line("SOCIAL Achievement %s 100", achievement_id);
-	}
-	answer_bool(sns, SOC_POST_ACHIEVEMENT, ok);
-}
-
-/* score: the percentage reached; progress never goes back. */
-EXPORT void TELTENO_GLSocialChangeAchievement(int sns, const char *achievement_id, int score)
+/* score: the percentage reached; progress never goes back, except that a posted achievement
+ * (kind SOC_POST_ACHIEVEMENT) is at 100. */
+static void reach_achievement(int sns, int kind, const char *achievement_id, int score)
 {
 	int ok = is_logged_in(sns) && achievement_id && *achievement_id;
 	if (ok) {
 		int percent = score < 0 ? 0 : score > 100 ? 100 : score;
 		lock();
 		achievement *a = find_achievement(achievement_id, 1);
-		if (percent > a->progress)
+		if (percent > a->progress || kind == SOC_POST_ACHIEVEMENT)
 			a->progress = percent;
 		percent = a->progress;
 		save_social_store();
 		unlock();
 		log_line("SOCIAL Achievement %s %d", achievement_id, percent);
 	}
-	answer_bool(sns, SOC_CHANGE_ACHIEVEMENT, ok);
+	answer_bool(sns, kind, ok);
+}
+
+EXPORT void TELTENO_GLSocialPostAchievement(int sns, const char *achievement_id)
+{
+	reach_achievement(sns, SOC_POST_ACHIEVEMENT, achievement_id, 100);
+}
+
+EXPORT void TELTENO_GLSocialChangeAchievement(int sns, const char *achievement_id, int score)
+{
+	reach_achievement(sns, SOC_CHANGE_ACHIEVEMENT, achievement_id, score);
 }
 
 EXPORT void TELTENO_GLSocialResetAchievements(int sns)
@@ -2175,9 +2050,7 @@ EXPORT void TELTENO_GLSocialResetAchievements(int sns)
 	int ok = is_logged_in(sns);
 	if (ok) {
 		lock();
-		for (int i = 0; i < g.achievement_count; i++)
-			free(g.achievements[i].id);
-		g.achievement_count = 0;
+		clear_achievements();
 		save_social_store();
 		unlock();
 		log_line("SOCIAL ResetAchievements");
@@ -2283,40 +2156,37 @@ EXPORT int TELTENO_GetFacebookUserIDBufferSize(void)
 
 EXPORT int TELTENO_GetFacebookUserID(char *user_id, int buffer_size)
 {
-	if (!is_logged_in(SNS_FACEBOOK)) {
-		copy_out(user_id, buffer_size, "");
-		return 1;
-	}
-	copy_out(user_id, buffer_size, LOCAL_PLAYER_ID);
-	return 0;
+	int logged = is_logged_in(SNS_FACEBOOK);
+	copy_out(user_id, buffer_size, logged ? LOCAL_PLAYER_ID : "");
+	return logged ? 0 : 1;
 }
 
-EXPORT void TELTENO_RegisterFbLoginChangedCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_LOGIN_CHANGED, fp); }
-EXPORT void TELTENO_RegisterFbLoginGaiaResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_LOGIN_GAIA, fp); }
-EXPORT void TELTENO_RegisterFbPostResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_POST_RESULT, fp); }
-EXPORT void TELTENO_RegisterFbUserIdResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_USER_ID, fp); }
-EXPORT void TELTENO_RegisterFbAccessTokenResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_ACCESS_TOKEN, fp); }
-EXPORT void TELTENO_RegisterFbUserNameResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_USER_NAME, fp); }
-EXPORT void TELTENO_RegisterFbUserAvatarResultCallback(void *fp) { register_social(SNS_FACEBOOK, SOC_USER_AVATAR, fp); }
+EXPORT void TELTENO_RegisterFbLoginChangedCallback(void *fp) { set_callback(&g.social[SNS_FACEBOOK][SOC_LOGIN_CHANGED], fp); }
+EXPORT void TELTENO_RegisterFbLoginGaiaResultCallback(void *fp) { set_callback(&g.social[SNS_FACEBOOK][SOC_LOGIN_GAIA], fp); }
+EXPORT void TELTENO_RegisterFbPostResultCallback(void *fp) { set_callback(&g.social[SNS_FACEBOOK][SOC_POST_RESULT], fp); }
+EXPORT void TELTENO_RegisterFbUserIdResultCallback(void *fp) { set_callback(&g.social[SNS_FACEBOOK][SOC_USER_ID], fp); }
+EXPORT void TELTENO_RegisterFbAccessTokenResultCallback(void *fp) { set_callback(&g.social[SNS_FACEBOOK][SOC_ACCESS_TOKEN], fp); }
+EXPORT void TELTENO_RegisterFbUserNameResultCallback(void *fp) { set_callback(&g.social[SNS_FACEBOOK][SOC_USER_NAME], fp); }
+EXPORT void TELTENO_RegisterFbUserAvatarResultCallback(void *fp) { set_callback(&g.social[SNS_FACEBOOK][SOC_USER_AVATAR], fp); }
 
-EXPORT void TELTENO_RegisterGCLoginChangedCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_LOGIN_CHANGED, fp); }
-EXPORT void TELTENO_RegisterGCUserIdResultCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_USER_ID, fp); }
-EXPORT void TELTENO_RegisterGCAccessTokenResultCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_ACCESS_TOKEN, fp); }
-EXPORT void TELTENO_RegisterGCUserNameResultCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_USER_NAME, fp); }
-EXPORT void TELTENO_RegisterGCGetAllAchievementsCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_GET_ALL_ACHIEVEMENTS, fp); }
-EXPORT void TELTENO_RegisterGCPostAchievementCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_POST_ACHIEVEMENT, fp); }
-EXPORT void TELTENO_RegisterGCChangeAchievementCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_CHANGE_ACHIEVEMENT, fp); }
-EXPORT void TELTENO_RegisterGCResetAchievementsCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_RESET_ACHIEVEMENTS, fp); }
-EXPORT void TELTENO_RegisterGCShowLeaderboardByIdCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_SHOW_LEADERBOARD, fp); }
-EXPORT void TELTENO_RegisterGCPostLeaderboardScoreCallback(void *fp) { register_social(SNS_GAMECENTER, SOC_POST_LEADERBOARD_SCORE, fp); }
+EXPORT void TELTENO_RegisterGCLoginChangedCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_LOGIN_CHANGED], fp); }
+EXPORT void TELTENO_RegisterGCUserIdResultCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_USER_ID], fp); }
+EXPORT void TELTENO_RegisterGCAccessTokenResultCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_ACCESS_TOKEN], fp); }
+EXPORT void TELTENO_RegisterGCUserNameResultCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_USER_NAME], fp); }
+EXPORT void TELTENO_RegisterGCGetAllAchievementsCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_GET_ALL_ACHIEVEMENTS], fp); }
+EXPORT void TELTENO_RegisterGCPostAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_POST_ACHIEVEMENT], fp); }
+EXPORT void TELTENO_RegisterGCChangeAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_CHANGE_ACHIEVEMENT], fp); }
+EXPORT void TELTENO_RegisterGCResetAchievementsCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_RESET_ACHIEVEMENTS], fp); }
+EXPORT void TELTENO_RegisterGCShowLeaderboardByIdCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_SHOW_LEADERBOARD], fp); }
+EXPORT void TELTENO_RegisterGCPostLeaderboardScoreCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_POST_LEADERBOARD_SCORE], fp); }
 
-EXPORT void TELTENO_RegisterGameAPILoginChangedCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_LOGIN_CHANGED, fp); }
-EXPORT void TELTENO_RegisterGameAPIUserIdResultCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_USER_ID, fp); }
-EXPORT void TELTENO_RegisterGameAPIAccessTokenResultCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_ACCESS_TOKEN, fp); }
-EXPORT void TELTENO_RegisterGameAPIUserNameResultCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_USER_NAME, fp); }
-EXPORT void TELTENO_RegisterGameAPIGetAllAchievementsCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_GET_ALL_ACHIEVEMENTS, fp); }
-EXPORT void TELTENO_RegisterGameAPIPostAchievementCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_POST_ACHIEVEMENT, fp); }
-EXPORT void TELTENO_RegisterGameAPIChangeAchievementCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_CHANGE_ACHIEVEMENT, fp); }
-EXPORT void TELTENO_RegisterGameAPIResetAchievementsCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_RESET_ACHIEVEMENTS, fp); }
-EXPORT void TELTENO_RegisterGameAPIShowLeaderboardByIdCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_SHOW_LEADERBOARD, fp); }
-EXPORT void TELTENO_RegisterGameAPIPostLeaderboardScoreCallback(void *fp) { register_social(SNS_GAMEAPI, SOC_POST_LEADERBOARD_SCORE, fp); }
+EXPORT void TELTENO_RegisterGameAPILoginChangedCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_LOGIN_CHANGED], fp); }
+EXPORT void TELTENO_RegisterGameAPIUserIdResultCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_USER_ID], fp); }
+EXPORT void TELTENO_RegisterGameAPIAccessTokenResultCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_ACCESS_TOKEN], fp); }
+EXPORT void TELTENO_RegisterGameAPIUserNameResultCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_USER_NAME], fp); }
+EXPORT void TELTENO_RegisterGameAPIGetAllAchievementsCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_GET_ALL_ACHIEVEMENTS], fp); }
+EXPORT void TELTENO_RegisterGameAPIPostAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_POST_ACHIEVEMENT], fp); }
+EXPORT void TELTENO_RegisterGameAPIChangeAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_CHANGE_ACHIEVEMENT], fp); }
+EXPORT void TELTENO_RegisterGameAPIResetAchievementsCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_RESET_ACHIEVEMENTS], fp); }
+EXPORT void TELTENO_RegisterGameAPIShowLeaderboardByIdCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_SHOW_LEADERBOARD], fp); }
+EXPORT void TELTENO_RegisterGameAPIPostLeaderboardScoreCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_POST_LEADERBOARD_SCORE], fp); }

@@ -24,10 +24,6 @@ namespace UnityEngine
 
 		public Animator() { }
 
-		// Last state passed to Play (its name when played by name, else null) and its hash.
-		public string playedStateName { get { return S.stateName; } }
-		public int playedStateHash { get { return S.stateHash; } }
-
 		public static int StringToHash(string name)
 		{
 			// CRC-32 of the UTF-8 name.
@@ -66,8 +62,5 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { S.triggers.Add(StringToHash(name)); }
 		public void ResetTrigger(string name) { S.triggers.Remove(StringToHash(name)); }
-
-		// True while a trigger is set and not reset (nothing consumes triggers here).
-		public bool IsTriggerSet(string name) { return S.triggers.Contains(StringToHash(name)); }
 	}
 }

@@ -53,12 +53,12 @@ namespace UnityEngine
 
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
-		public float panStereo { get { return m_PanStereo; } set { m_PanStereo = Mathf.Clamp(value, -1f, 1f); } }
-		public float spatialBlend { get { return m_SpatialBlend; } set { m_SpatialBlend = Mathf.Clamp01(value); } }
+		public float pitch { set { m_Pitch = value; } }
+		public float panStereo { set { m_PanStereo = Mathf.Clamp(value, -1f, 1f); } }
+		public float spatialBlend { set { m_SpatialBlend = Mathf.Clamp01(value); } }
 		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public AudioMixerGroup outputAudioMixerGroup { get { return m_OutputAudioMixerGroup; } set { m_OutputAudioMixerGroup = value; } }
+		public bool loop { set { m_Loop = value; } }
+		public AudioMixerGroup outputAudioMixerGroup { set { m_OutputAudioMixerGroup = value; } }
 
 		// Seconds of the clip played since Play.
 		public float time
@@ -141,8 +141,6 @@ namespace UnityEngine.Audio
 			m_Floats[name] = value;
 			return true;
 		}
-
-		public bool GetFloat(string name, out float value) { return m_Floats.TryGetValue(name, out value); }
 
 		// Groups whose path is subPath, ends with "/subPath", or lies under "subPath/".
 		public AudioMixerGroup[] FindMatchingGroups(string subPath)

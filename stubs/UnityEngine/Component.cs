@@ -1,6 +1,5 @@
 // Stands in for the Unity engine: Component, Behaviour, MonoBehaviour (messages and coroutines are
 // driven by Runtime), ScriptableObject and TextAsset.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
@@ -18,14 +17,11 @@ namespace UnityEngine
 		internal override void SetName(string value) { if (m_GameObject == null) m_Name = value ?? ""; else m_GameObject.name = value; }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 	}
 
 	public class Behaviour : Component
@@ -41,11 +37,6 @@ namespace UnityEngine
 				m_Enabled = value;
 				Runtime.OnEnabledChanged(this);
 			}
-		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
 		}
 	}
 
@@ -68,34 +59,11 @@ namespace UnityEngine
 		{
 			if (routine != null) Runtime.StopCoroutine(routine);
 		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray())
-				if (c.m_Stack.Count > 0 && c.m_Root == routine) Runtime.StopCoroutine(c);
-		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray()) Runtime.StopCoroutine(c);
-		}
 	}
 
 	public class ScriptableObject : Object
 	{
 		public ScriptableObject() { }
-
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
-		}
-
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-			Serializer.ApplyUnityDefaults(so);
-			return so;
-		}
 	}
 
 	public class TextAsset : Object
@@ -103,8 +71,6 @@ namespace UnityEngine
 		internal byte[] m_Bytes = new byte[0];
 
 		public TextAsset() { }
-
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 
 		internal TextAsset(string name, byte[] bytes) { m_Name = name; m_Bytes = bytes; }
 
@@ -118,8 +84,6 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(m_Bytes);
 			}
 		}
-
-		public byte[] bytes { get { return m_Bytes; } }
 
 		public override string ToString() { return text; }
 	}

@@ -60,8 +60,6 @@ namespace UnityEngine.Events
 	{
 		[SerializeField] private PersistentCall[] m_PersistentCalls = new PersistentCall[0];
 
-		public int GetPersistentEventCount() { return m_PersistentCalls == null ? 0 : m_PersistentCalls.Length; }
-
 		protected void InvokePersistent(Type eventArgType, object eventArg)
 		{
 			if (m_PersistentCalls == null) return;
@@ -82,8 +80,6 @@ namespace UnityEngine.Events
 		List<UnityAction> Calls { get { return s_Calls.GetValue(this, e => new List<UnityAction>()); } }
 
 		public void AddListener(UnityAction call) { Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { Calls.Remove(call); }
-		public void RemoveAllListeners() { Calls.Clear(); }
 
 		// Stored calls first, then listeners in the order they were added.
 		public void Invoke()
@@ -94,24 +90,12 @@ namespace UnityEngine.Events
 		}
 	}
 
-	public delegate void UnityAction<T0>(T0 arg0);
-
 	[Serializable]
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
-		static readonly ConditionalWeakTable<UnityEvent<T0>, List<UnityAction<T0>>> s_Calls = new ConditionalWeakTable<UnityEvent<T0>, List<UnityAction<T0>>>();
-
-		List<UnityAction<T0>> Calls { get { return s_Calls.GetValue(this, e => new List<UnityAction<T0>>()); } }
-
-		public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
-		public void RemoveAllListeners() { Calls.Clear(); }
-
 		public void Invoke(T0 arg0)
 		{
 			InvokePersistent(typeof(T0), arg0);
-			foreach (UnityAction<T0> a in Calls.ToArray())
-				a(arg0);
 		}
 	}
 }
@@ -127,8 +111,6 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData
 	{
-		public Vector2 position;
-
 		public PointerEventData() { }
 	}
 

@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object", true) { }
 
-		public GameObject(string name) : this(name, true) { }
-
 		internal GameObject(string name, bool inScene)
 		{
 			m_Name = name ?? "";
@@ -73,11 +71,9 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					if (r == null || r.IsAbstract || r.IsInterface) continue;
-					if (GetComponent(r) == null) AddComponentInternal(r, sendMessages);
-				}
+				Type r = req.m_Type0;
+				if (r == null || r.IsAbstract || r.IsInterface) continue;
+				if (GetComponent(r) == null) AddComponentInternal(r, sendMessages);
 			}
 			if (NeedsRectTransform(type)) UpgradeToRectTransform();
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -200,17 +196,6 @@ namespace UnityEngine
 				if (found != null) return found;
 			}
 			return default(T);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				list.AddRange(t.m_GameObject.GetComponents<T>());
-			}
-			return list.ToArray();
 		}
 
 		// ---- Find ----

@@ -65,7 +65,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
 
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue)
 		{
 			object v;
@@ -78,10 +77,6 @@ namespace UnityEngine
 			object v;
 			return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
 		}
-
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		public static void Save()
 		{
@@ -113,13 +108,10 @@ namespace UnityEngine
 	{
 		static string s_PersistentDataPath;
 		internal static bool s_QuitRequested;
-		internal static readonly List<string> s_OpenedUrls = new List<string>();
 
 		internal static void ResetState()
 		{
 			s_QuitRequested = false;
-			s_OpenedUrls.Clear();
-			targetFrameRate = -1;
 		}
 
 		internal static void SetPersistentDataPath(string path)
@@ -148,13 +140,7 @@ namespace UnityEngine
 
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
+		public static int targetFrameRate { set { } }
 
 		public static void Quit()
 		{
@@ -166,7 +152,6 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			s_OpenedUrls.Add(url);
 			Console.Error.WriteLine("[Application] OpenURL " + url);
 		}
 	}
@@ -175,14 +160,12 @@ namespace UnityEngine
 
 	public interface ILogger
 	{
-		bool logEnabled { get; set; }
-		void Log(object message);
+		bool logEnabled { set; }
 	}
 
 	internal sealed class Logger : ILogger
 	{
 		public bool logEnabled { get; set; } = true;
-		public void Log(object message) { Debug.Write("", message); }
 	}
 
 	public static class Debug
@@ -193,8 +176,6 @@ namespace UnityEngine
 		internal static void ResetState() { s_Logger.logEnabled = true; }
 
 		public static ILogger unityLogger { get { return s_Logger; } }
-		public static ILogger logger { get { return s_Logger; } }
-		public static bool isDebugBuild { get { return false; } }
 
 		internal static void Write(string prefix, object message)
 		{
@@ -203,16 +184,8 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
-		public static void LogException(Exception exception) { Write("Exception: ", exception); }
-		public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
-		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
 
 		/// <summary>An exception thrown out of a message or coroutine: always reported, the frame goes on.</summary>
 		internal static void ReportException(Exception e, Object context)
@@ -236,9 +209,7 @@ namespace UnityEngine
 
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
-		public static float dpi { get; set; } = 420f;
-		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; }
+		public static float dpi { get; } = 420f;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static bool autorotateToPortrait { get; set; } = true;
 		public static bool autorotateToPortraitUpsideDown { get; set; }
@@ -249,30 +220,20 @@ namespace UnityEngine
 		{
 			s_Width = width;
 			s_Height = height;
-			fullScreen = fullscreen;
 		}
 	}
 
 	public static class SystemInfo
 	{
 		// The device's model; the environment variable UNITY_DEVICE_MODEL may name another.
-		public static string deviceModel { get; set; } = Environment.GetEnvironmentVariable("UNITY_DEVICE_MODEL") ?? "StandIn Phone";
-		public static string deviceName { get; set; } = "StandIn";
-		public static string deviceUniqueIdentifier { get; set; } = "00000000000000000000000000000000";
-		public static string graphicsDeviceName { get; set; } = "StandIn GPU";
-		public static string operatingSystem { get; set; } = "Android OS 9 / API-28";
-		public static int systemMemorySize { get; set; } = 4096;
-		public static int graphicsMemorySize { get; set; } = 1024;
-		public static int processorCount { get; set; } = 8;
+		public static string deviceModel { get; } = Environment.GetEnvironmentVariable("UNITY_DEVICE_MODEL") ?? "StandIn Phone";
+		public static string graphicsDeviceName { get; } = "StandIn GPU";
 	}
 
 	public static class QualitySettings
 	{
-		static int s_Level;
-		public static int vSyncCount { get; set; }
-		public static int GetQualityLevel() { return s_Level; }
-		public static void SetQualityLevel(int index) { s_Level = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
+		public static int vSyncCount { set { } }
+		public static void SetQualityLevel(int index) { }
 	}
 
 	// ---------------------------------------------------------------- JsonUtility
@@ -280,7 +241,6 @@ namespace UnityEngine
 	public static class JsonUtility
 	{
 		public static string ToJson(object obj) { return Serializer.ToJson(obj, false); }
-		public static string ToJson(object obj, bool prettyPrint) { return Serializer.ToJson(obj, prettyPrint); }
 
 		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
 
@@ -289,27 +249,16 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(json)) return null;
 			return Serializer.FromJson(json, type, null);
 		}
-
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-			Serializer.FromJson(json, objectToOverwrite.GetType(), objectToOverwrite);
-		}
 	}
 
 	// ---------------------------------------------------------------- Android bridge (no Java here)
 
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 
-		public void Call(string methodName, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
-		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return Blank<T>(); }
-		public T Get<T>(string fieldName) { return Blank<T>(); }
 		public T GetStatic<T>(string fieldName) { return Blank<T>(); }
-		public void Dispose() { }
 
 		static T Blank<T>()
 		{
@@ -335,19 +284,14 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
-		public AddComponentMenu(string menuName) { componentMenu = menuName; }
-		public AddComponentMenu(string menuName, int order) { componentMenu = menuName; componentOrder = order; }
-		public string componentMenu { get; private set; }
-		public int componentOrder { get; private set; }
+		public AddComponentMenu(string menuName) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -355,27 +299,22 @@ namespace UnityEngine
 
 	public sealed class HeaderAttribute : PropertyAttribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	public sealed class RangeAttribute : PropertyAttribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	public sealed class SpaceAttribute : PropertyAttribute
 	{
-		public readonly float height;
-		public SpaceAttribute() { height = 8f; }
-		public SpaceAttribute(float height) { this.height = height; }
+		public SpaceAttribute(float height) { }
 	}
 
 	public sealed class TooltipAttribute : PropertyAttribute
 	{
-		public readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+		public TooltipAttribute(string tooltip) { }
 	}
 }
 

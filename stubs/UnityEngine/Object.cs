@@ -35,8 +35,6 @@ namespace UnityEngine
 
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static implicit operator bool(Object o) { return !IsNull(o); }
-
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 
 		public override bool Equals(object other)
@@ -59,37 +57,17 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, null, false, null, null);
+			return (T)Cloner.Instantiate(original, null, false);
 		}
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, parent, false, null, null);
+			return (T)Cloner.Instantiate(original, parent, false);
 		}
 
 		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, null, true, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, parent, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Instantiate(original, null, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, false, null, null);
+			return (T)Cloner.Instantiate(original, parent, instantiateInWorldSpace);
 		}
 
 		// ---- Destroy ----
@@ -142,19 +120,6 @@ namespace UnityEngine
 					if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
 			}
 			return list.ToArray();
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return (T)FindObjectOfType(typeof(T));
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			Object[] all = FindObjectsOfType(typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
-			return result;
 		}
 	}
 }

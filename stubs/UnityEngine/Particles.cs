@@ -5,10 +5,6 @@ namespace UnityEngine
 	public enum ParticleSystemGradientMode
 	{
 		Color = 0,
-		Gradient = 1,
-		TwoColors = 2,
-		TwoGradients = 3,
-		RandomColor = 4,
 	}
 
 	public class ParticleSystem : Component
@@ -26,16 +22,12 @@ namespace UnityEngine
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 		public ShapeModule shape { get { return new ShapeModule(this); } }
 
-		public bool isPlaying { get { return m_Playing; } }
-
-		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
 			m_Playing = true;
 			if (withChildren) ForChildren(true);
 		}
 
-		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren)
 		{
 			m_Playing = false;
@@ -43,7 +35,6 @@ namespace UnityEngine
 		}
 
 		// Particles vanish at Stop, so a system is alive exactly while it plays.
-		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren)
 		{
 			if (m_Playing) return true;
@@ -67,8 +58,6 @@ namespace UnityEngine
 			public MinMaxCurve(float constant) { m_Constant = constant; }
 
 			public float constant { get { return m_Constant; } set { m_Constant = value; } }
-
-			public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
 		}
 
 		[System.Serializable]
@@ -79,10 +68,8 @@ namespace UnityEngine
 
 			public MinMaxGradient(Color color) { m_Mode = ParticleSystemGradientMode.Color; m_Color = color; }
 
-			public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
-			public Color color { get { return m_Color; } set { m_Color = value; } }
-
-			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
+			public ParticleSystemGradientMode mode { set { m_Mode = value; } }
+			public Color color { set { m_Color = value; } }
 		}
 
 		public struct MainModule
@@ -92,7 +79,6 @@ namespace UnityEngine
 
 			public MinMaxGradient startColor
 			{
-				get { return m_System.m_StartColor; }
 				set { m_System.m_StartColor = value; }
 			}
 		}
@@ -116,13 +102,11 @@ namespace UnityEngine
 
 			public Vector3 position
 			{
-				get { return m_System.m_ShapePosition; }
 				set { m_System.m_ShapePosition = value; }
 			}
 
 			public Vector3 scale
 			{
-				get { return m_System.m_ShapeScale; }
 				set { m_System.m_ShapeScale = value; }
 			}
 		}

@@ -8,45 +8,29 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
 		Escape = 27,
-		Space = 32,
 	}
 
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
 		Portrait = 1,
-		PortraitUpsideDown = 2,
 		LandscapeLeft = 3,
-		LandscapeRight = 4,
 		AutoRotation = 5,
 	}
 
 	public enum FontStyle
 	{
 		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3,
 	}
 
 	public enum MeshTopology
 	{
 		Triangles = 0,
-		Quads = 2,
-		Lines = 3,
-		LineStrip = 4,
-		Points = 5,
 	}
 
 	public class Camera : Behaviour
 	{
 		[SerializeField] private float m_OrthographicSize = 5f;
-		[SerializeField] private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		public Camera() { }
 
@@ -54,12 +38,6 @@ namespace UnityEngine
 		{
 			get { return m_OrthographicSize; }
 			set { m_OrthographicSize = value; }
-		}
-
-		public Color backgroundColor
-		{
-			get { return m_BackgroundColor; }
-			set { m_BackgroundColor = value; }
 		}
 
 		public int pixelWidth { get { return Math.Max(1, Screen.width); } }
@@ -88,11 +66,6 @@ namespace UnityEngine
 				position.z);
 			return transform.position + transform.rotation * local;
 		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
-		}
 	}
 
 	public static class GL
@@ -102,8 +75,8 @@ namespace UnityEngine
 
 	public static class Graphics
 	{
-		// Reported as the device's tier; the host may set it.
-		public static Rendering.GraphicsTier activeTier { get; set; } = Rendering.GraphicsTier.Tier3;
+		// Reported as the device's tier.
+		public static Rendering.GraphicsTier activeTier { get; } = Rendering.GraphicsTier.Tier3;
 	}
 
 	public class Shader : Object
@@ -115,7 +88,7 @@ namespace UnityEngine
 
 		public Shader() { }
 
-		public static int globalMaximumLOD { get; set; } = int.MaxValue;
+		public static int globalMaximumLOD { set { } }
 
 		// The same name always gives the same id.
 		public static int PropertyToID(string name)
@@ -145,16 +118,10 @@ namespace UnityEngine
 		public static void SetGlobalColor(string name, Color value) { s_GlobalColors[name] = value; }
 		public static void SetGlobalVector(string name, Vector4 value) { s_GlobalVectors[name] = value; }
 		public static void SetGlobalTexture(string name, Texture value) { s_GlobalTextures[name] = value; }
-
-		public static Color GetGlobalColor(string name) { Color c; s_GlobalColors.TryGetValue(name, out c); return c; }
-		public static Vector4 GetGlobalVector(string name) { Vector4 v; s_GlobalVectors.TryGetValue(name, out v); return v; }
-		public static Texture GetGlobalTexture(string name) { Texture t; s_GlobalTextures.TryGetValue(name, out t); return t; }
 	}
 
 	public class Material : Object
 	{
-		[SerializeField] private Color m_Color = Color.white;
-
 		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
@@ -166,26 +133,17 @@ namespace UnityEngine
 		{
 			if (ReferenceEquals(source, null)) return;
 			name = source.name;
-			m_Color = source.m_Color;
 			foreach (KeyValuePair<string, float> kv in source.m_Floats) m_Floats[kv.Key] = kv.Value;
 			foreach (KeyValuePair<string, Color> kv in source.m_Colors) m_Colors[kv.Key] = kv.Value;
 			foreach (KeyValuePair<string, Vector4> kv in source.m_Vectors) m_Vectors[kv.Key] = kv.Value;
 			foreach (KeyValuePair<string, Texture> kv in source.m_Textures) m_Textures[kv.Key] = kv.Value;
 		}
 
-		public Color color { get { return m_Color; } set { m_Color = value; } }
-
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 		public void SetFloat(int nameID, float value) { m_Floats[Shader.NameOfID(nameID) ?? ("#" + nameID)] = value; }
 		public void SetColor(string name, Color value) { m_Colors[name] = value; }
 		public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
 		public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
-
-		public float GetFloat(string name) { float f; m_Floats.TryGetValue(name, out f); return f; }
-		public float GetFloat(int nameID) { return GetFloat(Shader.NameOfID(nameID) ?? ("#" + nameID)); }
-		public Color GetColor(string name) { Color c; m_Colors.TryGetValue(name, out c); return c; }
-		public Vector4 GetVector(string name) { Vector4 v; m_Vectors.TryGetValue(name, out v); return v; }
-		public Texture GetTexture(string name) { Texture t; m_Textures.TryGetValue(name, out t); return t; }
 	}
 
 	public class Mesh : Object
@@ -196,12 +154,6 @@ namespace UnityEngine
 		MeshTopology m_Topology = MeshTopology.Triangles;
 
 		public Mesh() { }
-
-		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
-		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
-		public int[] triangles { get { return (int[])m_Indices.Clone(); } }
-		public MeshTopology topology { get { return m_Topology; } }
-		public int vertexCount { get { return m_Vertices.Length; } }
 
 		public void MarkDynamic() { }
 		public void RecalculateBounds() { }
@@ -233,8 +185,7 @@ namespace UnityEngine
 
 		public MeshFilter() { }
 
-		public Mesh mesh { get { return m_Mesh; } set { m_Mesh = value; } }
-		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
+		public Mesh mesh { set { m_Mesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -246,7 +197,7 @@ namespace UnityEngine
 
 		public Renderer() { }
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool enabled { set { m_Enabled = value; } }
 
 		// Never null: a renderer without one gets a blank material.
 		public Material material
@@ -259,9 +210,8 @@ namespace UnityEngine
 			set { m_Material = value; }
 		}
 
-		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
-		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
-		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+		public string sortingLayerName { set { m_SortingLayerName = value; } }
+		public int sortingOrder { set { m_SortingOrder = value; } }
 	}
 
 	public class MeshRenderer : Renderer
@@ -276,8 +226,8 @@ namespace UnityEngine
 
 		public Texture() { }
 
-		public virtual int width { get { return m_Width; } set { m_Width = value; } }
-		public virtual int height { get { return m_Height; } set { m_Height = value; } }
+		public virtual int width { get { return m_Width; } }
+		public virtual int height { get { return m_Height; } }
 	}
 
 	public class Texture2D : Texture
@@ -411,9 +361,6 @@ namespace UnityEngine
 				return m_Texture;
 			}
 		}
-		public Rect rect { get { return m_Rect; } }
-		public Vector2 pivot { get { return m_Pivot; } }
-		public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
@@ -448,7 +395,7 @@ namespace UnityEngine
 
 		public TextMesh() { }
 
-		public string text { get { return m_Text; } set { m_Text = value; } }
+		public string text { set { m_Text = value; } }
 	}
 }
 
@@ -457,7 +404,6 @@ namespace UnityEngine.Rendering
 	public enum GraphicsTier
 	{
 		Tier1 = 0,
-		Tier2 = 1,
 		Tier3 = 2,
 	}
 }

@@ -9,14 +9,12 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		static string s_Root;
 		static readonly Dictionary<string, List<Object>> s_Cache = new Dictionary<string, List<Object>>();
 		static readonly string[] s_TextExtensions = { ".json", ".txt", ".bytes" };
 
 		internal static string Root
 		{
-			get { return s_Root ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-			set { s_Root = value; ClearCache(); }
+			get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
 		}
 
 		internal static void ClearCache() { s_Cache.Clear(); }
@@ -139,8 +137,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			path = Normalize(path);
@@ -199,27 +195,8 @@ namespace UnityEngine.SceneManagement
 		Additive = 1
 	}
 
-	public struct Scene
-	{
-		internal string m_Name;
-		public string name { get { return m_Name; } }
-		public bool isLoaded { get { return m_Name != null; } }
-		public bool IsValid() { return m_Name != null; }
-	}
-
 	public static class SceneManager
 	{
-		static readonly List<string> s_Loaded = new List<string>();
-
-		internal static void ResetState() { s_Loaded.Clear(); }
-
-		public static int sceneCount { get { return s_Loaded.Count; } }
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene { m_Name = s_Loaded.Count > 0 ? s_Loaded[0] : null };
-		}
-
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -238,16 +215,12 @@ namespace UnityEngine.SceneManagement
 			{
 				foreach (GameObject root in new List<GameObject>(Runtime.s_Roots))
 					if (!root.m_DontDestroyOnLoad) Object.DestroyImmediate(root);
-				s_Loaded.Clear();
 			}
-			s_Loaded.Add(sceneName);
 			List<GameObject> roots = new List<GameObject>();
 			foreach (Transform child in template.m_Transform.m_Children) roots.Add(child.m_GameObject);
 			Cloner.InstantiateScene(roots);
 			Object.DestroyImmediate(template);
 		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{

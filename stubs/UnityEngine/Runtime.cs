@@ -18,7 +18,6 @@ namespace UnityEngine
 		{
 			Runtime.ResetAll();
 			Resources.ClearCache();
-			SceneManagement.SceneManager.ResetState();
 			Time.ResetState();
 			Input.ResetState();
 			PlayerPrefs.ResetCache();
@@ -31,13 +30,6 @@ namespace UnityEngine
 		public static void RunFrames(int n)
 		{
 			for (int i = 0; i < n; i++) Runtime.RunFrame();
-		}
-
-		/// <summary>The folder that Resources and SceneManager read (default: "Resources" beside the assembly).</summary>
-		public static string ResourcesRoot
-		{
-			get { return Resources.Root; }
-			set { Resources.Root = value; }
 		}
 
 		/// <summary>Pointer down (mouse button 0 and one touch) at a screen position, from the next frame.</summary>
@@ -97,8 +89,6 @@ namespace UnityEngine
 			if (index > s_Roots.Count) index = s_Roots.Count;
 			s_Roots.Insert(index, go);
 		}
-
-		internal static int RootIndex(GameObject go) { return s_Roots.IndexOf(go); }
 
 		internal static void OnParentChanged(GameObject go, bool wasActive)
 		{
@@ -365,7 +355,6 @@ namespace UnityEngine
 			}
 			Coroutine c = new Coroutine();
 			c.m_Owner = mb;
-			c.m_Root = routine;
 			c.m_Stack.Push(routine);
 			mb.m_Coroutines.Add(c);
 			s_Coroutines.Add(c);
@@ -581,7 +570,6 @@ namespace UnityEngine
 		internal enum WaitKind { NextFrame, Seconds, Realtime, EndOfFrame, Coroutine, Poll }
 
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Root;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal readonly List<Coroutine> m_Waiters = new List<Coroutine>();
 		internal bool m_Done;
@@ -618,16 +606,10 @@ namespace UnityEngine
 		bool m_IsDone;
 
 		public bool isDone { get { return m_IsDone; } }
-		public float progress { get { return m_IsDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-
-		public event Action<AsyncOperation> completed;
 
 		internal void Complete()
 		{
 			m_IsDone = true;
-			if (completed != null) completed(this);
 		}
 	}
 
@@ -663,16 +645,11 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return Engine.FrameStep * s_TimeScale; } }
 		public static float unscaledDeltaTime { get { return Engine.FrameStep; } }
-		public static float fixedDeltaTime { get { return 0.02f; } set { } }
 		public static float time { get { return (float)s_Time; } }
-		public static float unscaledTime { get { return (float)s_UnscaledTime; } }
 		public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
-		public static float timeSinceLevelLoad { get { return (float)s_Time; } }
-		public static int frameCount { get { return s_FrameCount; } }
 
 		public static float timeScale
 		{
-			get { return s_TimeScale; }
 			set { s_TimeScale = value < 0f ? 0f : value; }
 		}
 	}

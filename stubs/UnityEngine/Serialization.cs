@@ -865,7 +865,7 @@ namespace UnityEngine
 			public int GetHashCode(object o) { return RuntimeHelpers.GetHashCode(o); }
 		}
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original, Transform parent, bool worldSpace)
 		{
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject go = original as GameObject;
@@ -890,21 +890,11 @@ namespace UnityEngine
 			{
 				root.m_Transform.m_Parent = parent;
 				parent.m_Children.Add(root.m_Transform);
-				if (position.HasValue)
-				{
-					root.m_Transform.position = position.Value;
-					root.m_Transform.rotation = rotation.Value;
-				}
-				else if (worldSpace)
+				if (worldSpace)
 				{
 					root.m_Transform.position = worldPos;
 					root.m_Transform.rotation = worldRot;
 				}
-			}
-			else if (position.HasValue)
-			{
-				root.m_Transform.m_LocalPosition = position.Value;
-				root.m_Transform.m_LocalRotation = rotation.Value;
 			}
 			else if (go.m_Transform.m_Parent != null)
 			{

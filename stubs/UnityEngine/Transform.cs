@@ -1,7 +1,6 @@
 // Stands in for the Unity engine: Transform (hierarchy and local/world position, rotation, scale)
 // and RectTransform (anchors, pivot, size).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,12 +20,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return m_Parent; }
-			set { SetParent(value, true); }
-		}
-
-		public Transform root
-		{
-			get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; }
 		}
 
 		public int childCount { get { return m_Children.Count; } }
@@ -77,8 +70,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Transform FindChild(string n) { return Find(n); }
-
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public void SetAsLastSibling() { if (m_Parent != null) SetSiblingIndex(m_Parent.m_Children.Count - 1); }
@@ -93,31 +84,11 @@ namespace UnityEngine
 			list.Insert(index, this);
 		}
 
-		public int GetSiblingIndex()
-		{
-			return m_Parent == null ? Runtime.RootIndex(m_GameObject) : m_Parent.m_Children.IndexOf(this);
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent)
-				if (ReferenceEquals(t, p)) return true;
-			return false;
-		}
-
-		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-
 		// ---- local values ----
 
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = TMath.Normalize(value); } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
-		}
 
 		// ---- world values ----
 
@@ -135,7 +106,6 @@ namespace UnityEngine
 
 		public Vector3 eulerAngles
 		{
-			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
 		}
 
@@ -149,10 +119,6 @@ namespace UnityEngine
 				return s;
 			}
 		}
-
-		public Vector3 right { get { return TMath.Rotate(rotation, new Vector3(1f, 0f, 0f)); } }
-		public Vector3 up { get { return TMath.Rotate(rotation, new Vector3(0f, 1f, 0f)); } }
-		public Vector3 forward { get { return TMath.Rotate(rotation, new Vector3(0f, 0f, 1f)); } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -170,10 +136,6 @@ namespace UnityEngine
 			return new Vector3(TMath.Div(r.x, m_LocalScale.x), TMath.Div(r.y, m_LocalScale.y), TMath.Div(r.z, m_LocalScale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 d) { return TMath.Rotate(rotation, d); }
-
-		public Vector3 InverseTransformDirection(Vector3 d) { return TMath.Rotate(TMath.Inverse(rotation), d); }
-
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion q = TMath.AngleAxis(angle, axis);
@@ -181,16 +143,6 @@ namespace UnityEngine
 			Vector3 d = TMath.Rotate(q, new Vector3(pos.x - point.x, pos.y - point.y, pos.z - point.z));
 			position = new Vector3(point.x + d.x, point.y + d.y, point.z + d.z);
 			rotation = TMath.Mul(q, rotation);
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			m_LocalRotation = TMath.Normalize(TMath.Mul(m_LocalRotation, Quaternion.Euler(eulers)));
-		}
-
-		public void Translate(Vector3 d)
-		{
-			position = TMath.Add(position, TransformDirection(d));
 		}
 	}
 
@@ -202,11 +154,6 @@ namespace UnityEngine
 		internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
 
 		internal RectTransform() { }
-
-		public Vector2 anchorMin { get { return m_AnchorMin; } set { Vector2 a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; } }
-		public Vector2 anchorMax { get { return m_AnchorMax; } set { Vector2 a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
-		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 
 		// Parent rect in the parent's local space: x, y (lower-left corner) and size.
 		void ParentRect(out float px, out float py, out float pw, out float ph)
@@ -245,25 +192,6 @@ namespace UnityEngine
 			set { float ax, ay; AnchorReference(out ax, out ay); m_LocalPosition = new Vector3(value.x + ax, value.y + ay, m_LocalPosition.z); }
 		}
 
-		public Vector3 anchoredPosition3D
-		{
-			get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, m_LocalPosition.z); }
-			set { anchoredPosition = new Vector2(value.x, value.y); m_LocalPosition = new Vector3(m_LocalPosition.x, m_LocalPosition.y, value.z); }
-		}
-
-		public Vector2 offsetMin
-		{
-			get { Vector2 a = anchoredPosition; return new Vector2(a.x - m_SizeDelta.x * m_Pivot.x, a.y - m_SizeDelta.y * m_Pivot.y); }
-			set
-			{
-				Vector2 cur = offsetMin;
-				float dx = value.x - cur.x, dy = value.y - cur.y;
-				Vector2 a = anchoredPosition;
-				m_SizeDelta = new Vector2(m_SizeDelta.x - dx, m_SizeDelta.y - dy);
-				anchoredPosition = new Vector2(a.x + dx * (1f - m_Pivot.x), a.y + dy * (1f - m_Pivot.y));
-			}
-		}
-
 		public Vector2 offsetMax
 		{
 			get { Vector2 a = anchoredPosition; return new Vector2(a.x + m_SizeDelta.x * (1f - m_Pivot.x), a.y + m_SizeDelta.y * (1f - m_Pivot.y)); }
@@ -276,19 +204,10 @@ namespace UnityEngine
 				anchoredPosition = new Vector2(a.x + dx * m_Pivot.x, a.y + dy * m_Pivot.y);
 			}
 		}
-
-		public void SetSizeWithCurrentAnchors(int axis, float size)
-		{
-			float x, y, w, h;
-			RectValues(out x, out y, out w, out h);
-			if (axis == 0) m_SizeDelta = new Vector2(m_SizeDelta.x + size - w, m_SizeDelta.y);
-			else m_SizeDelta = new Vector2(m_SizeDelta.x, m_SizeDelta.y + size - h);
-		}
 	}
 
 	public class UnityException : Exception
 	{
-		public UnityException() { }
 		public UnityException(string message) : base(message) { }
 	}
 
@@ -340,8 +259,6 @@ namespace UnityEngine
 			float s = (float)Math.Sin(half) / len;
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
 		}
-
-		internal static Vector3 Add(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 
 		internal static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 	}

@@ -2,7 +2,6 @@
 // scroll views, input fields) and RectTransformUtility. Nothing is drawn; each component keeps
 // what is set on it. Text measures itself with a fixed width per character.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -10,18 +9,10 @@ namespace UnityEngine.UI
 {
 	public class VertexHelper
 	{
-		readonly List<Vector3> m_Positions = new List<Vector3>();
-		readonly List<int> m_Indices = new List<int>();
-
 		public VertexHelper() { }
 
-		public int currentVertCount { get { return m_Positions.Count; } }
-
-		public void Clear()
-		{
-			m_Positions.Clear();
-			m_Indices.Clear();
-		}
+		// No vertices are kept, so there is nothing to clear.
+		public void Clear() { }
 	}
 
 	public class Graphic : UIBehaviour
@@ -33,17 +24,11 @@ namespace UnityEngine.UI
 		public Graphic() { }
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; SetVerticesDirty(); } }
-		public virtual Material material { get { return m_Material; } set { m_Material = value; SetMaterialDirty(); } }
-		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+		public virtual Material material { set { m_Material = value; SetMaterialDirty(); } }
+		public virtual bool raycastTarget { set { m_RaycastTarget = value; } }
 
 		// A UI object's transform is its RectTransform.
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-		public virtual void SetAllDirty()
-		{
-			SetMaterialDirty();
-			SetVerticesDirty();
-		}
 
 		// Nothing is drawn, so no mesh is rebuilt.
 		public virtual void SetVerticesDirty() { }
@@ -63,20 +48,18 @@ namespace UnityEngine.UI
 
 		public Image() { }
 
-		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+		public Sprite sprite { set { m_Sprite = value; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-		public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
+		public bool preserveAspect { set { m_PreserveAspect = value; } }
 	}
 
 	public class RawImage : Graphic
 	{
 		[SerializeField] private Texture m_Texture;
-		[SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
 		public RawImage() { }
 
-		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-		public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
+		public Texture texture { set { m_Texture = value; } }
 	}
 
 	public class Text : Graphic
@@ -101,9 +84,9 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public Font font { get { return m_Font; } set { m_Font = value; } }
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-		public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; } }
+		public Font font { set { m_Font = value; } }
+		public int fontSize { set { m_FontSize = value; } }
+		public FontStyle fontStyle { set { m_FontStyle = value; } }
 
 		// Width of the longest line at half the font size per character.
 		public virtual float preferredWidth
@@ -117,15 +100,6 @@ namespace UnityEngine.UI
 				return longest * m_FontSize * 0.5f;
 			}
 		}
-
-		public virtual float preferredHeight
-		{
-			get
-			{
-				if (string.IsNullOrEmpty(m_Text)) return 0f;
-				return m_Text.Split('\n').Length * m_FontSize;
-			}
-		}
 	}
 
 	// Text effects: an outline (stroke) or a drop shadow; kept, not drawn.
@@ -136,8 +110,8 @@ namespace UnityEngine.UI
 
 		public Shadow() { }
 
-		public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
-		public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
+		public Color effectColor { set { m_EffectColor = value; } }
+		public Vector2 effectDistance { set { m_EffectDistance = value; } }
 	}
 
 	public class Outline : Shadow
@@ -155,8 +129,6 @@ namespace UnityEngine.UI
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-
 		// The target graphic as an Image, else the Image on the same object.
 		public Image image
 		{
@@ -166,7 +138,6 @@ namespace UnityEngine.UI
 				if (img != null) return img;
 				return GetComponent<Image>();
 			}
-			set { m_TargetGraphic = value; }
 		}
 
 		protected override void Awake()
@@ -192,7 +163,6 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick
 		{
 			get { return m_OnClick ?? (m_OnClick = new ButtonClickedEvent()); }
-			set { m_OnClick = value; }
 		}
 	}
 
@@ -212,7 +182,6 @@ namespace UnityEngine.UI
 		public ToggleEvent onValueChanged
 		{
 			get { return m_OnValueChanged ?? (m_OnValueChanged = new ToggleEvent()); }
-			set { m_OnValueChanged = value; }
 		}
 
 		// A change of value raises onValueChanged with the new value.
@@ -234,7 +203,7 @@ namespace UnityEngine.UI
 
 		public Scrollbar() { }
 
-		public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
+		public float value { set { m_Value = Mathf.Clamp01(value); } }
 	}
 
 	public class InputField : Selectable
@@ -243,16 +212,17 @@ namespace UnityEngine.UI
 
 		public InputField() { }
 
-		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+		public string text { get { return m_Text; } }
 	}
 
 	public class ScrollRect : UIBehaviour
 	{
-		[SerializeField] private RectTransform m_Content;
+		// Set from the data.
+		[SerializeField] private RectTransform m_Content = null;
 
 		public ScrollRect() { }
 
-		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+		public RectTransform content { get { return m_Content; } }
 	}
 }
 

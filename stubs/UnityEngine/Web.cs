@@ -25,7 +25,6 @@ namespace UnityEngine
 			Task.Run(Load);
 		}
 
-		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_Done; } }
 
 		// Null when the load succeeded.
@@ -86,16 +85,6 @@ namespace UnityEngine
 		public WWWForm() { }
 
 		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		// The fields in the order added.
-		public IReadOnlyList<KeyValuePair<string, string>> fields { get { return m_Fields; } }
-
-		public Dictionary<string, string> headers
-		{
-			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-		}
 
 		// The body of an application/x-www-form-urlencoded post.
 		public byte[] data
