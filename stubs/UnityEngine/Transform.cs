@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal Transform m_Parent;
 		internal readonly List<Transform> m_Children = new List<Transform>();
 		internal Vector3 m_LocalPosition = new Vector3(0f, 0f, 0f);
-		internal Quaternion m_LocalRotation = TMath.Identity;
+		internal Quaternion m_LocalRotation = Quaternion.identity;
 		internal Vector3 m_LocalScale = new Vector3(1f, 1f, 1f);
 
 		internal Transform() { }
@@ -100,8 +100,8 @@ namespace UnityEngine
 
 		public Quaternion rotation
 		{
-			get { return m_Parent == null ? m_LocalRotation : TMath.Mul(m_Parent.rotation, m_LocalRotation); }
-			set { m_LocalRotation = TMath.Normalize(m_Parent == null ? value : TMath.Mul(TMath.Inverse(m_Parent.rotation), value)); }
+			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+			set { m_LocalRotation = TMath.Normalize(m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value); }
 		}
 
 		public Vector3 eulerAngles
@@ -123,7 +123,7 @@ namespace UnityEngine
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 s = new Vector3(p.x * m_LocalScale.x, p.y * m_LocalScale.y, p.z * m_LocalScale.z);
-			Vector3 r = TMath.Rotate(m_LocalRotation, s);
+			Vector3 r = m_LocalRotation * s;
 			Vector3 inParent = new Vector3(r.x + m_LocalPosition.x, r.y + m_LocalPosition.y, r.z + m_LocalPosition.z);
 			return m_Parent == null ? inParent : m_Parent.TransformPoint(inParent);
 		}
@@ -132,17 +132,17 @@ namespace UnityEngine
 		{
 			Vector3 q = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
 			Vector3 d = new Vector3(q.x - m_LocalPosition.x, q.y - m_LocalPosition.y, q.z - m_LocalPosition.z);
-			Vector3 r = TMath.Rotate(TMath.Inverse(m_LocalRotation), d);
+			Vector3 r = Quaternion.Inverse(m_LocalRotation) * d;
 			return new Vector3(TMath.Div(r.x, m_LocalScale.x), TMath.Div(r.y, m_LocalScale.y), TMath.Div(r.z, m_LocalScale.z));
 		}
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
-			Quaternion q = TMath.AngleAxis(angle, axis);
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			Vector3 pos = position;
-			Vector3 d = TMath.Rotate(q, new Vector3(pos.x - point.x, pos.y - point.y, pos.z - point.z));
+			Vector3 d = q * new Vector3(pos.x - point.x, pos.y - point.y, pos.z - point.z);
 			position = new Vector3(point.x + d.x, point.y + d.y, point.z + d.z);
-			rotation = TMath.Mul(q, rotation);
+			rotation = q * rotation;
 		}
 	}
 
@@ -214,50 +214,11 @@ namespace UnityEngine
 	// Quaternion and vector arithmetic used by Transform, on the x, y, z, w fields.
 	internal static class TMath
 	{
-		internal static Quaternion Identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-		internal static Quaternion Mul(Quaternion a, Quaternion b)
-		{
-			return new Quaternion(
-				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		}
-
-		internal static Quaternion Inverse(Quaternion q)
-		{
-			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-			if (n <= 0f) return Identity;
-			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
-		}
-
 		internal static Quaternion Normalize(Quaternion q)
 		{
 			float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-			if (n < 1e-12f) return Identity;
+			if (n < 1e-12f) return Quaternion.identity;
 			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
-		}
-
-		internal static Vector3 Rotate(Quaternion q, Vector3 v)
-		{
-			// v' = v + 2w(u x v) + 2u x (u x v), u = (x, y, z)
-			float tx = 2f * (q.y * v.z - q.z * v.y);
-			float ty = 2f * (q.z * v.x - q.x * v.z);
-			float tz = 2f * (q.x * v.y - q.y * v.x);
-			return new Vector3(
-				v.x + q.w * tx + (q.y * tz - q.z * ty),
-				v.y + q.w * ty + (q.z * tx - q.x * tz),
-				v.z + q.w * tz + (q.x * ty - q.y * tx));
-		}
-
-		internal static Quaternion AngleAxis(float degrees, Vector3 axis)
-		{
-			float len = (float)Math.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);
-			if (len < 1e-12f) return Identity;
-			double half = degrees * Math.PI / 360.0;
-			float s = (float)Math.Sin(half) / len;
-			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
 		}
 
 		internal static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
