@@ -717,8 +717,6 @@ namespace LoopFramework
 		//
 		//Call it from each Game.Awake(). Starts OnlineLibs, including IAP, LB, PN, CRM...
 		//
-		private static OnlineLibs.Gaia.CallbackDelegate_GetConfig s_cbGetCrmConfig;
-
 		public void Start()
 		{
 			Utility.Log("[LoopFramework.LoopWrapper] Start");
@@ -737,8 +735,6 @@ namespace LoopFramework
 			OnlineLibs.OnlineLibsCBridge.RegisterGaiaInitCallback(cbGaiaInit);
 
 			OnlineLibs.Gaia.CallbackDelegate_GetConfig cbGetCrmConfig = GetConfigCallback;
-			// kept in a static field: a function pointer does not keep its delegate alive
-			s_cbGetCrmConfig = cbGetCrmConfig;
 			IntPtr funcPtr = Marshal.GetFunctionPointerForDelegate(cbGetCrmConfig);
 			OnlineLibs.Gaia.TELTENO_RegisterGetCrmConfigCallback(funcPtr);
 
