@@ -63,6 +63,14 @@ static class Program
 				case "screen":
 					PrintScreen();
 					break;
+				case "background":
+					Engine.SetApplicationPause(true);
+					Engine.RunFrames(1);
+					break;
+				case "foreground":
+					Engine.SetApplicationPause(false);
+					Engine.RunFrames(1);
+					break;
 				case "back":
 					// the phone's back key
 					Engine.PressKey(KeyCode.Escape);

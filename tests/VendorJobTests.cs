@@ -62,11 +62,11 @@ namespace Tests
 				"click OnOptionPressed", "wait 1", "click OnBackPressed", "wait 1",
 				"click OnShopPressed", "wait 1", "click OnBackPressed", "wait 1",
 				"click OnPlayGamePressed", "wait 4", "click AdsRevive", "click AdsRevive", "wait 14",
-				"click OnBackPressed", "wait 2"));
+				"click OnBackPressed", "wait 2", "background", "foreground", "wait 1"));
 
 			Assert.Contains("button AdsRevive is not interactable", game.Output);
 			Assert.Single(game.VendorLog.Split('\n'), l => l.StartsWith("ADS ShowIncentivized enter_section_revive_once"));
-			foreach (string placement in new[] { "launch_start", "exit_section_results", "enter_section_results",
+			foreach (string placement in new[] { "launch_start", "launch_resume", "exit_section_results", "enter_section_results",
 				"exit_section_options", "exit_section_store_flowers_themes" })
 				Assert.Contains("POINTCUT " + placement + "\n", game.VendorLog);
 			// Banner placements show a banner; rewarded ones ask whether a video is there.
