@@ -135,9 +135,11 @@ static class Program
 					Console.WriteLine("scroll " + scroll.gameObject.name + " " + Math.Round(scroll.content.offsetMax.y).ToString(CultureInfo.InvariantCulture));
 			}
 		}
-		// the clips that sound: sources playing, not muted, with some volume (the mixer is not applied)
+		// the clips that sound: sources playing, not muted, with some volume, in a group the mixer does not silence
 		Console.WriteLine("sound" + string.Concat(Engine.RootObjects.SelectMany(root => root.GetComponentsInChildren<AudioSource>(false))
-			.Where(a => a.isPlaying && !a.mute && a.volume > 0f).Select(a => " " + a.clip.name)));
+			.Where(a => a.isPlaying && !a.mute && a.volume > 0f)
+			.Where(a => a.outputAudioMixerGroup == null || a.outputAudioMixerGroup.audioMixer == null || !a.outputAudioMixerGroup.audioMixer.Silences(a.outputAudioMixerGroup))
+			.Select(a => " " + a.clip.name)));
 		if (UIManager.Instance != null)
 			Console.WriteLine("menu " + UIManager.Instance.GetTopMenuType() + (UIManager.Instance.GetTopMenu() is PopupScene ? " " + UIManager.Instance.GetTopPopupType() : ""));
 		if (ProfileMgr.Instance == null)

@@ -63,16 +63,19 @@ namespace Tests
 		{
 			GameSession game = new GameSession();
 
+			// Music off, then on again before the run.
 			game.Run(Then(ThroughTutorials,
 				"screen",
-				"click OnOptionPressed", "wait 1", "click OnMusicChange", "click OnBackPressed", "wait 2", "screen",
+				"click OnOptionPressed", "wait 1", "click OnMusicChange", "wait 1", "screen",
+				"click OnMusicChange", "click OnBackPressed", "wait 2",
 				"click OnPlayGamePressed", "wait 2", "screen", "wait 1", "screen"));
 
 			string[][] sounds = game.All("sound").Select(l => l.Split(' ')).ToArray();
 			Assert.Subset(sounds[0].ToHashSet(), new[] { "layer_menu", "music_menu" }.ToHashSet());
 			Assert.DoesNotContain("layer_ingame", sounds[0]);
-			Assert.Contains("layer_menu", sounds[1]);
+			Assert.DoesNotContain("layer_menu", sounds[1]);
 			Assert.DoesNotContain("music_menu", sounds[1]);
+			Assert.Contains("amb_menu", sounds[1]);
 			Assert.Subset(sounds[2].ToHashSet(), new[] { "layer_ingame", "trunk_grow_loop" }.ToHashSet());
 			// The water runs past the untapped trunk: the run is lost.
 			Assert.Contains("lose", sounds[3]);

@@ -58,7 +58,7 @@ namespace UnityEngine
 		public float spatialBlend { set { m_SpatialBlend = Mathf.Clamp01(value); } }
 		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 		public bool loop { set { m_Loop = value; } }
-		public AudioMixerGroup outputAudioMixerGroup { set { m_OutputAudioMixerGroup = value; } }
+		public AudioMixerGroup outputAudioMixerGroup { get { return m_OutputAudioMixerGroup; } set { m_OutputAudioMixerGroup = value; } }
 
 		// Seconds of the clip played since Play.
 		public float time
@@ -122,7 +122,12 @@ namespace UnityEngine.Audio
 {
 	public class AudioMixerGroup : Object
 	{
+		[NonSerialized] internal AudioMixer m_Mixer;
+		[NonSerialized] internal string m_Path;
+
 		public AudioMixerGroup() { }
+
+		public AudioMixer audioMixer { get { return m_Mixer; } }
 	}
 
 	public class AudioMixer : Object
@@ -130,6 +135,8 @@ namespace UnityEngine.Audio
 		// The mixer's groups as name paths, e.g. "Master", "Master/Music", "Master/SFX"; data may set it.
 		// A blank mixer (no paths) answers every query with one group named after the query.
 		public string[] groupPaths = new string[0];
+		// The group volume each exposed parameter drives, as "Parameter=group path"; data may set it.
+		public string[] exposedVolumes = new string[0];
 
 		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		readonly Dictionary<string, AudioMixerGroup> m_Groups = new Dictionary<string, AudioMixerGroup>();
@@ -140,6 +147,21 @@ namespace UnityEngine.Audio
 		{
 			m_Floats[name] = value;
 			return true;
+		}
+
+		// Whether the mixer silences the group: an exposed volume of the group, or of a group above
+		// it, is at the floor of -80 dB.
+		public bool Silences(AudioMixerGroup group)
+		{
+			foreach (string exposed in exposedVolumes)
+			{
+				string[] parts = exposed.Split('=');
+				float value;
+				if (m_Floats.TryGetValue(parts[0], out value) && value <= -80f
+					&& (group.m_Path == parts[1] || group.m_Path.StartsWith(parts[1] + "/")))
+					return true;
+			}
+			return false;
 		}
 
 		// Groups whose path is subPath, ends with "/subPath", or lies under "subPath/".
@@ -165,6 +187,8 @@ namespace UnityEngine.Audio
 			if (!m_Groups.TryGetValue(path, out g))
 			{
 				g = new AudioMixerGroup();
+				g.m_Mixer = this;
+				g.m_Path = path;
 				int slash = path.LastIndexOf('/');
 				g.name = slash >= 0 ? path.Substring(slash + 1) : path;
 				m_Groups[path] = g;

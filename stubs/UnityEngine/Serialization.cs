@@ -646,6 +646,13 @@ namespace UnityEngine
 					return null;
 				}
 				if (s.Length == 0) return null;
+				// a mixer group is named by its mixer and its path in it: "Audios/Mixer:Master/Music"
+				if (t == typeof(Audio.AudioMixerGroup) && s.Contains(":"))
+				{
+					string[] parts = s.Split(':');
+					Audio.AudioMixer mixer = (Audio.AudioMixer)Resources.Load(parts[0], typeof(Audio.AudioMixer));
+					return mixer == null ? null : mixer.FindMatchingGroups(parts[1])[0];
+				}
 				Object o = Resources.Load(s, t);
 				if (o == null) Debug.WarnData("reference to '" + s + "' (" + t.Name + ") not found");
 				return o;
