@@ -103,7 +103,7 @@ namespace Tests
 			Assert.Equal(100, Number(screens[3], "gold") - Number(screens[1], "gold"));
 			Assert.DoesNotContain("button Ads_MainMenu", screens[3]);
 			Assert.Contains("button Ads_MainMenu", screens[4]);
-			Assert.Single(session.VendorLog.Split('\n').Where(l => l.StartsWith("ADS ShowIncentivized enter_section_time_limited_offer")));
+			Assert.Single(session.VendorLog.Split('\n'), l => l.StartsWith("ADS ShowIncentivized enter_section_time_limited_offer"));
 		}
 
 		[Fact]
