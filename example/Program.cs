@@ -93,14 +93,20 @@ static class Program
 		server.Stop();
 	}
 
-	/// <summary>Clicks the Button, or flips the Toggle, on the active object of that name ("NAME N": the Nth of them, from 1).</summary>
+	/// <summary>
+	/// Clicks the Button, or flips the Toggle, on the active object of that name ("NAME N": the Nth
+	/// of them, from 1). The active input blocker covers the menus under the one it is in.
+	/// </summary>
 	static void Click(string argument)
 	{
 		string[] words = argument.Split(' ');
 		int index = words.Length > 1 ? int.Parse(words[1]) - 1 : 0;
+		Transform blocker = UIManager.Instance != null ? UIManager.Instance.inputBlocker : null;
+		MenuScene front = blocker != null && blocker.gameObject.activeInHierarchy ? blocker.GetComponentInParent<MenuScene>() : null;
 		Selectable target = Engine.RootObjects
 			.SelectMany(root => root.GetComponentsInChildren<Selectable>(false))
 			.Where(s => s.gameObject.name == words[0] && (s is Button || s is Toggle))
+			.Where(s => front == null || s.GetComponentInParent<MenuScene>() == null || s.GetComponentInParent<MenuScene>() == front)
 			.Skip(index).FirstOrDefault();
 		if (target == null)
 			Console.WriteLine("no active button " + argument);

@@ -2,8 +2,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Pushed by Game.ReviveResult after a revive: counts 3, 2, 1, then resumes the paused run and
-/// closes itself.
+/// Pushed by Game.ReviveResult after a revive: counts 3, 2, 1 while the run stays paused, then
+/// resumes it and closes itself.
 /// </summary>
 class CountDownPopup : PopupScene
 {
@@ -32,7 +32,12 @@ class CountDownPopup : PopupScene
         for (int i = COUNT_FROM; i > 0; i--)
         {
             countDownHandle.TriggerNumber(i);
-            yield return new WaitForSecondsRealtime(1f);
+            // The run is held while the count runs, also when a closing video resumes it.
+            for (float shown = 0f; shown < 1f; shown += Time.unscaledDeltaTime)
+            {
+                Game.Instance.PauseGame();
+                yield return null;
+            }
         }
 
         Game.Instance.ResumeGame();

@@ -46,7 +46,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
         // service reports connected.
         if (resultCode == LoopWrapper.SocialResultCode.SUCCESSFUL && connected)
         {
-            AchievementMgr.Instance.SyncAllAchievement();
+            ProfileMgr.Instance.Achievement.SyncAllAchievement();
             TrackingMgr.Instance.SendInventoryStatus(TrackingEvents.TRACKING_INVENTORY_TRIGGER.TRACKING_INVENTORY_TRIGGER_CONNECT_TO_SNS);
             trackingConnectionState = TrackingEvents.TRACKING_CONNECTION_STATE.TRACKING_CONNECTION_STATE_SUCCESSFUL;
         }

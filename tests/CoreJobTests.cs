@@ -100,22 +100,24 @@ namespace Tests
 			game.Run(ThroughTutorials);
 			game.WriteCampaign(AdsOn);
 
-			// The video, then the count; a tap right after the count goes on with the run. A replay's
-			// offer is declined.
+			// The video, then the count, which holds the run; then the run goes on. A replay's offer
+			// is declined.
 			game.Run("wait 2", "click OnPlayGamePressed", "wait 3", "screen", "click AdsRevive", "wait 5.5", "screen",
-				"frames 156", "tap", "wait 1", "screen",
+				"wait 1.5", "screen", "wait 2", "screen",
 				"wait 8", "click OnReplayPressed", "wait 4", "screen", "click OnSkipPressed", "wait 1", "screen");
 
 			string[] screens = game.Screens();
 			Assert.Contains("button AdsRevive", screens[0]);
 			Assert.Contains("ADS Reward enter_section_revive_once", game.VendorLog);
 			Assert.Contains("menu POPUP POPUP_COUNT_DOWN", screens[1]);
-			Assert.Contains("menu NONE", screens[2]);
-			Assert.True(Number(screens[2], "gold") > Number(screens[1], "gold"));
-			Assert.Contains("button AdsRevive", screens[3]);
-			Assert.Contains("menu MENU_ENDSCREEN", screens[4]);
-			Assert.Contains("button OnReplayPressed", screens[4]);
-			Assert.DoesNotContain("button AdsRevive", screens[4]);
+			Assert.Contains("menu POPUP POPUP_COUNT_DOWN", screens[2]);
+			Assert.Equal(Number(screens[1], "score"), Number(screens[2], "score"));
+			Assert.Contains("menu NONE", screens[3]);
+			Assert.True(Number(screens[3], "score") > Number(screens[2], "score"));
+			Assert.Contains("button AdsRevive", screens[4]);
+			Assert.Contains("menu MENU_ENDSCREEN", screens[5]);
+			Assert.Contains("button OnReplayPressed", screens[5]);
+			Assert.DoesNotContain("button AdsRevive", screens[5]);
 		}
 
 		[Fact]

@@ -13,15 +13,20 @@ namespace Tests
 	public class FeatureJobTests
 	{
 		[Fact]
-		public void Achievement_ReachedWhileSignedIn_IsSentToTheSignInStandIn()
+		public void Achievement_ReachedWhileSignedIn_IsSent_AndOneReachedBefore_AtTheNextStartsSignIn()
 		{
 			GameSession game = new GameSession();
 
-			// The free chest's record reaches its target once the chest is claimed, after its cooldown.
+			// The first run's record is reached before signing in; the free chest's once the chest
+			// is claimed, after its cooldown, signed in.
 			game.Run(Then(ThroughTutorials, "click OnGoogleLoginPressed", "wait 1", "clock 0.1", "wait 35", "click OnClaimPressed", "wait 2"));
-
 			Assert.Contains("SOCIAL Achievement ach_claim_chest_1 100", game.VendorLog);
-			Assert.Contains("achievement\tach_claim_chest_1\t100", File.ReadAllText(Path.Combine(game.DataFolder, "onlinelibs_social.txt")));
+			Assert.DoesNotContain("SOCIAL Achievement ach_first_run", game.VendorLog);
+
+			// The next start signs the player in again by itself, and what was reached is sent.
+			game.Run("wait 5", "screen");
+			Assert.Contains("SOCIAL Achievement ach_first_run 100", game.VendorLog);
+			Assert.Contains("button OnAchievementPressed", game.Output);
 		}
 
 		[Fact]

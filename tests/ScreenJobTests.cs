@@ -58,18 +58,21 @@ namespace Tests
 				db["GachaTutorial"][0]["Rarity"] = "RARE";
 			});
 			game.Run(Then(ThroughTutorials, "click OnShopPressed", "wait 1", "screen",
-				"click OnToggleSelection 1",
-				"click OnThemeButtonPressed", "screen", "click OnToggleSelection 1", "screen", "wait 1", "screen",
-				"click OnBackPressed", "wait 1"));
+				"click OnToggleSelection 1", "click OnToggleSelection 2",
+				"click OnThemeButtonPressed", "screen", "click OnToggleSelection 1", "screen", "wait 1",
+				"click OnToggleSelection 1", "screen", "click OnBackPressed", "wait 1"));
 			Assert.Contains("text ProcessText: 1 / 6", game.Output);
-			// The only flower cannot be deselected.
+			// The only flower cannot be deselected, nor can a flower not won be picked.
 			Assert.Contains("button OnToggleSelection 1 is not interactable", game.Output);
+			Assert.Contains("button OnToggleSelection 2 is not interactable", game.Output);
 			Assert.Contains("text ProcessText: 2 / 2", game.Output);
 			Assert.Contains("text Name: City", game.Output);
 			// The loading popup stays until ThemeMgr has applied the theme.
 			string[] menus = game.All("menu");
 			Assert.Equal("POPUP POPUP_LOADING", menus[2]);
 			Assert.DoesNotContain("POPUP", menus[3]);
+			// The themes are a radio group: City picked turns Canyon off, and stays on when clicked again.
+			Assert.Equal(new[] { "on", "off" }, game.Screens()[3].Split('\n').Where(l => l.StartsWith("toggle ")).Select(l => l.Split(' ')[2]));
 			Assert.Contains("\"selectedTheme\":\"theme1_canyon\"", game.Save);
 
 			game.Run(Then(ClaimDailyReward, "click OnShopPressed", "wait 1", "click OnThemeButtonPressed", "screen"));

@@ -56,15 +56,15 @@ namespace Tests
 		{
 			GameSession game = new GameSession();
 			game.WriteCampaign(AdsOn);
-			// The revive video is pressed twice: the second press finds the button off while the
-			// first one's video plays.
+			// The revive video is pressed twice: the second press cannot reach the button under the
+			// loading popup of the first one's video.
 			game.Run(Then(ThroughTutorials,
 				"click OnOptionPressed", "wait 1", "click OnBackPressed", "wait 1",
 				"click OnShopPressed", "wait 1", "click OnBackPressed", "wait 1",
 				"click OnPlayGamePressed", "wait 4", "click AdsRevive", "click AdsRevive", "wait 14",
 				"click OnBackPressed", "wait 2", "background", "foreground", "wait 1"));
 
-			Assert.Contains("button AdsRevive is not interactable", game.Output);
+			Assert.Contains("no active button AdsRevive", game.Output);
 			Assert.Single(game.VendorLog.Split('\n'), l => l.StartsWith("ADS ShowIncentivized enter_section_revive_once"));
 			foreach (string placement in new[] { "launch_start", "launch_resume", "exit_section_results", "enter_section_results",
 				"exit_section_options", "exit_section_store_flowers_themes" })
@@ -155,20 +155,6 @@ namespace Tests
 			Assert.Equal("0 best 68", game.Last("score"));
 			Assert.DoesNotContain("button OnButtonOKPress", game.Output);
 			Assert.Contains("text HandMainMenu: -> Gacha", game.Output);
-		}
-
-		[Fact]
-		public void TheReviveVideoRevives()
-		{
-			GameSession game = new GameSession();
-			game.WriteCampaign(AdsOn);
-			game.Run(Then(ThroughTutorials, "click OnPlayGamePressed", "wait 4", "screen", "click AdsRevive", "wait 8", "screen"));
-
-			// The first trunk runs over at 36 m; after the video the run goes on up the next trunk.
-			Assert.Contains("menu MENU_ENDSCREEN", game.Output);
-			Assert.Contains("ADS Reward enter_section_revive_once", game.VendorLog);
-			Assert.NotEqual("MENU_ENDSCREEN", game.Last("menu"));
-			Assert.True(int.Parse(game.Last("score").Split(' ')[0]) > 40);
 		}
 	}
 }

@@ -32,7 +32,9 @@
  *  - Ads are always available, shown at once and finished with their reward.
  *  - Purchases: nothing is ever bought; the offline store catalogue is empty.
  *  - Sign-in: one local player (id "local_player", name "Player") on every social network.
- *    Leaderboard scores and achievements are kept in onlinelibs_social.txt in the data folder.
+ *    Leaderboard scores, achievements and the sign-ins are kept in onlinelibs_social.txt in the
+ *    data folder. A player still signed in when a start ended is signed in again, and the
+ *    login-changed callback told, once the bridge of the next start is up.
  *  - Pointcuts, ad calls, saves, notifications, sign-in and leaderboards are written as lines to
  *    onlinelibs.log in the data folder (appended, one write per line). Lines from before the data
  *    folder is known are kept and written when it is set.
@@ -447,6 +449,7 @@ static struct {
 
 	/* social */
 	int logged_in[SNS_COUNT];
+	int kept_sign_in[SNS_COUNT]; /* signed in when the last start ended */
 	leaderboard *leaderboards;
 	int leaderboard_count, leaderboard_cap;
 	achievement *achievements;
@@ -571,7 +574,7 @@ static void log_line(const char *fmt, ...)
 
 enum job_kind {
 	JOB_BRIDGE_INIT, JOB_LIST_DATACENTERS, JOB_GAIA_INIT, JOB_CRM_ACTION, JOB_CONFIG_REFRESHED,
-	JOB_GET_CRM_CONFIG, JOB_AD_EVENT, JOB_POPUP_SHOWN, JOB_POPUP_CLOSED
+	JOB_GET_CRM_CONFIG, JOB_AD_EVENT, JOB_POPUP_SHOWN, JOB_POPUP_CLOSED, JOB_SIGN_IN
 };
 
 struct job {
@@ -627,6 +630,8 @@ static job *queue_ad_event(int callback, int ad_type, int second, unsigned delay
 	j->s1 = dup_str(location);
 	return j;
 }
+
+static void sign_in(int sns, int logged);
 
 static void run_job(job *j)
 {
@@ -711,6 +716,9 @@ static void run_job(job *j)
 			cb(0);
 		break;
 	}
+	case JOB_SIGN_IN:
+		sign_in(j->a, 1);
+		break;
 	}
 }
 
@@ -849,6 +857,7 @@ static void clear_social_store(void)
 /* The store file: one tab-separated record a line,
  *   leaderboard <id> <created> <player id> <display name> <score>
  *   achievement <id> <progress>
+ *   signed_in <social network>
  * Lock held. */
 static void save_social_store(void)
 {
@@ -866,6 +875,9 @@ static void save_social_store(void)
 	}
 	for (int i = 0; i < g.achievement_count; i++)
 		sb_printf(&b, "achievement\t%s\t%d\n", g.achievements[i].id, g.achievements[i].progress);
+	for (int sns = 0; sns < SNS_COUNT; sns++)
+		if (g.logged_in[sns])
+			sb_printf(&b, "signed_in\t%d\n", sns);
 	write_file(path, b.p ? b.p : "", b.n);
 	free(b.p);
 	free(path);
@@ -918,6 +930,8 @@ static void load_social_store(void)
 		} else if (n == 3 && strcmp(fields[0], "achievement") == 0) {
 			achievement *a = find_achievement(fields[1], 1);
 			a->progress = atoi(fields[2]);
+		} else if (n == 2 && strcmp(fields[0], "signed_in") == 0 && atoi(fields[1]) > 0 && atoi(fields[1]) < SNS_COUNT) {
+			g.kept_sign_in[atoi(fields[1])] = 1;
 		}
 	}
 	free(text);
@@ -955,6 +969,7 @@ static void reset_session(void)
 	g.crm_location_count = g.crm_location_cap = 0;
 
 	memset(g.logged_in, 0, sizeof g.logged_in);
+	memset(g.kept_sign_in, 0, sizeof g.kept_sign_in);
 	clear_social_store();
 
 	free(g.last_load);
@@ -1023,6 +1038,9 @@ EXPORT void TELTENO_InitializeBridge(void)
 	crm->a = CRM_LISTNER_INITIALIZE_CRM;
 	crm->s1 = dup_str("{}");
 	queue_job(JOB_CONFIG_REFRESHED, 1);
+	for (int sns = 0; sns < SNS_COUNT; sns++)
+		if (g.kept_sign_in[sns])
+			queue_job(JOB_SIGN_IN, 1)->a = sns;
 }
 
 EXPORT int TELTENO_GetStatus(void)
@@ -1929,6 +1947,7 @@ static void sign_in(int sns, int logged)
 		return;
 	lock();
 	g.logged_in[sns] = logged;
+	save_social_store();
 	unlock();
 	if (logged)
 		log_line("SOCIAL Login %s %s", SNS_NAMES[sns], LOCAL_PLAYER_ID);

@@ -176,6 +176,8 @@ namespace UnityEngine.UI
 
 		[SerializeField] private bool m_IsOn;
 		[SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
+		// Set by the data for a toggle in a group; no placeholder stands in for it.
+		private ToggleGroup m_Group;
 
 		public Toggle() { }
 
@@ -184,17 +186,31 @@ namespace UnityEngine.UI
 			get { return m_OnValueChanged ?? (m_OnValueChanged = new ToggleEvent()); }
 		}
 
-		// A change of value raises onValueChanged with the new value.
+		// A change of value raises onValueChanged with the new value. In a group, turning one on
+		// turns the others off, and the one that is on stays on until another one turns on.
 		public bool isOn
 		{
 			get { return m_IsOn; }
 			set
 			{
-				if (m_IsOn == value) return;
+				if (m_IsOn == value || (!value && m_Group != null)) return;
 				m_IsOn = value;
+				if (m_Group != null)
+					foreach (Toggle other in m_Group.GetComponentsInChildren<Toggle>(true))
+						if (other != this && other.m_Group == m_Group && other.m_IsOn)
+						{
+							other.m_IsOn = false;
+							other.onValueChanged.Invoke(false);
+						}
 				onValueChanged.Invoke(value);
 			}
 		}
+	}
+
+	// The toggles under it that name it as their group.
+	public class ToggleGroup : UIBehaviour
+	{
+		public ToggleGroup() { }
 	}
 
 	public class Scrollbar : Selectable
