@@ -154,6 +154,8 @@ namespace Tests
 			game.Run("wait 2", "screen", "click OnPlayGamePressed", "wait 4");
 			Assert.Equal("8", game.Last("gold"));
 			Assert.Equal("0 best 69", game.Last("score"));
+			// The consent given is not asked again.
+			Assert.DoesNotContain("button OnButtonOKPress", game.Output);
 			// Both tutorials done: Play shows and no tutorial starts.
 			Assert.Contains("button OnPlayGamePressed", game.Output);
 			Assert.DoesNotContain("text Hand", game.Output);

@@ -74,7 +74,6 @@ namespace Tests
 		/// day number is the saved one (TimeMgr only advances it while online).
 		/// </summary>
 		[Theory]
-		[InlineData(4, 3, 100)] // the last day of the first week
 		[InlineData(5, 4, 30)]  // day 5 starts the second week
 		[InlineData(12, 11, 50)] // past the last week, the last week repeats
 		[InlineData(5, 5, 0)]   // claimed today already

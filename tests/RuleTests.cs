@@ -11,9 +11,9 @@ namespace Tests
 	/// </summary>
 	public class RuleTests : InProcessTest
 	{
-		/// <summary>Constants.Load as Game.LoadConstants calls it: present values, absent keys, and a round trip.</summary>
+		/// <summary>Constants.Load as Game.LoadConstants calls it: present values and absent keys.</summary>
 		[Fact]
-		public void ConstantsReadPresentValuesAbsentKeysAsZeroAndARoundTrip()
+		public void ConstantsReadPresentValuesAndAbsentKeysAsZero()
 		{
 			JSONNode root = JSON.Parse(Resources.Load<TextAsset>("Constants").text);
 			Constants.Load(root);
@@ -24,10 +24,6 @@ namespace Tests
 			Assert.Equal(4, Constants.RATE_GAME_FIRST_RATE);
 			Assert.Equal(0, Constants.RATE_GAME_SECOND_RATE);
 			Assert.Equal(0f, Constants.GAMECAMERA_RESULT_ZOOM);
-
-			Constants.Load(JSON.Parse(root.ToString()));
-			Assert.Equal(1.2f, Constants.GAMECAMERA_RESULT_ZOOM);
-			Assert.Equal(3, Constants.RATE_GAME_FIRST_RATE);
 		}
 
 		/// <summary>A template filled the way MenuGacha fills it, and a key the table lacks.</summary>

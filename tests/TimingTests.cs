@@ -49,17 +49,18 @@ namespace Tests
 			Assert.Equal("1,0", Perfects(session));
 		}
 
-		/// <summary>Water past the top (the late side of the windows) ends the run without a tap.</summary>
-		[Theory]
-		[InlineData("frames 150", "0", "0,0")]                 // trunk past 365
-		[InlineData("frames 138;tap;frames 190", "2", "1,0")]  // branch past 235, after a PERFECT trunk
-		public void WaterRunningOverEndsTheRun(string taps, string gold, string perfects)
+		/// <summary>
+		/// Water past the top of the branch (235, the late side of its window), after a PERFECT
+		/// trunk, ends the run without a tap. An untapped trunk is played by the run's job test.
+		/// </summary>
+		[Fact]
+		public void WaterRunningOverTheBranchEndsTheRun()
 		{
 			GameSession session = Session();
-			session.Run(Play(taps.Split(';').Concat(new[] { "screen", "wait 3", "screen" }).ToArray()));
+			session.Run(Play("frames 138", "tap", "frames 190", "screen", "wait 3", "screen"));
 			Assert.Equal(new[] { "MENU_ENDSCREEN", "MENU_ENDSCREEN" }, session.All("menu"));
-			Assert.Equal(gold, session.Last("gold"));
-			Assert.Equal(perfects, Perfects(session));
+			Assert.Equal("2", session.Last("gold"));
+			Assert.Equal("1,0", Perfects(session));
 		}
 
 		/// <summary>

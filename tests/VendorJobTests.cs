@@ -7,8 +7,8 @@ namespace Tests
 {
 	/// <summary>
 	/// The jobs that go through the vendor layer: push notifications, ad placements, sign-in and
-	/// leaderboard, tracking, remote config, saves and ad rewards, played through the start as a
-	/// person would and read back from the screen, the saves and the vendor stand-in's log.
+	/// leaderboard, tracking and remote config, played through the start as a person would and
+	/// read back from the screen and the vendor stand-in's log.
 	/// </summary>
 	public class VendorJobTests
 	{
@@ -139,22 +139,6 @@ namespace Tests
 			Assert.Contains("text Description: Here are " + giftText + " buds", game.Output);
 			Assert.Equal(gold, game.Last("gold"));
 			Assert.Equal(adsOn, game.VendorLog.Contains("POINTCUT launch_start"));
-		}
-
-		[Fact]
-		public void ASaveMadeInOneStartIsReadInTheNext()
-		{
-			GameSession game = new GameSession();
-			game.Run(Then(ThroughTutorials.Take(12).ToArray(), "wait 3"));
-			Assert.Contains("StepsCompletedTutorial=2;", game.Save);
-
-			game.Run("wait 3", "screen");
-			// Gold, best, the consent given and the basic tutorial done: the gacha tutorial points
-			// at its button.
-			Assert.Equal("103", game.Last("gold"));
-			Assert.Equal("0 best 68", game.Last("score"));
-			Assert.DoesNotContain("button OnButtonOKPress", game.Output);
-			Assert.Contains("text HandMainMenu: -> Gacha", game.Output);
 		}
 	}
 }

@@ -9,8 +9,8 @@
  * because the runtime frees it.
  *
  * What it does:
- *  - It keeps what its answers need (settings, callbacks, ad locations, scores...) and answers
- *    from that, or with a plain default; what none needs (positions, ages, layouts...) is dropped.
+ *  - It keeps what its answers need (settings, callbacks, scores...) and answers from that, or
+ *    with a plain default; what none needs (positions, layouts...) is dropped.
  *  - Bridge start: TELTENO_InitializeBridge is answered on the next TELTENO_OnUpdate, on the
  *    thread that calls it: bridge initialized, data-center list, Gaia initialized, CRM
  *    initialized, CRM configs refreshed (in that order; the status bits are cleared first).
@@ -19,17 +19,16 @@
  *    with a single request (IntPtr callback argument) is answered before the request returns.
  *  - CRM: a pointcut is written to the log. A pointcut parameter "action" names the campaign
  *    action the CRM answers with (popup, gift, gift_secured, launch_url, launch_store_item, log,
- *    log_name, log_stats, notification_icon, banner, interstitial, incentivized_video, native_ad);
- *    "reward" and "amount" name the reward of a rewarded ad
- *    shown at that location (default: the location's name, 1).
+ *    log_name, log_stats, notification_icon, banner, interstitial, incentivized_video, native_ad).
  *  - Gaia: one local data center; the game-campaign config is the file campaign.json in the
  *    application data folder when it is there, otherwise there is none (error 1, empty text).
  *    The new-version status compares the game's version with the store's versions in the file
  *    versions.txt there (none without it).
- *    Service and asset URLs are on the vendor's host (the one LoopWrapper's connectivity probe
- *    names); the game's HTTP sends them to the vendor server stand-in.
+ *    Asset URLs are on the vendor's host (the one LoopWrapper's connectivity probe names); the
+ *    game's HTTP sends them to the vendor server stand-in.
  *  - Saves (SaveGameManager) are files in the application data folder, named by the save name.
- *  - Ads are always available, shown at once and finished with their reward.
+ *  - Ads are always available, shown at once and finished with their reward (one of a reward
+ *    named after the location).
  *  - Purchases: nothing is ever bought; the offline store catalogue is empty.
  *  - Sign-in: one local player (id "local_player", name "Player") on every social network.
  *    Leaderboard scores, achievements and the sign-ins are kept in onlinelibs_social.txt in the
@@ -90,9 +89,6 @@ enum { UPDATE_NONE = 0, UPDATE_OPTIONAL = 1, UPDATE_REQUIRED = 2 };
 enum { SNS_FACEBOOK = 1, SNS_GAMECENTER = 2, SNS_GAMEAPI = 3, SNS_COUNT = 5 };
 static const char *const SNS_NAMES[] = { "0", "Facebook", "GameCenter", "GameAPI", "None" };
 
-/* OnlineLibsUtils.DeviceInfo.ConnectivityType, by position. */
-enum { CONNECTIVITY_ETHERNET = 7 };
-
 /* Results of TELTENO_SaveGame / TELTENO_LoadGame: 0 is success (LoopWrapper.2.cs Load). */
 enum { SAVE_OK = 0, SAVE_NO_DATA_FOLDER = 1, SAVE_NOT_FOUND = 2, SAVE_IO_ERROR = 3, SAVE_BAD_ARGUMENT = 4 };
 
@@ -103,12 +99,9 @@ enum { SAVE_OK = 0, SAVE_NO_DATA_FOLDER = 1, SAVE_NOT_FOUND = 2, SAVE_IO_ERROR =
 #define SOCIAL_FILE "onlinelibs_social.txt"
 #define CAMPAIGN_FILE "campaign.json"
 #define VERSIONS_FILE "versions.txt"
-/* The vendor's host, as LoopWrapper's connectivity probe names it. Service and asset URLs are on
- * it; the game's HTTP (HTTPUtils) sends them to the server stand-in when ONLINE_SERVER_URL is set. */
+/* The vendor's host, as LoopWrapper's connectivity probe names it. Asset URLs are on it; the
+ * game's HTTP (HTTPUtils) sends them to the server stand-in when ONLINE_SERVER_URL is set. */
 #define VENDOR_HOST "https://eve.example"
-/* A banner, in density-independent pixels; the stand-in's screen has one pixel per dp. */
-#define BANNER_WIDTH_DP 320
-#define BANNER_HEIGHT_DP 50
 
 /* ------------------------------------------------------------------------------------------ */
 /* Callback shapes (the delegates in src)                                                      */
@@ -403,13 +396,6 @@ typedef struct {
 	int progress; /* percent, 100 = unlocked */
 } achievement;
 
-/* What the CRM learned about a pointcut location from its parameters. */
-typedef struct {
-	char *location;
-	char *reward_name;
-	int reward_amount;
-} crm_location;
-
 typedef struct job job;
 
 static pthread_mutex_t g_lock = PTHREAD_MUTEX_INITIALIZER;
@@ -437,15 +423,6 @@ static struct {
 	void *import_friends;
 	void *social[SNS_COUNT][SOC_KIND_COUNT];
 	void *ads[AD_CB_COUNT];
-	void *popup_closed;
-	void *popup_shown;
-
-	/* ads: where the banner and the native ad shown last are */
-	char *banner_location, *native_location;
-
-	/* crm */
-	crm_location *crm_locations;
-	int crm_location_count, crm_location_cap;
 
 	/* social */
 	int logged_in[SNS_COUNT];
@@ -482,14 +459,6 @@ static void *get_callback(void **slot)
 	void *fp = *slot;
 	unlock();
 	return fp;
-}
-
-/* Keeps a copy of a string. */
-static void keep_str(char **slot, const char *s)
-{
-	lock();
-	set_str(slot, s);
-	unlock();
 }
 
 /* A text made under the lock. */
@@ -574,14 +543,14 @@ static void log_line(const char *fmt, ...)
 
 enum job_kind {
 	JOB_BRIDGE_INIT, JOB_LIST_DATACENTERS, JOB_GAIA_INIT, JOB_CRM_ACTION, JOB_CONFIG_REFRESHED,
-	JOB_GET_CRM_CONFIG, JOB_AD_EVENT, JOB_POPUP_SHOWN, JOB_POPUP_CLOSED, JOB_SIGN_IN
+	JOB_GET_CRM_CONFIG, JOB_AD_EVENT, JOB_SIGN_IN
 };
 
 struct job {
 	enum job_kind kind;
 	unsigned long long due; /* runs on the update with this number */
-	int a, b, c, d;
-	char *s1, *s2;
+	int a, b, c;
+	char *s1;
 	job *next;
 };
 
@@ -606,7 +575,6 @@ static job *queue_job(enum job_kind kind, unsigned delay)
 static void free_job(job *j)
 {
 	free(j->s1);
-	free(j->s2);
 	free(j);
 }
 
@@ -693,7 +661,7 @@ static void run_job(job *j)
 	case JOB_AD_EVENT: {
 		void *cb = get_callback(&g.ads[j->a]);
 		if (j->a == AD_CB_REWARD)
-			log_line("ADS Reward %s %s %d", S(j->s1), S(j->s2), j->d);
+			log_line("ADS Reward %s", S(j->s1));
 		if (!cb)
 			break;
 		switch (j->a) {
@@ -704,16 +672,10 @@ static void run_job(job *j)
 			((cb_int_int_str)cb)(j->b, j->c, S(j->s1));
 			break;
 		case AD_CB_REWARD:
-			((cb_int_int_int_int_str_str)cb)(j->b, j->c, 1, j->d, S(j->s2), S(j->s1));
+			/* one of the reward, named after the location */
+			((cb_int_int_int_int_str_str)cb)(j->b, j->c, 1, 1, S(j->s1), S(j->s1));
 			break;
 		}
-		break;
-	}
-	case JOB_POPUP_SHOWN:
-	case JOB_POPUP_CLOSED: {
-		cb_int cb = (cb_int)get_callback(j->kind == JOB_POPUP_SHOWN ? &g.popup_shown : &g.popup_closed);
-		if (cb)
-			cb(0);
 		break;
 	}
 	case JOB_SIGN_IN:
@@ -955,19 +917,6 @@ static void reset_session(void)
 	free(g.data_path);
 	g.data_path = NULL;
 
-	free(g.banner_location);
-	g.banner_location = NULL;
-	free(g.native_location);
-	g.native_location = NULL;
-
-	for (int i = 0; i < g.crm_location_count; i++) {
-		free(g.crm_locations[i].location);
-		free(g.crm_locations[i].reward_name);
-	}
-	free(g.crm_locations);
-	g.crm_locations = NULL;
-	g.crm_location_count = g.crm_location_cap = 0;
-
 	memset(g.logged_in, 0, sizeof g.logged_in);
 	memset(g.kept_sign_in, 0, sizeof g.kept_sign_in);
 	clear_social_store();
@@ -1133,62 +1082,9 @@ EXPORT void TELTENO_AskForNotificationPermission(void)
 	log_line("NOTIFICATION AskPermission");
 }
 
-/* The stand-in's machine is on a wire. Whether the vendor's servers answer is HTTPUtils' business. */
-EXPORT int TELTENO_GetConnectivityType(void)
-{
-	return CONNECTIVITY_ETHERNET;
-}
-
-/* Returned as a C# string: the runtime frees it. */
-EXPORT char *TELTENO_GetCountryCode(void)
-{
-	return dup_str("US");
-}
-
 /* ------------------------------------------------------------------------------------------ */
 /* OnlineLibs.PopUpsLib                                                                        */
 /* ------------------------------------------------------------------------------------------ */
-
-EXPORT int TELTENO_PopUpsSetDefaultLayout(const char *json_position)
-{
-	(void)json_position;
-	return 0;
-}
-
-EXPORT int TELTENO_PopUpsSetDefaultAnimatedLayout(const char *json_position)
-{
-	(void)json_position;
-	return 0;
-}
-
-/* Shown at once and closed at once (nobody looks at it). */
-EXPORT int TELTENO_PopUpsShowPopUpsView(const char *url, const char *crm_data)
-{
-	(void)crm_data;
-	log_line("POPUP %s", S(url));
-	queue_job(JOB_POPUP_SHOWN, 1);
-	queue_job(JOB_POPUP_CLOSED, 1);
-	return 0;
-}
-
-/* A pop-up closes before anything in it is tapped: it never redirects. */
-EXPORT int TELTENO_PopUps_SetOnRedirectCallback(cb_str fp)
-{
-	(void)fp;
-	return 0;
-}
-
-EXPORT int TELTENO_PopUps_SetOnPopUpClosedCallback(cb_int fp)
-{
-	set_callback(&g.popup_closed, (void *)fp);
-	return 0;
-}
-
-EXPORT int TELTENO_PopUps_SetOnPopUpShownCallback(cb_int fp)
-{
-	set_callback(&g.popup_shown, (void *)fp);
-	return 0;
-}
 
 /* ------------------------------------------------------------------------------------------ */
 /* OnlineLibs.SaveGameManager                                                                  */
@@ -1295,12 +1191,6 @@ EXPORT int TELTENO_GetOfflineStoreData(char *buffer, int size)
 /* CustomerCare, InGameBrowser, IGP, NativeShare                                               */
 /* ------------------------------------------------------------------------------------------ */
 
-/* The C# side gives a buffer of 512 characters. */
-EXPORT void TELTENO_GetCustomerCareLink(int user_is_banned, char *result)
-{
-	copy_out(result, 512, user_is_banned ? VENDOR_HOST "/customer_care?banned=1" : VENDOR_HOST "/customer_care");
-}
-
 EXPORT void TELTENO_ShowCustomerCare(void)
 {
 	log_line("UI ShowCustomerCare");
@@ -1382,17 +1272,6 @@ static int crm_action_by_name(const char *name)
 	return -1;
 }
 
-/* Lock held. */
-static crm_location *crm_location_for(const char *location, int create)
-{
-	crm_location *l = find_record(g.crm_locations, g.crm_location_count, sizeof *l, location);
-	if (l || !create)
-		return l;
-	l = ADD_RECORD(g.crm_locations, g.crm_location_count, g.crm_location_cap);
-	l->location = dup_str(location);
-	return l;
-}
-
 EXPORT void TELTENO_CrmTriggerPointcut(const char *location, const char *p1_name, const char *p1_value, const char *p2_name, const char *p2_value, const char *p3_name, const char *p3_value)
 {
 	const char *names[3] = { p1_name, p2_name, p3_name };
@@ -1402,7 +1281,6 @@ EXPORT void TELTENO_CrmTriggerPointcut(const char *location, const char *p1_name
 	strbuf arguments = { 0 };
 	sb_printf(&line, "POINTCUT %s", S(location));
 	int action = -1;
-	const char *reward = NULL, *amount = NULL;
 	for (int i = 0; i < 3; i++) {
 		if (!names[i] || !*names[i])
 			continue;
@@ -1410,21 +1288,9 @@ EXPORT void TELTENO_CrmTriggerPointcut(const char *location, const char *p1_name
 		sb_printf(&arguments, "%s%s=%s", arguments.n ? "&" : "", names[i], S(values[i]));
 		if (strcasecmp(names[i], "action") == 0)
 			action = crm_action_by_name(values[i]);
-		else if (strcasecmp(names[i], "reward") == 0)
-			reward = values[i];
-		else if (strcasecmp(names[i], "amount") == 0)
-			amount = values[i];
 	}
 	log_line("%s", line.p);
 	free(line.p);
-
-	lock();
-	crm_location *l = crm_location_for(location, 1);
-	if (reward && *reward)
-		set_str(&l->reward_name, reward);
-	if (amount && *amount)
-		l->reward_amount = atoi(amount);
-	unlock();
 
 	if (action >= 0) {
 		strbuf json = { 0 };
@@ -1440,11 +1306,6 @@ EXPORT void TELTENO_CrmTriggerPointcut(const char *location, const char *p1_name
 		j->s1 = sb_take(&json);
 	}
 	free(arguments.p);
-}
-
-EXPORT void TELTENO_CrmRefreshConfigs(void)
-{
-	queue_job(JOB_CONFIG_REFRESHED, 1);
 }
 
 /* ------------------------------------------------------------------------------------------ */
@@ -1582,27 +1443,6 @@ static void url_escape(strbuf *b, const char *s)
 	}
 }
 
-/* A service is a path on the vendor's host. */
-static char *service_url(const char *service_name)
-{
-	if (!service_name || !*service_name)
-		return NULL;
-	strbuf b = { 0 };
-	sb_puts(&b, VENDOR_HOST "/");
-	url_escape(&b, service_name);
-	return sb_take(&b);
-}
-
-EXPORT int TELTENO_GetServiceURLBufferSize(const char *service_name)
-{
-	return buffer_size_of(service_url(service_name));
-}
-
-EXPORT void TELTENO_GetServiceURL(const char *service_name, char *url, int buffer_size)
-{
-	give_out(url, buffer_size, service_url(service_name));
-}
-
 /* Answered before it returns: the C# side does not keep the callback's delegate. */
 EXPORT void TELTENO_GetAssetURL(const char *asset_name, cb_int_str callback)
 {
@@ -1617,95 +1457,6 @@ EXPORT void TELTENO_GetAssetURL(const char *asset_name, cb_int_str callback)
 	url_escape(&b, asset_name);
 	callback(GAIA_SUCCESS, b.p);
 	free(b.p);
-}
-
-static void leaderboard_entry_json(strbuf *b, const lb_entry *e, int index, int rank, const char *player_credential)
-{
-	sb_printf(b, "{\"index\":%d,\"rank\":%d,\"display_name\":", index, rank);
-	sb_json(b, e->display_name);
-	sb_puts(b, ",\"score\":");
-	sb_number(b, e->score);
-	sb_puts(b, ",\"credential\":");
-	sb_json(b, strcmp(e->player_id, LOCAL_PLAYER_ID) == 0 && player_credential ? player_credential : e->player_id);
-	sb_puts(b, "}");
-}
-
-/* type: 1 top, 2 around me, 3 friends, 4 location. The answer is a JSON array with the one
- * leaderboard asked for (empty when there is no such leaderboard), its entries sorted. Answered
- * before it returns: the C# side may not keep the callback's delegate. */
-EXPORT void TELTENO_GetLeaderboard(int type, const char *name, int is_ascending, int offset, int limit, int center_around_user, int distance, int include_current_user, cb_int_str callback)
-{
-	(void)distance;
-	strbuf b = { 0 };
-	lock();
-	char *player_credential = credential();
-	leaderboard *lb = find_leaderboard(name, 0);
-	if (!lb) {
-		sb_puts(&b, "[]");
-	} else {
-		sort_leaderboard(lb, is_ascending);
-		int mine = -1;
-		for (int i = 0; i < lb->count; i++)
-			if (strcmp(lb->entries[i].player_id, LOCAL_PLAYER_ID) == 0)
-				mine = i;
-		if (limit <= 0)
-			limit = lb->count;
-		if (offset < 0)
-			offset = 0;
-		int first = offset, last = lb->count; /* [first, last) of the sorted entries */
-		int only_mine = 0;
-		if (type == 2 && center_around_user && mine >= 0)
-			first = mine - limit / 2 < 0 ? 0 : mine - limit / 2;
-		else if (type == 3)
-			only_mine = 1; /* the local player has no friends here */
-		if (last > first + limit)
-			last = first + limit;
-
-		sb_puts(&b, "[{\"id\":");
-		sb_json(&b, lb->id);
-		sb_puts(&b, ",\"created\":");
-		sb_json(&b, lb->created);
-		sb_printf(&b, ",\"total_entries\":%d", only_mine ? (mine >= 0) : lb->count);
-		if (include_current_user && mine >= 0) {
-			sb_puts(&b, ",\"my_entry\":");
-			leaderboard_entry_json(&b, &lb->entries[mine], 0, mine + 1, player_credential);
-		}
-		sb_puts(&b, ",\"data\":[");
-		int index = 0;
-		for (int i = first; i < last; i++) {
-			if (only_mine && i != mine)
-				continue;
-			if (index > 0)
-				sb_puts(&b, ",");
-			leaderboard_entry_json(&b, &lb->entries[i], index++, i + 1, player_credential);
-		}
-		sb_puts(&b, "]}]");
-	}
-	free(player_credential);
-	unlock();
-	if (callback)
-		callback(0, b.p);
-	free(b.p);
-}
-
-/* Answered before it returns: the C# side does not keep the callback's delegate. */
-static void set_profile(const char *field, unsigned int value, cb_int callback)
-{
-	log_line("PROFILE %s=%u", field, value);
-	if (callback)
-		callback(GAIA_SUCCESS);
-}
-
-EXPORT void TELTENO_SetUserAge(unsigned int age, int send_to_server, cb_int callback)
-{
-	(void)send_to_server;
-	set_profile("age", age, callback);
-}
-
-EXPORT void TELTENO_SetUserGender(unsigned int gender, int send_to_server, cb_int callback)
-{
-	(void)send_to_server;
-	set_profile("gender", gender, callback);
 }
 
 /* The local player has no friends to import; the import itself works when Facebook is signed in. */
@@ -1737,32 +1488,12 @@ static int show_ad(const char *what, const char *location, int ad_type, int firs
 	return ADS_SUCCESS;
 }
 
-/* Writes "ADS <what> <location>" with the location of the ad shown last. */
-static int move_ad(const char *what, char **shown_location)
-{
-	lock();
-	char *location = dup_str(*shown_location);
-	unlock();
-	log_line("ADS %s %s", what, location);
-	free(location);
-	return ADS_SUCCESS;
-}
-
 EXPORT int TELTENO_AdsManager_ShowBanner(const char *location, int pos_x, int pos_y, int anchor)
 {
 	(void)pos_x;
 	(void)pos_y;
 	(void)anchor;
-	keep_str(&g.banner_location, location);
 	return show_ad("ShowBanner", location, AD_BANNER, AD_CB_LOADED, AD_CB_VIEW);
-}
-
-EXPORT int TELTENO_AdsManager_ChangeBannerPosition(int pos_x, int pos_y, int anchor)
-{
-	(void)pos_x;
-	(void)pos_y;
-	(void)anchor;
-	return move_ad("ChangeBannerPosition", &g.banner_location);
 }
 
 EXPORT int TELTENO_AdsManager_ShowNativeAds(const char *location, unsigned int pos_x, unsigned int pos_y, unsigned int size_x, unsigned int size_y, int render_width, int render_height, const char *layout_name)
@@ -1774,19 +1505,7 @@ EXPORT int TELTENO_AdsManager_ShowNativeAds(const char *location, unsigned int p
 	(void)render_width;
 	(void)render_height;
 	(void)layout_name;
-	keep_str(&g.native_location, location);
 	return show_ad("ShowNativeAds", location, AD_NATIVE, AD_CB_LOADED, AD_CB_VIEW);
-}
-
-EXPORT int TELTENO_AdsManager_ChangeNativePosition(unsigned int pos_x, unsigned int pos_y, unsigned int size_x, unsigned int size_y, int render_width, int render_height)
-{
-	(void)pos_x;
-	(void)pos_y;
-	(void)size_x;
-	(void)size_y;
-	(void)render_width;
-	(void)render_height;
-	return move_ad("ChangeNativePosition", &g.native_location);
 }
 
 /* Shown and closed at once. */
@@ -1809,16 +1528,9 @@ EXPORT int TELTENO_AdsManager_ShowInterstitial(const char *location)
 EXPORT int TELTENO_AdsManager_ShowIncentivized(const char *location, int wait_for_delivery)
 {
 	log_line("ADS ShowIncentivized %s", S(location));
-	lock();
-	crm_location *l = crm_location_for(location, 0);
-	char *reward_name = dup_str(l && l->reward_name ? l->reward_name : S(location));
-	int reward_amount = l && l->reward_amount > 0 ? l->reward_amount : 1;
-	unlock();
 
 	queue_ad_event(AD_CB_VIEW, AD_INCENTIVISED, PROVIDER_GLADS, 1, location);
-	job *reward = queue_ad_event(AD_CB_REWARD, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES + (wait_for_delivery ? DELIVERY_UPDATES : 0), location);
-	reward->d = reward_amount;
-	reward->s2 = reward_name;
+	queue_ad_event(AD_CB_REWARD, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES + (wait_for_delivery ? DELIVERY_UPDATES : 0), location);
 	queue_ad_event(AD_CB_FINISHED, AD_INCENTIVISED, PROVIDER_GLADS, 1 + VIDEO_UPDATES, location);
 	return ADS_SUCCESS;
 }
@@ -1834,36 +1546,6 @@ EXPORT int TELTENO_AdsManager_CheckAdAvailable(int ad_type, const char *location
 {
 	log_line("ADS CheckAdAvailable %s", S(location));
 	queue_ad_event(AD_CB_CHECK_AVAILABLE, ad_type, AVAILABILITY_AVAILABLE, 1, location);
-	return ADS_SUCCESS;
-}
-
-EXPORT void TELTENO_AdsManager_SetGender(int gender)
-{
-	log_line("ADS SetGender %d", gender);
-}
-
-EXPORT void TELTENO_AdsManager_SetBirthday(int year, int month, int day)
-{
-	log_line("ADS SetBirthday %04d-%02d-%02d", year, month, day);
-}
-
-EXPORT void TELTENO_AdsManager_SetCoppa(int is_coppa)
-{
-	log_line("ADS SetCoppa %d", is_coppa ? 1 : 0);
-}
-
-/* One pixel per dp. */
-EXPORT int TELTENO_AdsManager_DipToPx(int dp)
-{
-	return dp;
-}
-
-EXPORT int TELTENO_AdsManager_GetBannerSize(int *size_x, int *size_y)
-{
-	if (size_x)
-		*size_x = TELTENO_AdsManager_DipToPx(BANNER_WIDTH_DP);
-	if (size_y)
-		*size_y = TELTENO_AdsManager_DipToPx(BANNER_HEIGHT_DP);
 	return ADS_SUCCESS;
 }
 
@@ -1889,18 +1571,6 @@ EXPORT void TELTENO_AdsManager_Register_OnMRAIDBannerWasClosed(cb_str fp) { set_
 EXPORT void TELTENO_GLAds_SetGameLanguage(const char *iso_code)
 {
 	(void)iso_code;
-}
-
-/* The banner spans the render width, at the banner's proportions. */
-EXPORT int TELTENO_GLAds_GetBannerSize(int *size_x, int *size_y, int render_width, int render_height)
-{
-	(void)render_height;
-	int width = render_width > 0 ? render_width : BANNER_WIDTH_DP;
-	if (size_x)
-		*size_x = width;
-	if (size_y)
-		*size_y = width * BANNER_HEIGHT_DP / BANNER_WIDTH_DP;
-	return ADS_SUCCESS;
 }
 
 /* Ads close as soon as they are shown, so there is never one on screen to close. */
@@ -2191,7 +1861,6 @@ EXPORT void TELTENO_RegisterFbUserAvatarResultCallback(void *fp) { set_callback(
 EXPORT void TELTENO_RegisterGCLoginChangedCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_LOGIN_CHANGED], fp); }
 EXPORT void TELTENO_RegisterGCUserIdResultCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_USER_ID], fp); }
 EXPORT void TELTENO_RegisterGCAccessTokenResultCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_ACCESS_TOKEN], fp); }
-EXPORT void TELTENO_RegisterGCUserNameResultCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_USER_NAME], fp); }
 EXPORT void TELTENO_RegisterGCGetAllAchievementsCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_GET_ALL_ACHIEVEMENTS], fp); }
 EXPORT void TELTENO_RegisterGCPostAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_POST_ACHIEVEMENT], fp); }
 EXPORT void TELTENO_RegisterGCChangeAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMECENTER][SOC_CHANGE_ACHIEVEMENT], fp); }
@@ -2202,7 +1871,6 @@ EXPORT void TELTENO_RegisterGCPostLeaderboardScoreCallback(void *fp) { set_callb
 EXPORT void TELTENO_RegisterGameAPILoginChangedCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_LOGIN_CHANGED], fp); }
 EXPORT void TELTENO_RegisterGameAPIUserIdResultCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_USER_ID], fp); }
 EXPORT void TELTENO_RegisterGameAPIAccessTokenResultCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_ACCESS_TOKEN], fp); }
-EXPORT void TELTENO_RegisterGameAPIUserNameResultCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_USER_NAME], fp); }
 EXPORT void TELTENO_RegisterGameAPIGetAllAchievementsCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_GET_ALL_ACHIEVEMENTS], fp); }
 EXPORT void TELTENO_RegisterGameAPIPostAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_POST_ACHIEVEMENT], fp); }
 EXPORT void TELTENO_RegisterGameAPIChangeAchievementCallback(void *fp) { set_callback(&g.social[SNS_GAMEAPI][SOC_CHANGE_ACHIEVEMENT], fp); }

@@ -120,15 +120,14 @@ namespace UnityEngine
 			Directory.CreateDirectory(persistentDataPath);
 		}
 
-		/// <summary>The writable data folder: set by the host, else $UNITY_PERSISTENT_DATA_PATH, else "persistent" beside the assembly.</summary>
+		/// <summary>The writable data folder: set by the host (Engine.Reset), else "persistent" beside the assembly.</summary>
 		public static string persistentDataPath
 		{
 			get
 			{
 				if (s_PersistentDataPath == null)
 				{
-					string env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-					s_PersistentDataPath = Path.GetFullPath(!string.IsNullOrEmpty(env) ? env : Path.Combine(AppContext.BaseDirectory, "persistent"));
+					s_PersistentDataPath = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "persistent"));
 					Directory.CreateDirectory(s_PersistentDataPath);
 				}
 				return s_PersistentDataPath;

@@ -1,19 +1,13 @@
 // Stands in for the vendor's servers. It is a small HTTP server on 127.0.0.1 with a clock of its
 // own, and it answers the requests the game's code sends over HTTPUtils:
 //   - the connectivity and server-time probe of LoopWrapper (any GET of "/"): status 200, and the
-//     Date header carries the server time;
-//   - the game portal that LoopWrapper posts leaderboard entries to
-//     (POST .../EntryPoint_portal.wsgi, form field op_code = post_leaderboad_entry): the entry is
-//     kept, and the answer is the place it took on its leaderboard;
-// Every answer has status 200 and a Date header (RFC 1123) from the server's clock. Any other path
-// (an asset download of GetIrisAsset, say) gets an empty body.
+//     Date header carries the server time.
+// Every answer has status 200, an empty body and a Date header (RFC 1123) from the server's clock,
+// so any other path (an asset download of GetIrisAsset, say) gets an empty body too.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -21,23 +15,8 @@ namespace VendorServer
 {
 	public class Server
 	{
-		// One posted leaderboard entry, as the game portal received it.
-		class Entry
-		{
-			public string credential;
-			public string displayName;
-			public double score;
-		}
-
-		class Board
-		{
-			public bool ascending;
-			public readonly List<Entry> entries = new List<Entry>();
-		}
-
 		readonly object m_Gate = new object();
 		readonly HttpListener m_Listener;
-		readonly Dictionary<string, Board> m_Boards = new Dictionary<string, Board>();
 		TimeSpan m_ClockOffset = TimeSpan.Zero;
 		Task m_Loop;
 		volatile bool m_Stopped;
@@ -148,44 +127,15 @@ namespace VendorServer
 
 		void Answer(HttpListenerContext context)
 		{
-			HttpListenerRequest request = context.Request;
 			HttpListenerResponse response = context.Response;
 			try
 			{
-				string path = request.Url.AbsolutePath;
-				string requestBody = string.Empty;
-				if (request.HasEntityBody)
-				{
-					using (StreamReader reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))
-						requestBody = reader.ReadToEnd();
-				}
-
-				string body;
-				string contentType = "text/plain; charset=utf-8";
-				lock (m_Gate)
-				{
-					if (path == "/" && request.HttpMethod == "GET")
-					{
-						body = "{\"server_time\":\"" + (DateTime.UtcNow + m_ClockOffset).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) + "\"}";
-						contentType = "application/json";
-					}
-					else if (path.EndsWith("/EntryPoint_portal.wsgi", StringComparison.Ordinal) && request.HttpMethod == "POST")
-					{
-						body = Portal(ParseForm(requestBody));
-						contentType = "application/json";
-					}
-					else
-					{
-						body = string.Empty;
-					}
-				}
-
-				byte[] bytes = Encoding.UTF8.GetBytes(body);
+				// The probe (GET "/") and every other path get the same answer: status 200, the
+				// server time in the Date header, and an empty body.
 				response.StatusCode = 200;
-				response.ContentType = contentType;
+				response.ContentType = "text/plain; charset=utf-8";
 				response.Headers["Date"] = UtcNow.ToString("r", CultureInfo.InvariantCulture);
-				response.ContentLength64 = bytes.Length;
-				response.OutputStream.Write(bytes, 0, bytes.Length);
+				response.ContentLength64 = 0;
 			}
 			catch (Exception)
 			{
@@ -201,91 +151,6 @@ namespace VendorServer
 				{
 				}
 			}
-		}
-
-		// The game portal. Called with m_Gate held.
-		string Portal(Dictionary<string, string> form)
-		{
-			string opCode = Field(form, "op_code");
-			if (opCode != "post_leaderboad_entry")
-				return "{\"status\":\"error\",\"error\":\"unknown op_code " + Escape(opCode) + "\"}";
-
-			string name = Field(form, "name");
-			double score;
-			if (!double.TryParse(Field(form, "score"), NumberStyles.Float, CultureInfo.InvariantCulture, out score))
-				return "{\"status\":\"error\",\"error\":\"score is not a number\"}";
-
-			Board board;
-			if (!m_Boards.TryGetValue(name, out board))
-			{
-				board = new Board();
-				m_Boards[name] = board;
-			}
-			board.ascending = Field(form, "sort") == "asc";
-
-			string credential = Field(form, "credential");
-			Entry entry = board.entries.Find(e => e.credential == credential);
-			if (entry == null)
-			{
-				entry = new Entry { credential = credential, displayName = Field(form, "display_name"), score = score };
-				board.entries.Add(entry);
-			}
-			else
-			{
-				entry.displayName = Field(form, "display_name");
-				// replace_score_if: "higher" / "lower" keep the better score, anything else replaces.
-				string replaceIf = Field(form, "replace_score_if").ToLowerInvariant();
-				if (replaceIf == "higher" ? score > entry.score : replaceIf == "lower" ? score < entry.score : true)
-					entry.score = score;
-			}
-
-			board.entries.Sort((a, b) => board.ascending ? a.score.CompareTo(b.score) : b.score.CompareTo(a.score));
-			int rank = board.entries.IndexOf(entry) + 1;
-			return "{\"status\":\"ok\",\"name\":\"" + Escape(name) + "\",\"display_name\":\"" + Escape(entry.displayName)
-				+ "\",\"score\":" + entry.score.ToString("R", CultureInfo.InvariantCulture)
-				+ ",\"rank\":" + rank.ToString(CultureInfo.InvariantCulture)
-				+ ",\"total_entries\":" + board.entries.Count.ToString(CultureInfo.InvariantCulture) + "}";
-		}
-
-		static string Field(Dictionary<string, string> form, string key)
-		{
-			string value;
-			return form.TryGetValue(key, out value) ? value : string.Empty;
-		}
-
-		static Dictionary<string, string> ParseForm(string body)
-		{
-			Dictionary<string, string> form = new Dictionary<string, string>();
-			foreach (string pair in body.Split('&'))
-			{
-				if (pair.Length == 0)
-					continue;
-				int eq = pair.IndexOf('=');
-				string key = eq < 0 ? pair : pair.Substring(0, eq);
-				string value = eq < 0 ? string.Empty : pair.Substring(eq + 1);
-				form[Decode(key)] = Decode(value);
-			}
-			return form;
-		}
-
-		static string Decode(string s)
-		{
-			return Uri.UnescapeDataString(s.Replace('+', ' '));
-		}
-
-		static string Escape(string s)
-		{
-			StringBuilder sb = new StringBuilder();
-			foreach (char c in s ?? string.Empty)
-			{
-				if (c == '"' || c == '\\')
-					sb.Append('\\').Append(c);
-				else if (c < ' ')
-					sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
-				else
-					sb.Append(c);
-			}
-			return sb.ToString();
 		}
 	}
 }
