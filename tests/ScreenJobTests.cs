@@ -71,7 +71,8 @@ namespace Tests
 			string[] menus = game.All("menu");
 			Assert.Equal("POPUP POPUP_LOADING", menus[2]);
 			Assert.DoesNotContain("POPUP", menus[3]);
-			// The themes are a radio group: City picked turns Canyon off, and stays on when clicked again.
+			// The themes are a radio group: Canyon picked turns the City just won off, and stays on
+			// when clicked again.
 			Assert.Equal(new[] { "on", "off" }, game.Screens()[3].Split('\n').Where(l => l.StartsWith("toggle ")).Select(l => l.Split(' ')[2]));
 			Assert.Contains("\"selectedTheme\":\"theme1_canyon\"", game.Save);
 
