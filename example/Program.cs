@@ -106,7 +106,11 @@ static class Program
 		Selectable target = Engine.RootObjects
 			.SelectMany(root => root.GetComponentsInChildren<Selectable>(false))
 			.Where(s => s.gameObject.name == words[0] && (s is Button || s is Toggle))
-			.Where(s => front == null || s.GetComponentInParent<MenuScene>() == null || s.GetComponentInParent<MenuScene>() == front)
+			.Where(s =>
+			{
+				MenuScene menu = front == null ? null : s.GetComponentInParent<MenuScene>();
+				return menu == null || menu == front;
+			})
 			.Skip(index).FirstOrDefault();
 		if (target == null)
 			Console.WriteLine("no active button " + argument);

@@ -599,6 +599,7 @@ static job *queue_ad_event(int callback, int ad_type, int second, unsigned delay
 	return j;
 }
 
+static int valid_sns(int sns);
 static void sign_in(int sns, int logged);
 
 static void run_job(job *j)
@@ -892,7 +893,7 @@ static void load_social_store(void)
 		} else if (n == 3 && strcmp(fields[0], "achievement") == 0) {
 			achievement *a = find_achievement(fields[1], 1);
 			a->progress = atoi(fields[2]);
-		} else if (n == 2 && strcmp(fields[0], "signed_in") == 0 && atoi(fields[1]) > 0 && atoi(fields[1]) < SNS_COUNT) {
+		} else if (n == 2 && strcmp(fields[0], "signed_in") == 0 && valid_sns(atoi(fields[1]))) {
 			g.kept_sign_in[atoi(fields[1])] = 1;
 		}
 	}
@@ -1081,10 +1082,6 @@ EXPORT void TELTENO_AskForNotificationPermission(void)
 {
 	log_line("NOTIFICATION AskPermission");
 }
-
-/* ------------------------------------------------------------------------------------------ */
-/* OnlineLibs.PopUpsLib                                                                        */
-/* ------------------------------------------------------------------------------------------ */
 
 /* ------------------------------------------------------------------------------------------ */
 /* OnlineLibs.SaveGameManager                                                                  */
