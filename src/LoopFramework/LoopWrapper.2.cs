@@ -87,9 +87,9 @@ namespace LoopFramework
             wwwForm.AddField("name", mLeaderboardName);
             wwwForm.AddField("sort", (mIsAscendent ? "asc" : "desc"));
             wwwForm.AddField("display_name", DisplayName);
-            // The score is written with float.ToString, which uses the current culture, so the
-            // decimal separator follows device settings.
-            wwwForm.AddField("score", score.ToString());
+            // The score is written in the invariant culture, so the decimal separator is a point
+            // whatever the device settings.
+            wwwForm.AddField("score", score.ToString(System.Globalization.CultureInfo.InvariantCulture));
             wwwForm.AddField("replace_score_if", mReplaceScoreIf);
             wwwForm.AddField("access_token", accessToken);
             string url = game_portal.ToString() + "/" + loopConfig.pid + "/Scripts/EntryPoint_portal.wsgi";

@@ -155,6 +155,12 @@ namespace LoopFramework
 
 		private static Delegate[] s_socialCallbacks;
 
+		// Kept for as long as the asset URL lookup may answer, as s_socialCallbacks are.
+		private static readonly OnlineLibs.Gaia.CallbackDelegate_GetAssetURL s_facebookSharePictureHandler = OnGetFacebookSharePicture;
+
+		// The postAction of the last FacebookShare, taken off the result handler by the next one.
+		private Action<bool> m_sharePostAction;
+
 		[LoopDummyMethodInfo(DummyArgs = "Action<bool, string> callback")]
 		public void RegisterFacebookLoginStatusChangedCallback(Action<bool, string> callback)
 		{
@@ -285,9 +291,8 @@ namespace LoopFramework
 		}
 
 		/// <summary>
-		/// postAction is combined into facebookPostToWallResultHandler and stays there after the
-		/// post finishes. Each call adds one more subscriber unless it is removed with
-		/// UnregisterFacebookPostToWallResultCallback.
+		/// postAction is combined into facebookPostToWallResultHandler and stays there until the
+		/// next call of this method takes it off again.
 		/// </summary>
 		[LoopDummyMethodInfo(DummyArgs = "string message, string title, string picture, string gameName, Action<bool> postAction, string lang = \"en\"")]
 		public void FacebookShare(string message, string title, string picture, string gameName, Action<bool> postAction, string lang = "en")
@@ -302,6 +307,8 @@ namespace LoopFramework
 
 			// The callback is added before the content is checked, so it also receives the
 			// immediate false result when a required field is empty.
+			facebookPostToWallResultHandler -= m_sharePostAction;
+			m_sharePostAction = postAction;
 			facebookPostToWallResultHandler += postAction;
 			FacebookShare(facebookPostContent, lang);
 		}
@@ -355,8 +362,7 @@ namespace LoopFramework
 
 			// Picture is an asset name that has to be resolved to a URL by Gaia first. The actual
 			// post happens in OnGetFacebookSharePicture, not in this method.
-			var facebookSharePictureHandler = new OnlineLibs.Gaia.CallbackDelegate_GetAssetURL(OnGetFacebookSharePicture);
-			var facebookSharePictureHandlerPtr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(facebookSharePictureHandler);
+			var facebookSharePictureHandlerPtr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(s_facebookSharePictureHandler);
 			OnlineLibs.Gaia.TELTENO_GetAssetURL(postContent.Picture,facebookSharePictureHandlerPtr);
 		}
 

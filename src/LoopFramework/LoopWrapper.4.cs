@@ -39,7 +39,7 @@ namespace LoopFramework
             SocialEvent socialEvent = new SocialEvent();
             socialEvent.SNSType = telteno.SNS.Facebook;
             socialEvent.ResultType = SocialResultType.GET_FACEBOOK_SHARE_PICTURE_RESULT;
-            socialEvent.AddBoolData("isShare", true);
+            socialEvent.AddBoolData("isShare", gaiaResponse == 0);
             Singleton<LoopWrapper>.Instance._queuedSocialEvents.Enqueue(socialEvent);
         }
 
@@ -395,6 +395,10 @@ namespace LoopFramework
 
                             GLSocialManager.TELTENO_GLSocialFbShare(m_postContent.Message, fbLink, m_postContent.Title, m_postContent.assetURL, m_postContent.Message, m_postContent.Description, m_postContent.GameName);
                         }
+                        else if (facebookPostToWallResultHandler != null)
+                        {
+                            facebookPostToWallResultHandler(false);
+                        }
                         break;
                     }
                 case SocialResultType.SHARE_FACEBOOK_RESULT:
@@ -520,7 +524,7 @@ namespace LoopFramework
 
                         if (gameServiceUserIdResultHandler != null)
                         {
-                            gameServiceUserIdResultHandler(SocialResultCode.SUCCESSFUL, userId, errorMsg);
+                            gameServiceUserIdResultHandler(isSuccess ? SocialResultCode.SUCCESSFUL : SocialResultCode.FAILED, userId, errorMsg);
                         }
                         break;
                     }

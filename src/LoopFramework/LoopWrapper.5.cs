@@ -367,8 +367,7 @@ namespace LoopFramework
         public ACTION_RESULT SetAge(uint age)
         {
             Utility.Log("[LoopFramework.UserProfile] Set age: " + age);
-            // Only 1..99 is stored. An age outside the range is not saved, yet the send below
-            // still runs and passes the rejected value to Gaia.
+            // Only 1..99 is stored and sent. An age outside the range is rejected.
             if (age > 0 && age < 100)
             {
                 profile.age = age;
@@ -392,16 +391,13 @@ namespace LoopFramework
             else
             {
                 Utility.LogError("[LoopFramework.UserProfile] Invalid age number. It must be between 1-99.");
+                return ACTION_RESULT.UNKNOWN_ERROR;
             }
             
-            // Runs whether or not the age was accepted above; the result reports only whether Gaia
-            // was initialised.
             if (LoopWrapper.Instance.IsGaiaInit())
             {
                 Utility.Log("[LoopFramework.UserProfile] TELTENO_SetUserAge " + age);
-                // The delegate is created inline with no field holding it, so the native side
-                // keeps only the function pointer.
-                IntPtr ptr = Marshal.GetFunctionPointerForDelegate(new OnlineLibs.Gaia.CallbackDelegate_SetAge(SetAgeCallback));
+                IntPtr ptr = Marshal.GetFunctionPointerForDelegate(s_setAgeCallback);
                 OnlineLibs.Gaia.TELTENO_SetUserAge(age, true, ptr);
                 return ACTION_RESULT.SUCCESSFUL;
             }
@@ -434,7 +430,7 @@ namespace LoopFramework
             if (LoopWrapper.Instance.IsGaiaInit())
             {
                 Utility.Log("[LoopFramework.UserProfile]TELTENO_SetUserAge " + gender);
-                IntPtr ptr = Marshal.GetFunctionPointerForDelegate(new OnlineLibs.Gaia.CallbackDelegate_SetGender(SetGenderCallback));
+                IntPtr ptr = Marshal.GetFunctionPointerForDelegate(s_setGenderCallback);
                 OnlineLibs.Gaia.TELTENO_SetUserGender((uint)gender, true, ptr);
                 return ACTION_RESULT.SUCCESSFUL;
             }
@@ -642,12 +638,12 @@ namespace LoopFramework
                     Utility.Log("[LoopFramework.UserProfile] TELTENO_SetUserGender: " + profile.gender);
                     if (profile.age > 0)
                     {
-                        IntPtr ptr_setage = Marshal.GetFunctionPointerForDelegate(new OnlineLibs.Gaia.CallbackDelegate_SetAge(SetAgeCallback));
+                        IntPtr ptr_setage = Marshal.GetFunctionPointerForDelegate(s_setAgeCallback);
                         OnlineLibs.Gaia.TELTENO_SetUserAge(profile.age, true, ptr_setage);
                     }
                     if (profile.gender != Gender.UNSPECIFIED)
                     {
-                        IntPtr ptr_setgender = Marshal.GetFunctionPointerForDelegate(new OnlineLibs.Gaia.CallbackDelegate_SetGender(SetGenderCallback));
+                        IntPtr ptr_setgender = Marshal.GetFunctionPointerForDelegate(s_setGenderCallback);
                         OnlineLibs.Gaia.TELTENO_SetUserGender((uint)profile.gender, true, ptr_setgender);
                     }
                 }
@@ -678,6 +674,10 @@ namespace LoopFramework
         }
 
         private static readonly string PLAYER_PREF_KEYSPACE = "Loop.";
+
+        // Kept for as long as Gaia may answer: a function pointer does not keep its delegate alive.
+        private static readonly OnlineLibs.Gaia.CallbackDelegate_SetAge s_setAgeCallback = SetAgeCallback;
+        private static readonly OnlineLibs.Gaia.CallbackDelegate_SetGender s_setGenderCallback = SetGenderCallback;
 
         /// <summary>
         /// Static with MonoPInvokeCallback so native code can call it under AOT; it reaches the

@@ -453,9 +453,8 @@ namespace LoopFramework
 		public void ForceUpdateInternetStatus()
 		{
 			Utility.Log("[LoopWrapper.Connectivity] ForceUpdateInternetStatus");
-			// Status goes to CONNECTING, not DISCONNECTED. The next successful check then differs
-			// from CONNECTED, so a fresh CONNECTED event is sent. A failed check sends nothing,
-			// because only a change away from CONNECTED is reported.
+			// Status goes to CONNECTING, not DISCONNECTED, so the next check sends a fresh
+			// CONNECTED or DISCONNECTED event whatever its result.
 			IsOnline = false;
 			internetStatus = INTERNET_STATUS.CONNECTING;
 			// Needs Start_Connectivity to have run first, or the timer is null.
@@ -488,8 +487,8 @@ namespace LoopFramework
 						}
 					}else{
 						// The handler fires only when the status changes. Failures while
-						// CONNECTING or DISCONNECTED report nothing.
-						if(internetStatus == INTERNET_STATUS.CONNECTED) {
+						// DISCONNECTED report nothing.
+						if(internetStatus != INTERNET_STATUS.DISCONNECTED) {
 							internetStatus = INTERNET_STATUS.DISCONNECTED;
 							if(internetStatusHandler != null) {
 								internetStatusHandler(internetStatus);
@@ -858,6 +857,9 @@ namespace LoopFramework
 				{
 					//only sends internetStatusHandler event if received server response.
 					CheckForFederationResponse((bool isConnected, DateTime time) => {
+						// An earlier check that answered first has initialized the bridge already.
+						if(s_bridgeInitialized)
+							return;
 						if(isConnected) {
 							Utility.Log("[LoopFramework.LoopWrapper] Internet connected. Initializing Bridge...");
 							offsetServerTime = DateTime.Now - time;
@@ -868,8 +870,8 @@ namespace LoopFramework
 						}
 					});
 					// The timer is reset as soon as the check is sent, before the response
-					// arrives. A slow response can overlap the next attempt, so
-					// TELTENO_InitializeBridge may be called again.
+					// arrives. A slow response can overlap the next attempt; only the first
+					// success initializes the bridge.
 					s_brideInitRetryTimer.Reset();
 				}
 			}
