@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using BNFScript;
 using SimpleJSON;
@@ -85,6 +86,23 @@ namespace Tests
 			Command parsed = new TutorialManager().Tokenizer(line, 0).Single();
 			Assert.Equal(command, parsed.GetType().Name);
 			Assert.Equal(condition, (parsed as WaitCommand)?.condition?.GetType().Name);
+		}
+
+		/// <summary>
+		/// Script lines run against a game: a fractional time scale on a phone whose decimals take
+		/// a comma, and a require with no second clause, which runs its action once the user action
+		/// holds.
+		/// </summary>
+		[Fact]
+		public void TutorialCommandsRunAsWritten()
+		{
+			new GameObject().AddComponent<Game>();
+			TutorialManager tutorial = new TutorialManager();
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Assert.True(tutorial.Tokenizer("set_time_scale 0.5", 0).Single().Run(0));
+			Assert.Equal(Engine.FrameStep / 2, Time.deltaTime);
+			Assert.True(tutorial.Tokenizer("require action none : call PauseGame", 0).Single().Run(0));
+			Assert.True(Game.Instance.IsPausedGame());
 		}
 	}
 }

@@ -1,5 +1,6 @@
 namespace BNFScript {
     using System.Collections.Generic;
+    using System.Globalization;
     using UnityEngine;
 
     public class RequireCommand : Command {
@@ -44,7 +45,7 @@ namespace BNFScript {
                 currentPos += 1;
                 token = str[currentPos++];
                 if (token.Equals("until")) {
-                    secondCondition = new Time_WaitCondition(float.Parse(str[currentPos++]));
+                    secondCondition = new Time_WaitCondition(float.Parse(str[currentPos++], CultureInfo.InvariantCulture));
 
                 } else if (token.Equals("status")) {
                     secondCondition = new Status_WaitCondition(str[currentPos++]);
@@ -75,9 +76,9 @@ namespace BNFScript {
         }
 
         public override bool Run(float dt) {
-            // Without both conditions the command finishes at once and its result action never
-            // runs.
-            if (actionCondition == null || secondCondition == null)
+            // Without a user action the command finishes at once; without a second condition it
+            // finishes once the user action holds.
+            if (actionCondition == null)
                 return true;
 
             bool actionExsitEnough = actionCondition.Check(isFirstRun, 0);

@@ -1,11 +1,12 @@
 namespace BNFScript {
+    using System.Globalization;
     using UnityEngine;
     public class SetTimeScaleCommand : Command {
         private float timeScale;
 
         public SetTimeScaleCommand(string[] str) {
-            // float.Parse uses the current culture, so the decimal separator must match it.
-            timeScale = float.Parse(str[1]);
+            // Scripts write decimals with a point, whatever the device's culture.
+            timeScale = float.Parse(str[1], CultureInfo.InvariantCulture);
         }
 
         public override bool Run(float dt) {

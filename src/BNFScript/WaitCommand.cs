@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace BNFScript
@@ -17,7 +18,7 @@ namespace BNFScript
 			string command = str [1];
 			//Time_WaitCondition
 			if (command.Equals ("until")) {
-				condition = new Time_WaitCondition (float.Parse (str [2]));
+				condition = new Time_WaitCondition (float.Parse (str [2], CultureInfo.InvariantCulture));
 			}
 
 			//User_WaitCondition
