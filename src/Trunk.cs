@@ -211,7 +211,10 @@ public class Trunk : MonoBehaviour
         basePosition = transform.position;
         baseRotation = transform.rotation;
 
-        trunkMesh.WhiteRenderer.sprite = stage.BranchTopSprite;
+        if (trunkMesh.WhiteRenderer != null)
+        {
+            trunkMesh.WhiteRenderer.sprite = stage.BranchTopSprite;
+        }
 
         SetWhiteParticle();
     }
@@ -467,10 +470,9 @@ public class Trunk : MonoBehaviour
 
         if (Game.Instance.IsComboBreak)
         {
-            // After a combo break, speed drops to maxWaterSpeed times SlowDownRatio only while it
-            // is at or above SpeedApplySlowDown; otherwise it is set back to the max. This runs
-            // every frame and can therefore switch between the two.
-            if (this.waterSpeed >= GameSetting.Instance.SpeedApplySlowDown)
+            // After a combo break, speed drops to maxWaterSpeed times SlowDownRatio when the max is
+            // at or above SpeedApplySlowDown; otherwise it stays at the max.
+            if (this.maxWaterSpeed >= GameSetting.Instance.SpeedApplySlowDown)
             {
                 this.waterSpeed = (int)(this.maxWaterSpeed * GameSetting.Instance.SlowDownRatio);
             }

@@ -81,5 +81,20 @@ namespace Tests
 			Assert.Equal((2 + 3 + 5 + 8 + 8 + 1 + 2).ToString(), session.Last("gold"));
 			Assert.Equal("4,2", Perfects(session));
 		}
+
+		/// <summary>
+		/// With a campaign's SpeedApplySlowDown at 150 (DB/DB has 180), a GREAT branch that breaks a
+		/// combo slows the next trunk (320 high) to 150 * 0.7 = 105/s, 1.75 a frame: 178 frames after
+		/// the branch tap its water stands at 315, a PERFECT.
+		/// </summary>
+		[Fact]
+		public void ABrokenComboSlowsTheNextTrunkSteadily()
+		{
+			GameSession session = Session();
+			session.WriteCampaign(db => db["GlobalConfig"]["SpeedApplySlowDown"]["Value"] = 150);
+			session.Run(Play("frames 138", "tap", "frames 134", "tap", "frames 178", "tap", "wait 2", "screen"));
+			Assert.Equal("NONE", session.Last("menu"));
+			Assert.Equal((2 + 1 + 2).ToString(), session.Last("gold"));
+		}
 	}
 }
