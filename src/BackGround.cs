@@ -126,8 +126,8 @@ public class SaturationBG : MonoBehaviour
         for (int i = 0; i < Components.Count; i++)
         {
             SpriteRenderer rend = Components[i];
-            // Surplus renderers are hidden; only sprites named "common" have their texture
-            // unloaded, since the dynamic ones use textures made at runtime.
+            // Surplus renderers are hidden; sprites named "common" have their loaded texture
+            // unloaded, and the sprites made here are destroyed with any texture made here.
             if (i >= def.Elements.Count)
             {
                 rend.gameObject.SetActive(false);
@@ -135,6 +135,7 @@ public class SaturationBG : MonoBehaviour
                 {
                     Resources.UnloadAsset(rend.sprite.texture);
                 }
+                DestroyMadeSprite(rend.sprite);
                 rend.sprite = null;
                 continue;
             }
@@ -175,6 +176,7 @@ public class SaturationBG : MonoBehaviour
             // Sets pixels per unit so the sprite spans Size.y world units, e.g. a 512-pixel-high
             // texture with Size.y 4 gives 128.
             float pixelPerUnit = 100.0f / ((envData.Size.y * 100) / baseTex.height);
+            DestroyMadeSprite(render.sprite);
             render.sprite = Sprite.Create(baseTex, new Rect(0, 0, baseTex.width, baseTex.height), new Vector2(0.5f, 0.5f),
                 pixelPerUnit);
             render.sprite.name = BG_ELEMENTS_COMMON + "_" + envData.Name;
@@ -201,12 +203,30 @@ public class SaturationBG : MonoBehaviour
             finalTex.Apply();
             Resources.UnloadAsset(baseTex);
             float pixelPerUnit = 100.0f / ((envData.Size.y * 100) / finalTex.height);
+            DestroyMadeSprite(render.sprite);
             render.sprite = Sprite.Create(finalTex, new Rect(0, 0, finalTex.width, finalTex.height), new Vector2(0.5f, 0.5f),
                 pixelPerUnit);
             render.sprite.name = BG_ELEMENTS_DYNAMIC + "_" + envData.Name;
         }
 
         yield return null;
+    }
+
+    /// <summary>
+    /// Destroys a sprite that ApplyShaderColor made, and its texture too when that was made here
+    /// ("dynamic"); a "common" texture is a loaded asset. Other sprites are assets and stay.
+    /// </summary>
+    private void DestroyMadeSprite(Sprite sprite)
+    {
+        if (sprite == null || !(sprite.name.StartsWith(BG_ELEMENTS_DYNAMIC) || sprite.name.StartsWith(BG_ELEMENTS_COMMON)))
+        {
+            return;
+        }
+        if (sprite.name.StartsWith(BG_ELEMENTS_DYNAMIC))
+        {
+            Destroy(sprite.texture);
+        }
+        Destroy(sprite);
     }
 
     /// <summary>

@@ -62,9 +62,9 @@ public class Bud : MonoBehaviour {
     }
 
     public void WaterPos(float waterPos) {
-        // Only water above the bud counts; below it the distance clamps to 0, which gives the
-        // strongest sway. At 1.5 units or more the old sway values are left unchanged.
-        float tyDist = Mathf.Max(waterPos - this.transform.position.y, 0);
+        // Distance from the water up to the bud; water at or above the bud gives 0, the strongest
+        // sway. At 1.5 units or more below, the old sway values are left unchanged.
+        float tyDist = Mathf.Max(this.transform.position.y - waterPos, 0);
         if(tyDist >= HIBRATE_DISTANCE) return;
         // Linear falloff, e.g. 0.75 units away gives mod 0.5, so amplitude 2.5 degrees and speed
         // 37.5.

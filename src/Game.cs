@@ -1156,8 +1156,8 @@ public class Game : MonoBehaviour
     /// </summary>
     public InputMgr.TouchState GetTouchState()
     {
-        // Reads fresh input rather than the value cached in Update, then drops DOWN or RELEASE if
-        // its bit is locked. HOLD and RELEASE_NONE are not checked here.
+        // Reads fresh input rather than the value cached in Update, then drops DOWN, DRAG or
+        // RELEASE if its bit is locked. RELEASE_NONE is not checked here.
         m_touchState = InputMgr.Instance.GetTouchState();
 
         // Filter user input by checking mask
@@ -1165,6 +1165,13 @@ public class Game : MonoBehaviour
         {
             case InputMgr.TouchState.DOWN:
                 if ((keyMask & KeyType.TAP_DOWN) != 0)
+                {
+                    return InputMgr.TouchState.NONE;
+                }
+                break;
+
+            case InputMgr.TouchState.DRAG:
+                if ((keyMask & KeyType.TAP_HOLD) != 0)
                 {
                     return InputMgr.TouchState.NONE;
                 }

@@ -46,6 +46,7 @@ public class HandAnimHandle : MonoBehaviour
         m_handAnim.ResetTrigger("TouchDown");
         m_handAnim.ResetTrigger("TouchRelease");
         m_handAnim.SetTrigger("TouchRelease");
+        ReleaseTxt.gameObject.SetActive(true);
         HoldTxt.gameObject.SetActive(false);
     }
 

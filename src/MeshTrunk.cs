@@ -105,7 +105,9 @@ public class MeshTrunk : MonoBehaviour {
     }
 
     public void ZeroTouchSize() {
-        WhiteRenderer.enabled = false;
+        if(this.WhiteRenderer != null) {
+            WhiteRenderer.enabled = false;
+        }
     }
 
     public void StartGrowing() {
@@ -161,7 +163,9 @@ public class MeshTrunk : MonoBehaviour {
 
     public void SuccessGrowing(Game.TimingResult rs) {
         this.Render.material = this.SuccessGrow;
-        this.WhiteRenderer.gameObject.SetActive(false);
+        if(this.WhiteRenderer != null) {
+            this.WhiteRenderer.gameObject.SetActive(false);
+        }
         ChangeSortingToBase();
     }
 
@@ -258,14 +262,13 @@ public class MeshTrunk : MonoBehaviour {
         // Base-to-top offset in local units: xMod sideways, height upward.
         this.trunkVector = new Vector2(xMod, height);
 
-        // Dereferenced before the null check below, so a missing WhiteRenderer fails here.
-        this.WhiteRenderer.enabled = true;        
         // The rest pose that HibrateAmount offsets from.
         for(int i = 0; i < vertices.Count; i++) {
             hibrateVertices.Add(vertices[i]);
         }
 
         if(this.WhiteRenderer != null) {
+            this.WhiteRenderer.enabled = true;
             // Uses the raw touchPercent argument, not the inverted field.
             this.WhiteRenderer.transform.localScale = new Vector3(this.WhiteRenderer.transform.localScale.x,
                 touchPercent * height, this.WhiteRenderer.transform.localScale.z);

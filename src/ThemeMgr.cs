@@ -73,7 +73,7 @@ public class ThemeMgr
     public void Reset()
     {
         rowIndex = 0;
-        secondFlowerIndex = 0;
+        secondFlowerIndex = 1;
         UpdateTreeHeight(0);
     }
 
