@@ -363,8 +363,9 @@ public class GachaShopMgr
                 item = this.themeShopList.Find((ShopItem x) => { return x.id.Equals(id); });
                 break;
         }
-        // If the flower or theme id is not found, or the type is another type, item is null here.
-        InternalLoadImage(item);
+        // If the flower or theme id is not found, or the type is another type, null is returned.
+        if (item != null)
+            InternalLoadImage(item);
         return item;
     }
 
@@ -459,6 +460,7 @@ public class GachaShopMgr
     {
         // Only the GachaCoins table is checked, whatever table the limited offer uses. The result
         // is true while any non-gold row in it still has stock.
+        UpdateGachaConfig();
         for (int i = (int)GachaShopMgr.GachaType.GachaCoins, j = 0; j < GachaList[i].Count; j++)
         {
             if (GachaList[i][j].type != GlobalDefine.ItemType.GOLD && GachaList[i][j].outOfStock == false)
@@ -677,6 +679,7 @@ public class GachaShopMgr
         {
             reward.icon = Resources.Load<Sprite>(ShopItemIconPath + "Theme/" + resultList[index].iconName);
             ProfileMgr.Instance.Inventory.UnlockTheme(reward.id);
+            reward.name = resultList[index].name;
         }
 
         if (type == GachaType.GachaCoins)

@@ -225,6 +225,7 @@ public class GameDB
         TextAsset jsonData = Resources.Load<TextAsset>(JSONDataPath);
         // Resources paths are relative to a Resources folder and omit the file extension.
         m_CRMConfig = JSON.Parse(jsonData.text);
+        Resources.UnloadAsset(jsonData);
         //Offline mode
         jsonData = Resources.Load<TextAsset>(JSONOfflineConfigPath);
         m_offlineConfig = JSON.Parse(jsonData.text);

@@ -22,7 +22,7 @@ public class IdleManager
     
     private IdleManager.IdleReward m_stackReward;
     /// <summary>
-    /// Never assigned here, so it stays 0 and the cap equals the collection time itself.
+    /// Set by QueryGameDB from IdleSettingDef.MaxStackHours.
     /// </summary>
     private int m_maxStackTime;
 
@@ -50,6 +50,7 @@ public class IdleManager
 
     public int QueryGameDB()
     {
+        m_maxStackTime = (int)ScriptableObject.CreateInstance<IdleSettingDef>().MaxStackHours;
         return 0;
     }
 
@@ -76,9 +77,9 @@ public class IdleManager
         float perValue = m_currentFireFlies / 60f;
         int idleGoldReward = Mathf.FloorToInt(collectMinus * perValue) + m_stackReward.totalIdleGold;
 
-        if (idleGoldReward > 0)
+        if (idleGoldReward > m_stackReward.totalIdleGold)
         {
-            // Time is only advanced when a positive total exists, so fractional gold under one is
+            // Time is only advanced when whole gold was added, so fractional gold under one is
             // not lost to a reset clock.
             m_stackReward.totalIdleGold = idleGoldReward;
             m_stackReward.timeCalculated = LoopFramework.LoopWrapper.Instance.GetDateTimeNowSync();
@@ -145,11 +146,10 @@ public class IdleManager
     public void OnFireflyChangeNumber()
     {
         // m_currentFireFlies still holds the count from before the change; at zero nothing
-        // accrued, so the clocks reset.
+        // accrued, so the clocks reset and the stacked gold stays.
         if (m_currentFireFlies == 0)
         {
             //reset time
-            m_stackReward.totalIdleGold = 0;
             m_stackReward.timeCalculated = LoopFramework.LoopWrapper.Instance.GetDateTimeNowSync();
             m_stackReward.timeCollected = LoopFramework.LoopWrapper.Instance.GetDateTimeNowSync();
             Save();

@@ -107,7 +107,7 @@ public static class NewVersionUtils
 				}
 
 				// load localization text sooner because we might not able to access pandora system if already receive NVS
-				Language currentLanguage = Language.English;
+				Language currentLanguage = Localization.Instance.GetCurrentLanguage();
 				string t = string.Empty;
 				// NVSText may be null in the offline-message state, so that state goes straight to
 				// the built-in localized text.

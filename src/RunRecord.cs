@@ -50,6 +50,10 @@ public class RunRecord : Singleton<RunRecord>
 
     public void Add(RecordElement id, int value)
     {
+        if (!Game.EnableRecord)
+        {
+            return;
+        }
         recordData[(int)id] += value;
         // A death ends the current streak, so any DIE increment clears runStreak.
         if (id == RecordElement.DIE)

@@ -817,6 +817,8 @@ public class SoundMgr : MonoBehaviour
 		// The source is taken out of the pool so it is not reused, and it is destroyed after one
 		// clip length.
 		AudioSource audioSource = this.PlaySFX(info);
+		if (audioSource == null)
+			return;
 		audioSource.outputAudioMixerGroup = this.currentMixer.FindMatchingGroups("Music")[0];
 		this.sfxAudioSrcChannel.Remove(audioSource);
 		AutoDestroy autoDestroy = audioSource.gameObject.AddComponent<AutoDestroy>();

@@ -54,9 +54,8 @@ public class TimeMgr
         {
             m_dayNumber = 0;
             DateTime utc = Singleton<LoopFramework.LoopWrapper>.Instance.GetDateTimeNowSync();
-            // Adds the hours left until midnight, e.g. at 15:00 it adds 9 hours, so the first
-            // increase lands at the next 00:00 of that clock.
-            m_nextDayNumberInscrease = utc.AddHours(TOTAL_HOURS_PER_DAY - utc.Hour); // Next day
+            // The first increase lands at the next 00:00 of that clock.
+            m_nextDayNumberInscrease = utc.Date.AddHours(TOTAL_HOURS_PER_DAY); // Next day
         }
         else
         {
@@ -86,9 +85,7 @@ public class TimeMgr
         if (now > m_nextDayNumberInscrease)
         {
             ++m_dayNumber;
-            // Uses the old deadline's hour, not now's; a midnight deadline adds a full 24 hours
-            // from now.
-            m_nextDayNumberInscrease = now.AddHours(TOTAL_HOURS_PER_DAY - m_nextDayNumberInscrease.Hour); // Next day
+            m_nextDayNumberInscrease = now.Date.AddHours(TOTAL_HOURS_PER_DAY); // Next day
         }
         return m_dayNumber;
     }

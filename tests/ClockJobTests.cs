@@ -1,5 +1,8 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Tests.GameSession;
 
@@ -37,11 +40,14 @@ namespace Tests
 		public void DailyRewardOpensOncePerServerDay()
 		{
 			GameSession session = new GameSession();
+			// To noon after the next midnight: the day is counted half a day past its deadline, and the
+			// next day still starts at the midnight after.
+			double toNoon = (DateTime.Today.AddDays(1).AddHours(12) - DateTime.Now).TotalHours;
 			session.Run(Then(ThroughTutorials,
 				OneRun, "screen", "click OnClaimButtonPressed", "wait 2", "screen",
 				OneRun, "screen", "click OnBackPressed", "wait 1",
-				// At 00:xx the first day lasts a full 24 hours, so the clock moves a little more.
-				"clock 25", NextCheck, OneRun, "screen", "click OnClaimButtonPressed", "wait 2", "screen"));
+				"clock " + toNoon.ToString(CultureInfo.InvariantCulture), NextCheck, OneRun, "screen", "click OnClaimButtonPressed", "wait 2", "screen",
+				"clock 13", NextCheck, OneRun, "screen"));
 			string[] screens = session.Screens();
 
 			Assert.Contains("button OnClaimButtonPressed", screens[0]);
@@ -51,6 +57,7 @@ namespace Tests
 			Assert.Contains("button OnClaimButtonPressed", screens[3]);
 			Assert.Contains("text CheckMark: Claimed", screens[3]);
 			Assert.Equal(30, Number(screens[4], "gold") - Number(screens[3], "gold"));
+			Assert.Contains("button OnClaimButtonPressed", screens[5]);
 		}
 
 		[Fact]
@@ -111,8 +118,11 @@ namespace Tests
 		{
 			GameSession session = new GameSession();
 			session.Run("wait 2", "click OnButtonOKPress", "wait 1");
-			// Idle gold stacked in the save ("gold|calculated|collected").
-			session.Save = session.Save.Replace("IdleReward=0|", "IdleReward=40|");
+			// Idle gold stacked in the save ("gold|calculated|collected") 5 hours ago, and 60 fireflies:
+			// a gold a minute for the 3 hours the stack grows (IdleSettingDef.MaxStackHours).
+			string fiveHoursAgo = DateTime.Now.AddHours(-5).ToString(CultureInfo.InvariantCulture);
+			session.Save = Regex.Replace(session.Save, "IdleReward=[^;]*", "IdleReward=40|" + fiveHoursAgo + "|" + fiveHoursAgo)
+				.Replace("\"firefly\":0", "\"firefly\":60");
 
 			session.Run("wait 3", "screen", "click OnBackPressed", "wait 2", "screen");
 			string later = session.Screens()[1];
@@ -121,8 +131,8 @@ namespace Tests
 
 			Assert.Equal(0, Number(later, "gold"));
 			Assert.Equal("POPUP POPUP_COLLECTING_IDLE_REWARD", Value(screens[0], "menu"));
-			Assert.Equal("40", Value(screens[0], "text Gold:"));
-			Assert.Equal(40, Number(screens[1], "gold"));
+			Assert.Equal("220", Value(screens[0], "text Gold:"));
+			Assert.Equal(220, Number(screens[1], "gold"));
 			Assert.Contains("IdleReward=0|", session.Save);
 		}
 

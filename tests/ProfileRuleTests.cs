@@ -117,6 +117,17 @@ namespace Tests
 			Assert.Equal(opens ? 1 : 0, Singleton<RunRecord>.Instance.Get(RecordElement.CLAIM_CHEST));
 		}
 
+		/// <summary>Idle gold stacked before the fireflies ran out stays stacked when they come back.</summary>
+		[Fact]
+		public void IdleGoldStaysStackedWhenTheFirefliesComeBack()
+		{
+			string hourAgo = DateTime.Now.AddHours(-1).ToString();
+			LoadProfile("IdleReward=40|" + hourAgo + "|" + hourAgo);
+			Inventory.PutFirefliesToInventory(30);
+			ProfileMgr.Instance.IdleReward.OnFireflyChangeNumber();
+			Assert.Equal(40, ProfileMgr.Instance.IdleReward.CalculateCurrentIdleReward());
+		}
+
 		/// <summary>Gold in and out, and the reward box, which is banked on collecting and at the next start.</summary>
 		[Fact]
 		public void InventoryGoldIsSpentOnlyWhenThereIsEnoughAndRewardsAreBanked()
@@ -137,6 +148,14 @@ namespace Tests
 			Inventory.PutRewardToInventory();
 			Assert.Equal(25, Inventory.TotalGold);
 			Assert.Equal(20 + 7 + 25, Singleton<RunRecord>.Instance.Get(RecordElement.EARN_BUD));
+		}
+
+		/// <summary>A daily reward's shop item: none for an id the store does not have.</summary>
+		[Fact]
+		public void ShopItemOfAnIdTheStoreDoesNotHaveIsNone()
+		{
+			LoadProfile();
+			Assert.Null(GachaShopMgr.Instance.GetShopItemByID(GlobalDefine.ItemType.FLOWER, "flower_99"));
 		}
 
 		/// <summary>A new profile owns the default items; selection takes only owned items and keeps one flower.</summary>

@@ -64,6 +64,8 @@ namespace UnityEngine
 	public class ScriptableObject : Object
 	{
 		public ScriptableObject() { }
+
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)System.Activator.CreateInstance(typeof(T), true); }
 	}
 
 	public class TextAsset : Object
