@@ -153,6 +153,7 @@ public class HUDMgr : UIElement
     {
         m_ScoreText.text = ("0");
         m_avatarTrans.position = avatarOriginPos.position;
+        m_avatarTrans.gameObject.SetActive(true);
         m_bestscoreNotify.SetActive(false);
         ScoreTextNotify.text = Localization.Instance.GetString("RE_SCORE");
 

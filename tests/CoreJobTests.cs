@@ -64,6 +64,8 @@ namespace Tests
 			// A GREAT is worth one gold, a PERFECT its combo's gold (2).
 			Assert.Equal(4, Number(great, "gold"));
 			Assert.Equal(6, Number(perfect, "gold"));
+			// The tutorial's run beat the best of 0: the next run shows the marker to the best again.
+			Assert.Equal((68 - Number(great, "score")) + "m", Value(great, "text ToBest:"));
 			// The first trunk is 35 m high: the water now rises in the next one, above it.
 			Assert.True(Number(perfect, "score") > 35);
 			Assert.Contains("menu MENU_ENDSCREEN", screens[screens.Length - 2]);
