@@ -81,7 +81,7 @@ public class CustomText : Text {
                 {
                     // add a line break
                     result.Append('\n');
-                    m_Text = string.Empty;
+                    m_Text = wordsplit[index];
                 }
                 result.Append(wordsplit[index++]);
                 // at the end we loop and check if we have more words or if we're at the end of the whole text

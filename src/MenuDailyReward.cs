@@ -17,12 +17,12 @@ public class MenuDailyReward : MenuScene
 	public void SetData(int rewardCount, int day)
 	{
 		// Integer division snaps to the start of the page containing day: with maxShowedReward 7
-		// and day 9, startDay is 8 and the loop covers 8 to 14.
-		int startDay = (day / maxShowedReward * maxShowedReward) + 1;
+		// and day 9, startDay is 8 and the loop covers 8 to 14; day 7 is still on the page 1 to 7.
+		int startDay = ((day - 1) / maxShowedReward * maxShowedReward) + 1;
 		int endDay = startDay + maxShowedReward;
 		currentDay = day;
-		if(endDay > rewardCount)
-			endDay = rewardCount;
+		if(endDay > rewardCount + 1)
+			endDay = rewardCount + 1;
 
 		for(int i= startDay; i<endDay; i++)
 		{

@@ -28,9 +28,11 @@ public class MenuLeaderboardItem : MonoBehaviour {
 
     void HighLight()
     {
-        // Adds a new Image on each highlighted call; a second AddComponent<Image> on the same
-        // object fails, so highlight once per row.
-        Image initImage = gameObject.AddComponent<Image>();
+        // A row that already has an Image (reused, or highlighted before) keeps it; a second
+        // AddComponent<Image> on the same object would fail.
+        Image initImage = GetComponent<Image>();
+        if (initImage == null)
+            initImage = gameObject.AddComponent<Image>();
         initImage.color = HighlightColor;
     }
 }

@@ -19,8 +19,15 @@ public class TopBarInfo : MonoBehaviour
     public void Setup()
     {
         UpdateGoldInfo();
-        // Gold is pushed by the inventory callback.
+        // Gold is pushed by the inventory callback, registered once however often Setup runs and
+        // released in OnDestroy.
+        ProfileMgr.Instance.Inventory.UnRegisterGoldChangeCallback(UpdateGoldInfo);
         ProfileMgr.Instance.Inventory.RegisterGoldChangeCallback(UpdateGoldInfo);
+    }
+
+    void OnDestroy()
+    {
+        ProfileMgr.Instance.Inventory.UnRegisterGoldChangeCallback(UpdateGoldInfo);
     }
 
     public void UpdateGoldInfo()

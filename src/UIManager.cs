@@ -205,18 +205,23 @@ public class UIManager : MonoBehaviour {
 
     public void ShowOKPopup(string title, string body, Action okAction = null) {
         DialogPopup pop = UIManager.Instance.PushPopup(PopupScene.PopupType.POPUP_DIALOG) as DialogPopup;
+        // Like the push, the popup is dropped during a transition.
+        if (pop == null)
+            return;
         pop.SetContent(PopupScene.PopupType.POPUP_OK, title, body, false);
         pop.SetAction(null, null, okAction);
     }
 
     public void DoOnlineAction(Action action) {
-        // When online, the action runs at once. Otherwise a question dialog offers Wi-Fi settings,
-        // and the action is not run.
+        // When online, the action runs at once. Otherwise a question dialog offers Wi-Fi settings
+        // (none during a transition), and the action is not run.
         if (Singleton<LoopWrapper>.Instance.IsOnline) {
             action();
         }
         else {
             DialogPopup pop = UIManager.Instance.PushPopup(PopupScene.PopupType.POPUP_DIALOG) as DialogPopup;
+            if (pop == null)
+                return;
             string title = Localization.Instance.GetString("OL_CHECKING_TITLE");
             string body = Localization.Instance.GetString("OL_GENERAL");
             pop.SetContent(PopupScene.PopupType.POPUP_QUESTION, title, body, false);
@@ -395,7 +400,7 @@ public class UIManager : MonoBehaviour {
         isInTransition = true;
         DisableInputBlocker();
         // With several entries, the one below is reopened or re-shown to match how it was hidden
-        // at push. A single entry is closed and destroyed outright.
+        // at push. A single entry is closed and destroyed outright; with none, nothing is popped.
         if (menuStack.Count > 1)
         {
             // Pop top menu
@@ -418,7 +423,7 @@ public class UIManager : MonoBehaviour {
 
             EnableInputBlocker(topMenu);
         }
-        else {
+        else if (menuStack.Count > 0) {
             MenuStackItem stackItem = menuStack.Pop();
             Debug.Log("pop call only 1" + stackItem.GetType());
             yield return stackItem.menuScene.CloseMenu();
@@ -491,10 +496,11 @@ public class UIManager : MonoBehaviour {
     }
 
     public void ShowLoading() {
-        // Only the first outstanding request pushes the popup.
+        // Only the first outstanding request pushes the popup; one dropped during a transition
+        // is not counted.
         loadingCount++;
-        if (loadingCount == 1)
-            PushPopup(PopupScene.PopupType.POPUP_LOADING);
+        if (loadingCount == 1 && PushPopup(PopupScene.PopupType.POPUP_LOADING) == null)
+            loadingCount--;
     }
 
     public void SetButtonsEnable(string menuName, bool enable) {

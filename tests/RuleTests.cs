@@ -7,7 +7,8 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Rules of the game's readers and parsers that run in this process without a booted game.
+	/// Rules of the game's readers, parsers and UI pieces that run in this process without a booted
+	/// game.
 	/// </summary>
 	public class RuleTests : InProcessTest
 	{
@@ -85,6 +86,46 @@ namespace Tests
 			Command parsed = new TutorialManager().Tokenizer(line, 0).Single();
 			Assert.Equal(command, parsed.GetType().Name);
 			Assert.Equal(condition, (parsed as WaitCommand)?.condition?.GetType().Name);
+		}
+
+		/// <summary>
+		/// Thai text breaks only at '|': in a rect 100 wide, at 7 a character, two segments of 8 do
+		/// not fit on one line, so each takes its own.
+		/// </summary>
+		[Fact]
+		public void ThaiWordWrapKeepsEachLineWithinTheRect()
+		{
+			CustomText text = new GameObject().AddComponent<CustomText>();
+			Assert.Equal("aaaaaaaa\nbbbbbbbb\ncccccccc", text.WordWrap("aaaaaaaa|bbbbbbbb|cccccccc"));
+		}
+
+		/// <summary>
+		/// A pop with no menu on the stack is a transition of a few frames that ends; an OK popup
+		/// asked for meanwhile is dropped like its push.
+		/// </summary>
+		[Fact]
+		public void MenuPopWithAnEmptyStackEndsItsTransition()
+		{
+			UIManager ui = new GameObject().AddComponent<UIManager>();
+			ui.PopMenu();
+			ui.ShowOKPopup("title", "body");
+			Engine.RunFrames(3);
+			Assert.False(ui.IsInTransition());
+		}
+
+		/// <summary>Seven rewards, seven a page: on the seventh day the page shows days 1 to 7.</summary>
+		[Fact]
+		public void DailyRewardPageHoldsTheCurrentDayUpToTheLastDay()
+		{
+			GameObject item = new GameObject();
+			item.AddComponent<DailyRewardItem>();
+			new GameObject().AddComponent<CustomText>().transform.SetParent(item.transform);
+			MenuDailyReward menu = new GameObject().AddComponent<MenuDailyReward>();
+			menu.maxShowedReward = 7;
+			menu.rewardObj = item;
+			menu.rewardList = new GameObject().transform;
+			menu.SetData(7, 7);
+			Assert.Equal("1,2,3,4,5,6,7", string.Join(",", menu.rewardList.GetComponentsInChildren<CustomText>().Select(t => t.text)));
 		}
 	}
 }
