@@ -120,10 +120,12 @@ public class IVAdsButton : CustomButton
             });
             mRequest.onAdFinished = (isWaitingForDelivery) =>
             {
+                interactable = true;
                 UIManager.Instance.PopMenu();
             };
             mRequest.onAdError = () =>
             {
+                interactable = true;
                 UIManager.Instance.PopMenu();
             };
             Singleton<LoopWrapper>.Instance.TriggerIVPointcut(mRequest);
@@ -132,10 +134,11 @@ public class IVAdsButton : CustomButton
 
     private void EnableAdsButton(string location, bool isAvailable)
     {
-        // A one-shot callback, the same as in MenuGacha: it is removed on the first notification.
-        Singleton<LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
+        // A one-shot callback, the same as in MenuGacha: it is removed on the first notification
+        // for its location, or when the button is destroyed.
         if (location == IVLocation)
         {
+            Singleton<LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
             interactable = isAvailable;
         }
     }
@@ -144,6 +147,8 @@ public class IVAdsButton : CustomButton
     {
         if (!Singleton<LoopWrapper>.Instance.IsIVAdsAvailable(IVLocation))
         {
+            // Registered once, however often a resume restarts the readiness check.
+            Singleton<LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
             Singleton<LoopWrapper>.Instance.RegisterIVAdsAvailableCallback(EnableAdsButton);
             Singleton<LoopWrapper>.Instance.TriggerPointcut(IVLocation);
         }
@@ -152,6 +157,12 @@ public class IVAdsButton : CustomButton
             interactable = true;
         }
     }
+
+    private void OnDestroy()
+    {
+        Singleton<LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
+    }
+
     private void Update()
     {
        if (initProgress == AdsCheckingProgress.DONE)

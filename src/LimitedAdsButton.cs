@@ -195,15 +195,14 @@ public class LimitedAdsButton : CustomButton
     }
 
     /// <summary>
-    /// One-shot availability listener: it unregisters itself on the first call, whatever the
-    /// location.
+    /// One-shot availability listener: it unregisters itself on the first call for its location,
+    /// or when the button is destroyed.
     /// </summary>
     void EnableAdsButton(string location, bool isAvailable)
     {
-        LoopWrapper.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
-
         if(location == IVLocation)
 		{
+			LoopWrapper.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
 			GachaShopMgr.Instance.SetLimitedGachaDisappear();
             interactable = isAvailable && GachaShopMgr.Instance.IsLimitGachableAvailable();
         }
@@ -217,6 +216,8 @@ public class LimitedAdsButton : CustomButton
     {
         if (LoopWrapper.Instance.IsIVAdsAvailable(IVLocation) == false)
         {
+            // Registered once, however often a resume restarts the readiness walk.
+            LoopWrapper.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
             LoopWrapper.Instance.RegisterIVAdsAvailableCallback(EnableAdsButton);
             LoopWrapper.Instance.TriggerPointcut(IVLocation);
             return;
@@ -226,6 +227,11 @@ public class LimitedAdsButton : CustomButton
 			GachaShopMgr.Instance.SetLimitedGachaDisappear();
             interactable = GachaShopMgr.Instance.IsLimitGachableAvailable();
         }
+    }
+
+    void OnDestroy()
+    {
+        LoopWrapper.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
     }
 
     void Update()
@@ -287,8 +293,8 @@ public class LimitedAdsButton : CustomButton
     }
 
 	/// <summary>
-	/// Rewrites the text only when the seconds component changes; e.g. 125 s shows "2m5s", 45 s
-	/// shows "45s". Exactly 60 s shows "0s" because only the Seconds part is used.
+	/// Rewrites the text only when the seconds component changes; e.g. 90 min shows "1h30m",
+	/// 125 s shows "2m5s", 60 s shows "1m0s", 45 s shows "45s".
 	/// </summary>
 	public void UpdateTimerText(TimeSpan timeSpan)
 	{
@@ -296,7 +302,9 @@ public class LimitedAdsButton : CustomButton
 		{
 			totalSeconds = timeSpan.Seconds;
 
-			if(timeSpan.TotalSeconds>60)
+			if(timeSpan.TotalHours>=1)
+				timerText.text = string.Format ("{0}h{1}m", (int)timeSpan.TotalHours, timeSpan.Minutes);
+			else if(timeSpan.TotalSeconds>=60)
 				timerText.text = string.Format ("{0}m{1}s", timeSpan.Minutes, timeSpan.Seconds);
 			else
 				timerText.text = string.Format ("{0}s", timeSpan.Seconds);

@@ -335,11 +335,10 @@ public class MenuGacha : MenuScene
         {
             return;
         }
-        // A one-shot registration: it is removed on the first notification, even when that
-        // notification is for a different location.
-        Singleton<LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
+        // A one-shot registration: it is removed on the first notification for this location.
         if (location == IVlocation)
         {
+            Singleton<LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
             if (watchAdsButton != null)
             {
                 watchAdsButton.SetInteractable(isAvailable && GachaShopMgr.Instance.IsGachable());
@@ -491,7 +490,8 @@ public class MenuGacha : MenuScene
             if (!string.IsNullOrEmpty(content))
             {
                 DialogPopup popupReason = UIManager.Instance.PushPopup(PopupScene.PopupType.POPUP_DIALOG) as DialogPopup;
-                popupReason.SetContent(PopupScene.PopupType.POPUP_OK, title, content, false);
+                if (popupReason != null)
+                    popupReason.SetContent(PopupScene.PopupType.POPUP_OK, title, content, false);
             }
 
         });
@@ -516,7 +516,8 @@ public class MenuGacha : MenuScene
         if (!string.IsNullOrEmpty(content))
         {
             DialogPopup popupReason = UIManager.Instance.PushPopup(PopupScene.PopupType.POPUP_DIALOG) as DialogPopup;
-            popupReason.SetContent(PopupScene.PopupType.POPUP_OK, title, content, false);
+            if (popupReason != null)
+                popupReason.SetContent(PopupScene.PopupType.POPUP_OK, title, content, false);
         }
     }
 }
