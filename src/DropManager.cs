@@ -107,11 +107,10 @@ public class DropManager
 
     public void EnableAdsButton(string location, bool isAvailable)
     {
-        // One-shot callback: it unregisters on the first call, even when the location does not
-        // match.
-        Singleton<LoopFramework.LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
+        // One-shot callback: it unregisters on the first call for its location.
         if (location == IVlocation)
         {
+            Singleton<LoopFramework.LoopWrapper>.Instance.UnRegisterIVAdsAvailableCallback(EnableAdsButton);
             isReviveAdsAvailable = isAvailable;
         }
     }

@@ -950,8 +950,10 @@ public class Trunk : MonoBehaviour
     private void Play3DBranchGrow(bool isRight)
     {
         AudioSource src = SoundMgr.Instance.PlaySFX_GameObject(SoundDefine.GAMEOBJECT.BRANCH_GROWS);
-        // Pans the grow sound toward the side the branch grows on.
-        src.panStereo = isRight ? 0.8f : -0.8f;
+        // Pans the grow sound toward the side the branch grows on; a clip not loaded yet plays
+        // nothing.
+        if (src != null)
+            src.panStereo = isRight ? 0.8f : -0.8f;
     }
 
     /// <summary>
