@@ -108,31 +108,31 @@ namespace LoopFramework
         }
 
         [LoopDummyMethodInfo(IsHidden = true)]
-        public void GetTopLeaderboard(int maxEntryAmount = 100)
+        public void GetTopLeaderboard(int maxEntryAmount = MAX_ENTRY_AMOUNT)
         {
             Utility.Log("[LoopFramework.LeaderboardHelper] GetTopLeaderboard maxEntryAmount:" + maxEntryAmount);
             // The first argument selects the board kind: 1 top, 2 around me, 3 friends, 4
             // location. It must stay in step with the callback pointer index, 0 to 3, used here.
-            Gaia.TELTENO_GetLeaderboard(1, mLeaderboardName, mIsAscendent, 0, maxEntryAmount, true, 0, true, s_leaderboardCallbackPtr[0]);
+            Gaia.TELTENO_GetLeaderboard(1, mLeaderboardName, mIsAscendent, OFFSET, maxEntryAmount, CENTER_AROUND_USER, 0, true, s_leaderboardCallbackPtr[0]);
         }
         [LoopDummyMethodInfo(IsHidden = true)]
-        public void GetAroundMeLeaderboard(int maxEntryAmount = 100)
+        public void GetAroundMeLeaderboard(int maxEntryAmount = MAX_ENTRY_AMOUNT)
         {
             Utility.Log("[LoopFramework.LeaderboardHelper] GetAroundMeLeaderboard maxEntryAmount:" + maxEntryAmount);
-            Gaia.TELTENO_GetLeaderboard(2, mLeaderboardName, mIsAscendent, 0, maxEntryAmount, true, 0, true, s_leaderboardCallbackPtr[1]);
+            Gaia.TELTENO_GetLeaderboard(2, mLeaderboardName, mIsAscendent, OFFSET, maxEntryAmount, CENTER_AROUND_USER, 0, true, s_leaderboardCallbackPtr[1]);
         }
         [LoopDummyMethodInfo(IsHidden = true)]
-        public void GetFriendLeaderboard(int maxEntryAmount = 100)
+        public void GetFriendLeaderboard(int maxEntryAmount = MAX_ENTRY_AMOUNT)
         {
             Utility.Log("[LoopFramework.LeaderboardHelper] GetFriendLeaderboard maxEntryAmount:" + maxEntryAmount);
-            Gaia.TELTENO_GetLeaderboard(3, mLeaderboardName, mIsAscendent, 0, maxEntryAmount, true, 0, true, s_leaderboardCallbackPtr[2]);
+            Gaia.TELTENO_GetLeaderboard(3, mLeaderboardName, mIsAscendent, OFFSET, maxEntryAmount, CENTER_AROUND_USER, 0, true, s_leaderboardCallbackPtr[2]);
         }
         [LoopDummyMethodInfo(IsHidden = true)]
-        public void GetLocationLeaderboard(int distance, int maxEntryAmount = 100)
+        public void GetLocationLeaderboard(int distance, int maxEntryAmount = MAX_ENTRY_AMOUNT)
         {
             Utility.Log("[LoopFramework.LeaderboardHelper] GetLocationLeaderboard distance:" + distance + " maxEntryAmount:" + maxEntryAmount);
             // Location is the only query that passes a non-zero distance. The other three pass 0.
-            Gaia.TELTENO_GetLeaderboard(4, mLeaderboardName, mIsAscendent, 0, maxEntryAmount, true, distance, true, s_leaderboardCallbackPtr[3]);
+            Gaia.TELTENO_GetLeaderboard(4, mLeaderboardName, mIsAscendent, OFFSET, maxEntryAmount, CENTER_AROUND_USER, distance, true, s_leaderboardCallbackPtr[3]);
         }
         
         /// <summary>
