@@ -433,12 +433,12 @@ namespace LoopFramework
             // A missing key reads as 0. Once registration has run, the flag stops it from running
             // again even if the first native call did not succeed.
             int didOnlinePNRegister = PlayerPrefs.GetInt(DID_ONLINE_PN_REGISTER_KEY);
-            Utility.Log("[LoopFramework] RegisterOnlinePN() didOnlinePNRegister:" + (didOnlinePNRegister != 0));
-            if (didOnlinePNRegister == 0)
+            Utility.Log("[LoopFramework] RegisterOnlinePN() didOnlinePNRegister:" + (didOnlinePNRegister != UNREGISTERRED));
+            if (didOnlinePNRegister == UNREGISTERRED)
             {
                 Utility.Log("[LoopFramework] RegisterOnlinePN() Registering...");
                 OnlineLibsUtils.TELTENO_RegisterForPushNotifications();
-                didOnlinePNRegister = 1;
+                didOnlinePNRegister = REGISTERRED;
                 PlayerPrefs.SetInt(DID_ONLINE_PN_REGISTER_KEY, didOnlinePNRegister);
                 Utility.Log("[LoopFramework] RegisterOnlinePN() Success");
             }
@@ -483,12 +483,12 @@ namespace LoopFramework
             
             Utility.Log("[LoopFramework] AskForNotificationPermission");
             int didPNAskPermission = PlayerPrefs.GetInt(DID_PN_ASK_PERMISSION);
-            Utility.Log("[LoopFramework] AskForNotificationPermission() didPNAskPermission:" + (didPNAskPermission != 0));
-            if (didPNAskPermission == 0)
+            Utility.Log("[LoopFramework] AskForNotificationPermission() didPNAskPermission:" + (didPNAskPermission != PN_PERMISSION_NOT_ASKED));
+            if (didPNAskPermission == PN_PERMISSION_NOT_ASKED)
             {
                 Utility.Log("[LoopFramework] AskForNotificationPermission() asking...");
                 OnlineLibsUtils.TELTENO_AskForNotificationPermission();
-                didPNAskPermission = 1;
+                didPNAskPermission = PN_PERMISSION_ASKED;
                 PlayerPrefs.SetInt(DID_PN_ASK_PERMISSION, didPNAskPermission);
             }
         }
