@@ -99,7 +99,7 @@ namespace LoopFramework
 
         private const string DC_CACHE_KEY = "Datacenter";
 
-        private int s_bridgeStatus = 255;
+        private int s_bridgeStatus = (int)BRIDGE_STATUS.INITIAL;
 
         private bool s_bridgeInitialized;
 

@@ -911,14 +911,14 @@ namespace LoopFramework
 
 			//every bit should be 0 to be initialized.
 			int ret = 0;
-			ret = s_bridgeStatus & (1 << 0);
+			ret = s_bridgeStatus & (int)BRIDGE_STATUS.GAIA_INIT_FAILED;
 			if(ret == 0 && !s_isGaiaInit)
 			{
 				s_isGaiaInit=true;
 				Utility.Log("[LoopFramework.LoopWrapper] s_isGaiaInit = true");
 			}
 
-			ret = s_bridgeStatus & (1 << 1);
+			ret = s_bridgeStatus & (int)BRIDGE_STATUS.IAP_INIT_FAILED;
 			if(ret == 0)
 			{
 				if(!s_isIapInit){
@@ -927,7 +927,7 @@ namespace LoopFramework
 				s_isIapInit=true;
 			}
 
-			ret = s_bridgeStatus & (1 << 2);
+			ret = s_bridgeStatus & (int)BRIDGE_STATUS.FACEBOOK_INIT_FAILED;
 			if(ret == 0)
 			{
 				if(!s_isFacebookInit){
@@ -936,7 +936,7 @@ namespace LoopFramework
 				s_isFacebookInit=true;
 			}
 
-			ret = s_bridgeStatus & (1 << 3);
+			ret = s_bridgeStatus & (int)BRIDGE_STATUS.HESTIA_INIT_FAILED;
 			if(ret == 0)
 			{
 				if(!s_isHestiaInit){
@@ -945,7 +945,7 @@ namespace LoopFramework
 				s_isHestiaInit=true;
 			}
 
-			ret = s_bridgeStatus & (1 << 4);
+			ret = s_bridgeStatus & (int)BRIDGE_STATUS.ANUBIS_INIT_FAILED;
 			if(ret == 0)
 			{
 				if(!s_isAnubisInit){
@@ -954,7 +954,7 @@ namespace LoopFramework
 				s_isAnubisInit=true;
 			}
 
-			ret = s_bridgeStatus & (1 << 5);
+			ret = s_bridgeStatus & (int)BRIDGE_STATUS.SAVEGAME_INIT_FAILED;
 			if(ret == 0)
 			{
 				if(!s_isSaveGameCloudInit){
@@ -963,7 +963,7 @@ namespace LoopFramework
 				s_isSaveGameCloudInit=true;
 			}
 
-			ret = s_bridgeStatus & (1 << 6);
+			ret = s_bridgeStatus & (int)BRIDGE_STATUS.OF_INIT_FAILED;
 			if(ret == 0)
 			{
 				if(!s_isOnlineFrameworkInit){
