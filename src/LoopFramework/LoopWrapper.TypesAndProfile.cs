@@ -852,10 +852,10 @@ namespace LoopFramework
             /// </summary>
             public static string GetString(E_Type type)
             {
-                string oTool1 = string.Empty;
-                if (D_Type.TryGetValue(type, out oTool1))
+                string typeString = string.Empty;
+                if (D_Type.TryGetValue(type, out typeString))
                 {
-                    return oTool1;
+                    return typeString;
                 }
                 return S_LAUNCH;
             }
