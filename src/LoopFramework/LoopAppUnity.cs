@@ -6,7 +6,7 @@ namespace LoopFramework
     internal class LoopAppUnity : MonoSingleton<LoopAppUnity>
     {
         #region Properties
-        public float UpdatePerSecond { get; set; }
+        public float UpdatePeriodSec { get; set; }
         #endregion
 
         #region Fields
@@ -18,10 +18,10 @@ namespace LoopFramework
 		/// The argument is a period in seconds, not a rate: 0.05 gives one wrapper tick about every
 		/// 0.05 s, roughly 20 per second.
 		/// </summary>
-		public void Boot(float updateFPS = 0.05f)
+		public void Boot(float updatePeriodSec = 0.05f)
         {
             Singleton<LoopWrapper>.Instance.Start();
-            UpdatePerSecond = updateFPS;
+            UpdatePeriodSec = updatePeriodSec;
             mUpdateTimer = 0f;
         }
         #endregion
@@ -37,12 +37,12 @@ namespace LoopFramework
             mUpdateTimer -= Time.unscaledDeltaTime;
             if (mUpdateTimer <= 0.0f)
 			{
-                Singleton<LoopWrapper>.Instance.Update(UpdatePerSecond);
+                Singleton<LoopWrapper>.Instance.Update(UpdatePeriodSec);
                 // The timer is reset to the full period rather than added to, so overshoot is
                 // dropped and a long frame yields a single tick with no catch-up. The wrapper
                 // receives the nominal period, not the real elapsed time. A period of 0 or less
                 // ticks every frame.
-                mUpdateTimer = UpdatePerSecond;
+                mUpdateTimer = UpdatePeriodSec;
             }
 		}
 
