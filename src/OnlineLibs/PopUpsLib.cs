@@ -202,7 +202,7 @@ namespace OnlineLibs
             // code will call stays referenced. A null deleg makes GetFunctionPointerForDelegate
             // throw.
             s_redirectCallback = deleg;
-            TELTENO_PopUps_SetOnRedirectCallback((IntPtr)Marshal.GetFunctionPointerForDelegate(s_redirectCallback));
+            TELTENO_PopUps_SetOnRedirectCallback(Marshal.GetFunctionPointerForDelegate(s_redirectCallback));
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace OnlineLibs
         public static void RegisterOnPopUpClosedCallback(CallbackDelegate_PopUpClosed deleg)
         {
             s_closedCallback = deleg;
-            TELTENO_PopUps_SetOnPopUpClosedCallback((IntPtr)Marshal.GetFunctionPointerForDelegate(s_closedCallback));
+            TELTENO_PopUps_SetOnPopUpClosedCallback(Marshal.GetFunctionPointerForDelegate(s_closedCallback));
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace OnlineLibs
         public static void RegisterOnPopUpShownCallback(CallbackDelegate_PopUpShown deleg)
         {
             s_shownCallback = deleg;
-            TELTENO_PopUps_SetOnPopUpShownCallback((IntPtr)Marshal.GetFunctionPointerForDelegate(s_shownCallback));
+            TELTENO_PopUps_SetOnPopUpShownCallback(Marshal.GetFunctionPointerForDelegate(s_shownCallback));
         }
 
         /// <summary>
