@@ -245,8 +245,7 @@ public static class NewVersionUtils
 		string updateStatus = LoopWrapper.Instance.LoadFileUnSafe("versionUpdateStatus");
 		if(string.IsNullOrEmpty(updateStatus)) return (int)PandoraUpdateStatus.NONE;
 		// int.Parse throws if the stored text is not a number.
-		int status = int.Parse(updateStatus);
-		return status;
+		return int.Parse(updateStatus);
 	}
 
 	static void SaveCacheMessage(string message)
@@ -256,8 +255,7 @@ public static class NewVersionUtils
 
 	static string LoadCacheMessage()
 	{
-		string message = LoopWrapper.Instance.LoadFileUnSafe("updateMessage");
-		return message;
+		return LoopWrapper.Instance.LoadFileUnSafe("updateMessage");
 	}
 
 	static void GetAssetURL()

@@ -124,8 +124,7 @@ namespace OnlineLibs
 			int status = TELTENO_GetStatus();
 			// True only when every bit of flag is set in status. For example, with status 0b0110,
 			// flag 0b0010 gives true and flag 0b0011 gives false.
-			bool isTrue = ((status & (int)flag) == (int)flag);
-			return isTrue;
+			return (status & (int)flag) == (int)flag;
 		}
 		
 		
@@ -348,9 +347,8 @@ namespace OnlineLibs
 			// not run twice.
 			TELTENO_OnInit(Marshal.GetFunctionPointerForDelegate(s_bridgeInitCallback), creationSettings);
 
-			string dataPath = Application.dataPath;
 			// The data path is set after TELTENO_OnInit, once the library exists.
-			TELTENO_SetApplicationDataPath(dataPath);
+			TELTENO_SetApplicationDataPath(Application.dataPath);
 
 			GLAds.SetGameLanguage("en");
 		}

@@ -92,8 +92,7 @@ namespace OnlineLibs
             {
                 // Logs on every call, so polling this often also fills the log.
                 LoopFramework.Utility.Log("OLU: In function GetConnectivityType from OLU api.");
-                ConnectivityType type = (ConnectivityType)TELTENO_GetConnectivityType();
-                return type;
+                return (ConnectivityType)TELTENO_GetConnectivityType();
             }
         }
 
