@@ -176,7 +176,7 @@ public class GameServiceMgr : Singleton<GameServiceMgr>
     /// <summary>
     /// Forwards to the wrapper's ShowIGP.
     /// </summary>
-    public void ShowIGB()
+    public void ShowIGP()
     {
         LoopWrapper.Instance.ShowIGP();
     }

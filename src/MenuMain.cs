@@ -388,7 +388,7 @@ public class MenuMain : MenuScene
 	
 	public void OnIGPButtonPressed()
 	{
-        UIManager.Instance.DoOnlineAction(Singleton<GameServiceMgr>.Instance.ShowIGB);
+        UIManager.Instance.DoOnlineAction(Singleton<GameServiceMgr>.Instance.ShowIGP);
     }
 
     public void OnGachaPressed()
