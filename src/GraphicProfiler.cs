@@ -87,14 +87,13 @@ public static class GraphicProfiler
         float screenSize = Mathf.Sqrt(width * width + height * height);
 
 
-        // Despite the name this is true for diagonals over 6.5 inches, which get the lower
-        // pixel-density caps.
-        bool smallScreen = screenSize > 6.5f;
-        float maxPixel = smallScreen ? 290 : 326;
+        // True for diagonals over 6.5 inches, which get the lower pixel-density caps.
+        bool largeScreen = screenSize > 6.5f;
+        float maxPixel = largeScreen ? 290 : 326;
 
         if (qualityLevel == QualityLevel.LOW)
         {
-            maxPixel = smallScreen ? 132 : 196; 
+            maxPixel = largeScreen ? 132 : 196; 
         }
 
         // Render scale caps effective density; e.g. cap 326 on a 480 dpi device gives 0.68. Scale
