@@ -81,8 +81,8 @@ public static class GraphicProfiler
         float dpi = Singleton<DisplayDevice>.Instance.GetDPI();
         // Physical size in inches from pixels over dpi; e.g. 1080x1920 at 400 dpi gives 2.7 x 4.8,
         // a diagonal of about 5.5.
-        float width = (float)Screen.width / Screen.dpi;
-        float height = (float)Screen.height / Screen.dpi;
+        float width = Screen.width / Screen.dpi;
+        float height = Screen.height / Screen.dpi;
 
         float screenSize = Mathf.Sqrt(width * width + height * height);
 
