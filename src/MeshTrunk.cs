@@ -117,8 +117,6 @@ public class MeshTrunk : MonoBehaviour {
             this.WhiteRenderer.gameObject.SetActive(true);
             this.WhiteRenderer.enabled = true;
         }
-
-        Vector3 myPos = this.transform.position;
     }
 
     public void PlayFX(Game.TimingResult rs) {
@@ -149,7 +147,6 @@ public class MeshTrunk : MonoBehaviour {
             case Game.TimingResult.GREAT:
                 if (isParticleOn)
                 {
-                    int len = this.GreatParticles.Count;
                     for (int i = 0; i < this.GreatParticles.Count; i++)
                     {
                         this.GreatParticles[i].Play(false);
