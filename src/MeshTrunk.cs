@@ -135,8 +135,8 @@ public class MeshTrunk : MonoBehaviour {
 
                 if (isParticleOn)
                 {
-                    int len2 = this.PerfectParticles.Count;
-                    for (int i = 0; i < len2; i++)
+                    int len = this.PerfectParticles.Count;
+                    for (int i = 0; i < len; i++)
                     {
                         this.PerfectParticles[i].Play(false);
                     }
