@@ -187,11 +187,10 @@ public class SaturationBG : MonoBehaviour
             finalTex = new Texture2D(baseTex.width, baseTex.height);
             Color[] outputs = null;
 
-            IEnumerator tmp = ShaderColorThread(baseTex.width, baseTex.height, Game.Instance.ThemeMgr.CurTheme.FilterColorTex.height,
+            BackgroundWorker.SpawnJob(ShaderColorThread(baseTex.width, baseTex.height, Game.Instance.ThemeMgr.CurTheme.FilterColorTex.height,
                 baseTex.GetPixels(), bound, (outputCol) => {
                 outputs = outputCol;
-            });
-            BackgroundWorker.SpawnJob(tmp);
+            }));
 
             // Waits frames until the worker's callback has filled the output buffer.
             while (outputs == null)
