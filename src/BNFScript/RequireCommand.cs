@@ -70,9 +70,8 @@ namespace BNFScript {
             List<string> temp = new List<string>(str);
             // Everything after the trigger sign, so the ActionCommand sees "action", name, param.
             temp = temp.GetRange(currentPos, str.Length - currentPos);
-            string[] testArray = temp.ToArray();
 
-            ResultCommand = new ActionCommand(testArray);
+            ResultCommand = new ActionCommand(temp.ToArray());
         }
 
         public override bool Run(float dt) {
