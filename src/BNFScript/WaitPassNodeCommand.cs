@@ -10,16 +10,16 @@ namespace BNFScript
 		
 		private int _value;
 		
-		public WaitPassNodeCommand (int time)
+		public WaitPassNodeCommand (int nodeCount)
 		{
-			_value = time;
+			_value = nodeCount;
 		}
 		
 		public override bool Check (bool isFirstRun , float dt = 0)
 		{
-			int postValue = Game.Instance.GetPassedNode();
-			if (postValue >= _value) {
-				Debug.LogWarning ("[Passed Node] " + postValue);
+			int passedNode = Game.Instance.GetPassedNode();
+			if (passedNode >= _value) {
+				Debug.LogWarning ("[Passed Node] " + passedNode);
 				return true;
 			} else {
 				return false;
