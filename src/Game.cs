@@ -340,8 +340,8 @@ public class Game : MonoBehaviour
 
         Singleton<LoopWrapper>.Instance.AskForNotificationPermission();
 		
-		((GameObject)HeighBonusFX.gameObject).GetComponent<TextMesh>().text = "+" + (GameSetting.Instance.perfectBranchBonus / 10).ToString() + "m";
-		MeshRenderer texRen = ((GameObject)HeighBonusFX.gameObject).GetComponent<MeshRenderer>();
+		HeighBonusFX.gameObject.GetComponent<TextMesh>().text = "+" + (GameSetting.Instance.perfectBranchBonus / 10).ToString() + "m";
+		MeshRenderer texRen = HeighBonusFX.gameObject.GetComponent<MeshRenderer>();
 		texRen.sortingLayerName = "Overlay";
 		texRen.sortingOrder = 200;
         yield return null;
