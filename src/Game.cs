@@ -419,8 +419,7 @@ public class Game : MonoBehaviour
     private void LoadConstants()
     {
         TextAsset ta = Resources.Load<TextAsset>("Constants");
-        string str_conversion = ta.text;
-        JSONNode constants = SimpleJSON.JSON.Parse(str_conversion);
+        JSONNode constants = SimpleJSON.JSON.Parse(ta.text);
         Constants.Load(constants);
     }
 
@@ -558,8 +557,7 @@ public class Game : MonoBehaviour
         // A revive is offered when the player can pay in gold or ads are enabled, and the per-run
         // limit is not used up. With MAX_REVIVE_PER_RUN = 1, the second death always goes to
         // GameOver.
-        bool val = (isHaveEnoughGold || isHaveRewardedADS) && isHaveLeftReviveTime;
-        return val;
+        return (isHaveEnoughGold || isHaveRewardedADS) && isHaveLeftReviveTime;
     }
 
     public void CheckRevive(DeathReason reason)

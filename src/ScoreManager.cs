@@ -131,8 +131,7 @@ public class ScoreManager
 
     public string GetSaveString()
     {
-        string str = m_highScore.ToString();
-        return str;
+        return m_highScore.ToString();
     }
 
     public void QueryJSONData()

@@ -98,7 +98,6 @@ public class TreeGenerator
 
     public void EndGameCall()
     {
-        int c = trunks.Count;
         for (int i = 0; i < trunks.Count; i++)
         {
             trunks[i].GrowEnd();
