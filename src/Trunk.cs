@@ -548,7 +548,7 @@ public class Trunk : MonoBehaviour
     /// Random the direction and create.
     /// //this method in new construction the object is corret direction -- true is right.
     /// </summary>
-    private void InternalSpawnBranch(bool isRight,float branchWidth, IBranch hnd, bool randomHeight = false)
+    private void InternalSpawnBranch(bool isRight,float branchWidth, IBranch branch, bool randomHeight = false)
     {
         Vector3 angle = new Vector3(0f, 0f, 0f);
         if (isRight)
@@ -571,15 +571,15 @@ public class Trunk : MonoBehaviour
         {
             // The root sits at the trunk edge and is pushed inward by BranchIntoTrunkAmount so it
             // overlaps the trunk.
-            hnd.transform.localPosition = new Vector3(this.width / 2.0f / 100 - BranchIntoTrunkAmount, this.height / 100.0f - heightDownRate, 1);//Started at 1 point per Unity measurement and branch height.
+            branch.transform.localPosition = new Vector3(this.width / 2.0f / 100 - BranchIntoTrunkAmount, this.height / 100.0f - heightDownRate, 1);//Started at 1 point per Unity measurement and branch height.
         }
         else
         {
-            hnd.transform.localPosition = new Vector3(-this.width / 2.0f / 100 + BranchIntoTrunkAmount, this.height / 100.0f - heightDownRate, 1);//Started at 1 point per Unity measurement and branch height.
+            branch.transform.localPosition = new Vector3(-this.width / 2.0f / 100 + BranchIntoTrunkAmount, this.height / 100.0f - heightDownRate, 1);//Started at 1 point per Unity measurement and branch height.
         }
 
-        hnd.transform.localRotation = Quaternion.Euler(angle);
-        hnd.SetTopSprite(m_stage.BranchTopSprite);
+        branch.transform.localRotation = Quaternion.Euler(angle);
+        branch.SetTopSprite(m_stage.BranchTopSprite);
         
         Play3DBranchGrow(isRight);
     }
