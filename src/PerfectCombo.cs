@@ -61,11 +61,11 @@ public class PerfectCombo : MonoBehaviour {
             if (spawnedCount < maxSpawned) {
                 spawnTimer += Time.deltaTime;
                 if (spawnTimer >= LOTUS_DELAY) {
-                    Lotus tmp = Game.Instance.ObjectSpawner.GetALotus().GetComponent<Lotus>();
-                    tmp.transform.position = basePos + new Vector3(Random.Range(-START_RANDOM_OFFSET, START_RANDOM_OFFSET), Random.Range(0f, START_RANDOM_OFFSET), 0);
-                    lotusPos.Add(tmp.transform.position);
-                    lotuses.Add(tmp);
-                    tmp.Enable();
+                    Lotus lotus = Game.Instance.ObjectSpawner.GetALotus().GetComponent<Lotus>();
+                    lotus.transform.position = basePos + new Vector3(Random.Range(-START_RANDOM_OFFSET, START_RANDOM_OFFSET), Random.Range(0f, START_RANDOM_OFFSET), 0);
+                    lotusPos.Add(lotus.transform.position);
+                    lotuses.Add(lotus);
+                    lotus.Enable();
                     times.Add(0f);
                     // Subtracting keeps the overshoot, so spacing does not drift with the frame
                     // rate.
