@@ -340,8 +340,8 @@ public class Game : MonoBehaviour
 
         Singleton<LoopWrapper>.Instance.AskForNotificationPermission();
 		
-		((GameObject)HeighBonusFX.gameObject).GetComponent<TextMesh>().text = "+" + (GameSetting.Instance.perfectBranchBonus / 10).ToString() + "m";
-		MeshRenderer texRen = ((GameObject)HeighBonusFX.gameObject).GetComponent<MeshRenderer>();
+		HeighBonusFX.gameObject.GetComponent<TextMesh>().text = "+" + (GameSetting.Instance.perfectBranchBonus / 10).ToString() + "m";
+		MeshRenderer texRen = HeighBonusFX.gameObject.GetComponent<MeshRenderer>();
 		texRen.sortingLayerName = "Overlay";
 		texRen.sortingOrder = 200;
         yield return null;
@@ -419,8 +419,7 @@ public class Game : MonoBehaviour
     private void LoadConstants()
     {
         TextAsset ta = Resources.Load<TextAsset>("Constants");
-        string str_conversion = ta.text;
-        JSONNode constants = SimpleJSON.JSON.Parse(str_conversion);
+        JSONNode constants = SimpleJSON.JSON.Parse(ta.text);
         Constants.Load(constants);
     }
 
@@ -558,8 +557,7 @@ public class Game : MonoBehaviour
         // A revive is offered when the player can pay in gold or ads are enabled, and the per-run
         // limit is not used up. With MAX_REVIVE_PER_RUN = 1, the second death always goes to
         // GameOver.
-        bool val = (isHaveEnoughGold || isHaveRewardedADS) && isHaveLeftReviveTime;
-        return val;
+        return (isHaveEnoughGold || isHaveRewardedADS) && isHaveLeftReviveTime;
     }
 
     public void CheckRevive(DeathReason reason)
