@@ -111,7 +111,7 @@ public class HUDMgr : UIElement
 
         if (iScore < iHighScore)
         {
-            m_bestScore.text = ((int)(iHighScore - iScore)) + "m";
+            m_bestScore.text = (iHighScore - iScore) + "m";
             // Converts the high score to world height at 0.1 units per meter: 350 m gives 35.
             float bestScoreHeight = iHighScore * 0.1f;
             float avatarScreenPos = dstCamera.transform.position.y + avartarOffsetY;
@@ -120,7 +120,7 @@ public class HUDMgr : UIElement
             // position; x and z keep their values so it slides only vertically.
             if(bestScoreHeight < avatarScreenPos)
             {
-                Vector2 ScreenPos = (Vector2)dstCamera.WorldToScreenPoint((Vector2)new Vector2(0,bestScoreHeight));
+                Vector2 ScreenPos = (Vector2)dstCamera.WorldToScreenPoint(new Vector2(0,bestScoreHeight));
                 Vector3 UIPos = UIManager.Instance.UICamera.ScreenToWorldPoint(ScreenPos);
                 UIPos.x = m_avatarTrans.position.x;
                 UIPos.z = m_avatarTrans.position.z;

@@ -108,7 +108,7 @@ public class MenuAbout : MenuScene
         int count = contentList.Count;
         for (int i = 0; i < count; ++i)
         {
-            GameObject.Destroy(contentList[i] as Object);
+            GameObject.Destroy(contentList[i]);
         }
         contentList.Clear();
     }

@@ -26,7 +26,7 @@ public class MenuDailyReward : MenuScene
 
 		for(int i= startDay; i<endDay; i++)
 		{
-			GameObject newRw = GameObject.Instantiate(rewardObj, rewardList) as GameObject;
+			GameObject newRw = GameObject.Instantiate(rewardObj, rewardList);
 			newRw.SetActive(true);
 			newRw.GetComponent<DailyRewardItem>().SetData(i,null, i < day);
 		}

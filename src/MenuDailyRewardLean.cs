@@ -43,13 +43,13 @@ public class MenuDailyRewardLean : MenuScene
 		// dailyReward needs at least five entries.
 		for (int i = 0; i < 4; i++)
 		{
-			MenuDailyRewardItem newItem = GameObject.Instantiate(normalDay, normalDayContainer).GetComponent<MenuDailyRewardItem>() as MenuDailyRewardItem;
+			MenuDailyRewardItem newItem = GameObject.Instantiate(normalDay, normalDayContainer).GetComponent<MenuDailyRewardItem>();
 			newItem.SetData(i, currentDay, currentWeek.dailyReward[i]);
 			// currentDayObject is set only when currentDay is between 0 and 4.
 			if(i == currentDay)
 				currentDayObject = newItem.gameObject;
 		}
-		MenuDailyRewardItem lastReward = endDay.transform.GetComponent<MenuDailyRewardItem>() as MenuDailyRewardItem;
+		MenuDailyRewardItem lastReward = endDay.transform.GetComponent<MenuDailyRewardItem>();
 		lastReward.SetData(4, currentDay, currentWeek.dailyReward[4]);
 		if(currentDay == 4)
 			currentDayObject = lastReward.gameObject;
