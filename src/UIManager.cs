@@ -152,8 +152,7 @@ public class UIManager : MonoBehaviour {
 
     GameObject GetPrefab(string path)
     {
-        GameObject requestPrefab = Resources.Load<GameObject>(path);
-        return requestPrefab;
+        return Resources.Load<GameObject>(path);
     }
 
     // Camera
