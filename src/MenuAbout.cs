@@ -69,9 +69,9 @@ public class MenuAbout : MenuScene
         // Keys are zero-padded to two digits, so i = 7 reads "ABOUT_07".
         for (int i = 1; i <= NAME_END_CONTENT; i++)
         {
-            StringBuilder oppSb = new StringBuilder();
-            oppSb.AppendFormat("ABOUT_{0:D2}", i);
-            strBuilder.AppendFormat("{0}", Localization.Instance.GetString(oppSb.ToString()));
+            StringBuilder keyBuilder = new StringBuilder();
+            keyBuilder.AppendFormat("ABOUT_{0:D2}", i);
+            strBuilder.AppendFormat("{0}", Localization.Instance.GetString(keyBuilder.ToString()));
 
             if (i == 2)
             {

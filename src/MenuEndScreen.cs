@@ -291,13 +291,13 @@ public class MenuEndScreen : MenuScene
         if (RectTransformFailedLine.gameObject.activeSelf)
         {
             Game.Instance.TreeGenerator.CurrentTrunk.GetFailLinePos(out data);
-            Vector3 b = data.Position;
+            Vector3 linePos = data.Position;
             // The marker sits 0.025 world units above the fail line and is mapped through screen
             // space because the UI renders with its own camera.
-            b.y += 0.025f;
-            Vector3 v = Game.Instance.GameCamera.GetCamera().WorldToScreenPoint(b);
-            Vector3 p = UIManager.Instance.UICamera.ScreenToWorldPoint(v);
-            RectTransformFailedLine.position = p;
+            linePos.y += 0.025f;
+            Vector3 screenPos = Game.Instance.GameCamera.GetCamera().WorldToScreenPoint(linePos);
+            Vector3 uiPos = UIManager.Instance.UICamera.ScreenToWorldPoint(screenPos);
+            RectTransformFailedLine.position = uiPos;
             RectTransformFailedLine.rotation = Quaternion.Euler(0, 0, data.Rotation) ;
         }
     }

@@ -358,9 +358,9 @@ public class MenuMain : MenuScene
             ProfileMgr.Instance.Inventory.PutGoldToInventory(gold, true, true);
         });
 
-        string attr = string.Format(Localization.Instance.GetString("MIG_R_DES"), gold);
+        string description = string.Format(Localization.Instance.GetString("MIG_R_DES"), gold);
 
-        dialog.SetContent(PopupScene.PopupType.POPUP_OK, Localization.Instance.GetString("MIG_R_TITLE"), attr, false);
+        dialog.SetContent(PopupScene.PopupType.POPUP_OK, Localization.Instance.GetString("MIG_R_TITLE"), description, false);
     }
 
 	public void OnCoinAdsPressed()

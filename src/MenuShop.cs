@@ -112,15 +112,15 @@ public class MenuShop : MenuScene {
 
     void QueryShopItems()
     {
-        List<ShopItem> queryFlowerList = new List<ShopItem>(GachaShopMgr.Instance.GetFlowerList());
+        List<ShopItem> queryList = new List<ShopItem>(GachaShopMgr.Instance.GetFlowerList());
 		// Unlocked items sort before locked ones (false compares below true), then by ascending
 		// priority.
-		queryFlowerList.Sort((x, y) => { return x.isLocked != y.isLocked ? x.isLocked.CompareTo(y.isLocked) : x.priority.CompareTo(y.priority); });
-        flowerList = queryFlowerList.ToArray();
+		queryList.Sort((x, y) => { return x.isLocked != y.isLocked ? x.isLocked.CompareTo(y.isLocked) : x.priority.CompareTo(y.priority); });
+        flowerList = queryList.ToArray();
 
-        queryFlowerList = new List<ShopItem>(GachaShopMgr.Instance.GetThemeList());
-		queryFlowerList.Sort((x, y) => { return x.isLocked != y.isLocked ? x.isLocked.CompareTo(y.isLocked) : x.priority.CompareTo(y.priority); });
-        themeList = queryFlowerList.ToArray();
+        queryList = new List<ShopItem>(GachaShopMgr.Instance.GetThemeList());
+		queryList.Sort((x, y) => { return x.isLocked != y.isLocked ? x.isLocked.CompareTo(y.isLocked) : x.priority.CompareTo(y.priority); });
+        themeList = queryList.ToArray();
     }
 
     public void SetData(ShopItem[] flowerList, ShopItem[] themeList)

@@ -42,11 +42,11 @@ public class TopBarInfo : MonoBehaviour
         {
             // Fireflies are polled every frame, and the text is rewritten only when the count
             // changes.
-            int temp = ProfileMgr.Instance.Inventory.TotalFireFies;
-            if (temp != m_currentFireFlies)
+            int fireFlies = ProfileMgr.Instance.Inventory.TotalFireFies;
+            if (fireFlies != m_currentFireFlies)
             {
-                FireFlyText.text = temp.ToString();
-                m_currentFireFlies = temp;
+                FireFlyText.text = fireFlies.ToString();
+                m_currentFireFlies = fireFlies;
             }
         }
     }
