@@ -109,8 +109,8 @@ public class IVAdsButton : CustomButton
         {
             interactable = false;     
             UIManager.Instance.PushPopup(PopupScene.PopupType.POPUP_ADS_LOADING);
-            LoopWrapper.AdsIvPointcutRequest mRequest = new LoopWrapper.AdsIvPointcutRequest(IVLocation, WaitingForDelivery);
-            mRequest.onIncentivizedAdReward = ((bool res, string rewardName, int amount, string localtion) =>
+            LoopWrapper.AdsIvPointcutRequest request = new LoopWrapper.AdsIvPointcutRequest(IVLocation, WaitingForDelivery);
+            request.onIncentivizedAdReward = ((bool res, string rewardName, int amount, string localtion) =>
             {
                 if (res)
                 {
@@ -118,17 +118,17 @@ public class IVAdsButton : CustomButton
                         Callback();
                 }
             });
-            mRequest.onAdFinished = (isWaitingForDelivery) =>
+            request.onAdFinished = (isWaitingForDelivery) =>
             {
                 interactable = true;
                 UIManager.Instance.PopMenu();
             };
-            mRequest.onAdError = () =>
+            request.onAdError = () =>
             {
                 interactable = true;
                 UIManager.Instance.PopMenu();
             };
-            Singleton<LoopWrapper>.Instance.TriggerIVPointcut(mRequest);
+            Singleton<LoopWrapper>.Instance.TriggerIVPointcut(request);
         }
     }
 

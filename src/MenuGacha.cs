@@ -376,27 +376,27 @@ public class MenuGacha : MenuScene
                     watchAdsButton.SetInteractable(false);
                 }
                 UIManager.Instance.PushPopup(PopupScene.PopupType.POPUP_ADS_LOADING);
-                LoopWrapper.AdsIvPointcutRequest mRequest = new LoopWrapper.AdsIvPointcutRequest(IVlocation, false);
-                mRequest.onIncentivizedAdReward = ((bool res, string rewardName, int amount, string localtion) =>
+                LoopWrapper.AdsIvPointcutRequest request = new LoopWrapper.AdsIvPointcutRequest(IVlocation, false);
+                request.onIncentivizedAdReward = ((bool res, string rewardName, int amount, string localtion) =>
                 {
                     if (res)
                     {
                         SetSpinData(GachaShopMgr.GachaType.GachaIV);
                     }
                 });
-                mRequest.onAdFinished = (isWaitingForDelivery) =>
+                request.onAdFinished = (isWaitingForDelivery) =>
                 {
                     // The loading popup is removed through PopMenu, then availability is checked
                     // again so the button can be enabled for the next ad.
                     UIManager.Instance.PopMenu();
                     CheckAdsAvailable();
                 };
-                mRequest.onAdError = () =>
+                request.onAdError = () =>
                 {
                     UIManager.Instance.PopMenu();
                     CheckAdsAvailable();
                 };
-                Singleton<LoopWrapper>.Instance.TriggerIVPointcut(mRequest);
+                Singleton<LoopWrapper>.Instance.TriggerIVPointcut(request);
             }
         });
     }

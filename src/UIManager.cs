@@ -273,11 +273,11 @@ public class UIManager : MonoBehaviour {
             return null;
         }
         Debug.Log("Push Popup Successfully");
-        PopupScene m_popupScene = SpawnPopup(type);
+        PopupScene popupScene = SpawnPopup(type);
         // A see-through popup keeps the entry below visible only when that entry is not itself a
         // popup. Stacked popups hide the one beneath.
-        StartCoroutine(PushMenu_Coroutine(m_popupScene, m_popupScene.CanSeeThrough() && GetTopMenuType() != MenuScene.MenuType.POPUP, endAction));
-        return m_popupScene;
+        StartCoroutine(PushMenu_Coroutine(popupScene, popupScene.CanSeeThrough() && GetTopMenuType() != MenuScene.MenuType.POPUP, endAction));
+        return popupScene;
     }
 
     public MenuScene PushMenu(MenuScene.MenuType type, Action endAction = null, bool isPlayAnimation = true)
