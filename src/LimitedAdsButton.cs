@@ -10,9 +10,6 @@ using LoopFramework;
 /// until Update walks the readiness steps below.
 /// </summary>
 [RequireComponent(typeof(Image))]
-/// <summary>
-/// LimitedAdsButton class.
-/// </summary>
 public class LimitedAdsButton : CustomButton
 {
 	/// <summary>
