@@ -16,7 +16,7 @@ public class RunRecord : Singleton<RunRecord>
 
     public RunRecord()
     {
-        recordData = new int[18];
+        recordData = new int[(int)RecordElement.NUM_ELEMENT];
     }
 
     public void Init()
@@ -88,7 +88,7 @@ public class RunRecord : Singleton<RunRecord>
         string[] splittedData = data.Split(',');
         // Extra fields beyond 18 are ignored; fewer fields leave the remaining counters at their
         // prior values.
-        int count = Mathf.Min(18, splittedData.Length);
+        int count = Mathf.Min((int)RecordElement.NUM_ELEMENT, splittedData.Length);
         for (int i = 0; i < count; ++i)
         {
             // int.Parse throws on a non-numeric field, leaving earlier entries already
