@@ -165,7 +165,7 @@ public class DailyRewardMgr
         }
         catch
         {
-            return 300;
+            return (int)GameDB.ERROR_CODE.DAILY_REWARD;
         }
 
         return 0;

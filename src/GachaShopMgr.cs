@@ -278,7 +278,7 @@ public class GachaShopMgr
         }
         catch
         {
-            return 400;
+            return (int)GameDB.ERROR_CODE.GACHA;
         }
 
         return 0;
