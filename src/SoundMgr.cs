@@ -98,8 +98,8 @@ public class SoundMgr : MonoBehaviour
 		this.LoadSave();
 		for (int i = 0; i < this.numberOfDefaultSFX; i++)
 		{
-			AudioSource component = UnityEngine.Object.Instantiate<GameObject>(this.sfxPrefab, base.transform, false).GetComponent<AudioSource>();
-			this.sfxAudioSrcChannel.Add(component);
+			AudioSource audioSource = UnityEngine.Object.Instantiate<GameObject>(this.sfxPrefab, base.transform, false).GetComponent<AudioSource>();
+			this.sfxAudioSrcChannel.Add(audioSource);
 		}
 		// Each yield moves the next step to a later frame, which spreads the start-up loading over
 		// several frames.
@@ -151,13 +151,13 @@ public class SoundMgr : MonoBehaviour
     {
         this.data = new SoundDefine.SoundInfoData();
 
-        CharacterSoundpackDef[] packs_0 = Resources.LoadAll<CharacterSoundpackDef>("Audios/Soundpack/Character");
-        for (int i = 0; i < packs_0.Length; ++i)
-            this.data.characterSoundPacks.Add(packs_0[i]);
+        CharacterSoundpackDef[] characterPacks = Resources.LoadAll<CharacterSoundpackDef>("Audios/Soundpack/Character");
+        for (int i = 0; i < characterPacks.Length; ++i)
+            this.data.characterSoundPacks.Add(characterPacks[i]);
 
-        EnvironmentSoundpackDef[] packs_1 = Resources.LoadAll<EnvironmentSoundpackDef>("Audios/Soundpack/Environment");
-        for (int i = 0; i < packs_1.Length; ++i)
-            this.data.environmentSoundPacks.Add(packs_1[i]);
+        EnvironmentSoundpackDef[] environmentPacks = Resources.LoadAll<EnvironmentSoundpackDef>("Audios/Soundpack/Environment");
+        for (int i = 0; i < environmentPacks.Length; ++i)
+            this.data.environmentSoundPacks.Add(environmentPacks[i]);
 
         this.data.characterSharedSoundPack = Resources.Load<CharacterSharedSoundpackDef>("Audios/Soundpack/CharacterSharedSoundpackDef");
         this.data.uiSoundPack = Resources.Load<UISoundpackDef>("Audios/Soundpack/UISoundpackDef");
@@ -840,8 +840,8 @@ public class SoundMgr : MonoBehaviour
         // This converts linear volume to decibels with 20 * log10. For example, 1 gives 0 dB, 0.5
         // gives about -6 dB and 0.001 gives -60 dB. Anything below 0.001, including 0, is set to
         // -80 dB.
-        float value2 = 20f * ((value < 0.001f) ? (-4f) : Mathf.Log10(value));
-        this.currentMixer.SetFloat(name, value2);
+        float decibels = 20f * ((value < 0.001f) ? (-4f) : Mathf.Log10(value));
+        this.currentMixer.SetFloat(name, decibels);
         // The linear value is the one saved, and LoadSave feeds it back through this method.
         PlayerPrefs.SetFloat(name, value);
     }
