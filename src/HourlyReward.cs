@@ -109,18 +109,18 @@ public class HourlyReward
     private void CreateNewFreeChestList(bool startWithLongcooldown = true)
     {
         m_hourlyChestList = new List<HourlyChest>();
-        bool temp = startWithLongcooldown;
+        bool longCooldown = startWithLongcooldown;
         // Flags alternate, e.g. 4 chests starting long give long, short, long, short.
         for (int i = 0; i < m_rewardSetting.TotalFreeChestPerDay; i++)
         {
 			HourlyChest newChest;
-            newChest.isLongCooldown = temp;
+            newChest.isLongCooldown = longCooldown;
             newChest.rewardType = GlobalDefine.ItemType.GOLD;
             // Totals start at 0; nothing here fills in a reward amount.
             newChest.total = 0;
             m_hourlyChestList.Add(newChest);
 
-            temp = !temp;
+            longCooldown = !longCooldown;
         }
     }
 
