@@ -193,22 +193,22 @@ public class GachaShopMgr
         // CRM_HEAD.
         for (int i = 0; i < (int)GachaShopMgr.GachaType.Totals; i++)
         {
-            List<GachaConfigRow> l = new List<GachaConfigRow>();
+            List<GachaConfigRow> rows = new List<GachaConfigRow>();
             GachaShopMgr.GachaType type = (GachaShopMgr.GachaType)i;
 
             SimpleJSON.JSONArray jsonlist = GameDB.Instance.CRM_HEAD[type.ToString()].AsArray;
             for (int index = 0; index < jsonlist.Count; index++)
             {
-                SimpleJSON.JSONNode jd = jsonlist[index].AsObject;
+                SimpleJSON.JSONNode node = jsonlist[index].AsObject;
                 GachaShopMgr.GachaConfigRow item = new GachaShopMgr.GachaConfigRow();
-                item.type = Utility.ParseStringToEnum<GlobalDefine.ItemType>(jd["ItemType"].Value);
-                item.percentage = jd["Percentage"].AsFloat;
-                item.amount = jd["Amount"].AsInt;
-                item.rarity = Utility.ParseStringToEnum<GlobalDefine.Rarity>(jd["Rarity"].Value);
+                item.type = Utility.ParseStringToEnum<GlobalDefine.ItemType>(node["ItemType"].Value);
+                item.percentage = node["Percentage"].AsFloat;
+                item.amount = node["Amount"].AsInt;
+                item.rarity = Utility.ParseStringToEnum<GlobalDefine.Rarity>(node["Rarity"].Value);
                 item.outOfStock = false;
-                l.Add(item);
+                rows.Add(item);
             }
-            GachaList.Add(l);
+            GachaList.Add(rows);
         }
     }
 
