@@ -68,8 +68,7 @@ public class DailyRewardMgr
 
     public int GetCurrentDayInWeek()
     {
-        int value = ProfileMgr.Instance.Time.GetDayNumber() % DAYS_IN_WEEK;
-        return value;
+        return ProfileMgr.Instance.Time.GetDayNumber() % DAYS_IN_WEEK;
     }
 
     public Week GetCurrentWeekRewardList()

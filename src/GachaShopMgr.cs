@@ -376,8 +376,7 @@ public class GachaShopMgr
         {
             return;
         }
-        Sprite sprite = Resources.Load<Sprite>(itm.iconAssetPath);
-        itm.icon = sprite;
+        itm.icon = Resources.Load<Sprite>(itm.iconAssetPath);
     }
 
     public void UpdateStoreList()
@@ -783,8 +782,7 @@ public class GachaShopMgr
 
     public string GetSaveString()
     {
-        string s = string.Join("?", new string[] { gachaSave.nextTimeLimitedGachaCheck.ToString(), gachaSave.nextTimeLimitedGachaDisapear.ToString() });
-        return s;
+        return string.Join("?", new string[] { gachaSave.nextTimeLimitedGachaCheck.ToString(), gachaSave.nextTimeLimitedGachaDisapear.ToString() });
     }
 
     public void ClearNewFlowerList()

@@ -137,10 +137,9 @@ public class IdleManager
     /// </summary>
     public string GetSaveString()
     {
-        string rtnString = m_stackReward.totalIdleGold.ToString() + "|" + 
+        return m_stackReward.totalIdleGold.ToString() + "|" + 
             m_stackReward.timeCalculated.ToString() + "|" + 
             m_stackReward.timeCollected.ToString();
-        return rtnString;
     }
 
     public void OnFireflyChangeNumber()

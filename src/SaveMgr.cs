@@ -107,8 +107,7 @@ public class SaveMgr : Singleton<SaveMgr>
 	{
 		if (saveDict != null && saveDict.ContainsKey(key))
 		{
-			int value = int.Parse(saveDict[key]);
-			return value;
+			return int.Parse(saveDict[key]);
 		}
 		// -1 stands for a missing key, so a stored -1 looks the same as no value.
 		return -1;
@@ -127,8 +126,7 @@ public class SaveMgr : Singleton<SaveMgr>
 	{
 		if (saveDict != null && saveDict.ContainsKey(key))
 		{
-			float value = float.Parse(saveDict[key]);
-			return value;
+			return float.Parse(saveDict[key]);
 		}
 		return -1f;
 	}

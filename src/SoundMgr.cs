@@ -538,8 +538,7 @@ public class SoundMgr : MonoBehaviour
     /// </summary>
     private AudioSource GetNewSFXChannel()
     {
-        AudioSource audioSource = UnityEngine.Object.Instantiate<GameObject>(this.sfxPrefab, base.transform, false).GetComponent<AudioSource>();
-        return audioSource;
+        return UnityEngine.Object.Instantiate<GameObject>(this.sfxPrefab, base.transform, false).GetComponent<AudioSource>();
     }
 
 	public AudioSource m_trunkGrowAudioSource;
