@@ -68,8 +68,7 @@ public class DailyRewardMgr
 
     public int GetCurrentDayInWeek()
     {
-        int value = ProfileMgr.Instance.Time.GetDayNumber() % DAYS_IN_WEEK;
-        return value;
+        return ProfileMgr.Instance.Time.GetDayNumber() % DAYS_IN_WEEK;
     }
 
     public Week GetCurrentWeekRewardList()
@@ -165,7 +164,7 @@ public class DailyRewardMgr
         }
         catch
         {
-            return 300;
+            return (int)GameDB.ERROR_CODE.DAILY_REWARD;
         }
 
         return 0;
